@@ -1,0 +1,302 @@
+using Autodesk.AutoCAD.Ribbon;
+using Autodesk.Windows;
+using OBNOREX.CADNETCommon.Ribbons.Entity;
+using OBNOREX.CADNETCommon.Ribbons.Util;
+using OBNOREX.CADNETCommon.RibbonButtonHelper.Entity;
+using OBNOREX.CADNETCommon.XmlConfig;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using RibbonPanel = Autodesk.Windows.RibbonPanel;
+
+namespace OBNOREX.CADNETCommon.Ribbons
+{
+    public class RibbonsHelper
+    {
+        /// <summary>
+        /// 解析xml文件，初始化Tab
+        /// </summary>
+        public static void InitRibbonTab(string tag = "")
+        {
+            // Only the assembly folder is scanned, not subfolders.
+            var xmls = Directory.GetFiles(Global.ProgramPath, "df_ribbon-*.xml");
+            foreach (var xml in xmls)
+            {
+                //按标记筛选
+                if (tag != "")
+                {
+                    // The tag is matched anywhere in the full path, including folder names, and
+                    // case-sensitively.
+                    if (!xml.Contains(tag))
+                    {
+                        continue;
+                    }
+                }
+
+                var item = new RibbonTabInfo();
+                // Load returns null for an unreadable XML file, and AutoRibbon would then fail on
+                // it.
+                item = item.Load<RibbonTabInfo>(xml);
+                AutoRibbon(item);
+            }
+        }
+
+        /// <summary>
+        /// 创建面板
+        /// </summary>
+        /// <param name="ribbonTabInfo"></param>
+        private static void AutoRibbon(RibbonTabInfo ribbonTabInfo)
+        {
+            //创建Ribbon面板集
+            Autodesk.AutoCAD.Ribbon.RibbonServices.CreateRibbonPaletteSet();
+
+            var ribbons = ComponentManager.Ribbon;
+
+            RibbonTabCollection tabs = ribbons.Tabs;
+
+            RibbonTab defaultRibbonTab = null;
+
+            var isCanInit = true;
+
+            foreach (RibbonTab tab in tabs)
+            {
+                if (tab.Title == null)
+                    continue;
+                // Substring match: an existing tab whose title contains TabName is reused, and no
+                // panels are added to it. With several matches, the last one wins.
+                if (tab.Title.Contains(ribbonTabInfo.TabName))
+                {
+                    isCanInit = false;
+                    defaultRibbonTab = tab;
+                }
+            }
+            if (isCanInit)
+            {
+                var df_Market = new RibbonTab();
+                df_Market.Title = ribbonTabInfo.TabName;//参数可设置
+                df_Market.Id = ribbonTabInfo.Id;
+                ribbons.Tabs.Add(df_Market);
+                defaultRibbonTab = df_Market;
+                var listDF_Market = AddPanel(ribbonTabInfo);
+                listDF_Market.ForEach(x => defaultRibbonTab.Panels.Add(x));
+            }
+            // Activates either the reused tab or the newly built tab.
+            defaultRibbonTab.IsActive = true;
+        }
+
+        /// <summary>
+        /// 创建面板
+        /// </summary>
+        /// <param name="ribbonTab"></param>
+        /// <returns></returns>
+        private static List<RibbonPanel> AddPanel(RibbonTabInfo ribbonTab)
+        {
+            var listPanel = new List<RibbonPanel>();
+            var path = Global.ProgramPath;
+
+            var panels = ribbonTab.PanelInfos;
+            foreach (var item in panels)
+            {
+                RibbonPanelSource p1 = new RibbonPanelSource();
+                p1.Title = item.Title;
+                var items = new List<RibbonItem>();
+                var buttonPanel = item.ButtonInfos;
+                //根据GroupIndex进行分组
+                var dic = GetGroupInfos(buttonPanel);
+                // Group keys must parse as numbers, or this throws. Ordering is numeric, so "10"
+                // comes after "2".
+                var itemDictionary = dic.OrderBy(x => double.Parse(x.Key)).Select(x => x.Value).ToList();
+                foreach (var buttons in itemDictionary)
+                {
+                    // A group's type comes from its first button; in a mixed group the others are
+                    // laid out the same way.
+                    switch (buttons.First().PanelType)
+                    {
+                        case PanelType.RibbonButton:
+                            foreach (var button in buttons)
+                            {
+                                // Buttons with no image at all are skipped entirely.
+                                if (button.ImageUrl == null && button.LargeImageUrl == null)
+                                    continue;
+                                RibbonButton b3 = new RibbonButton();
+                                b3.Text = button.Text;
+                                b3.ShowImage = true;
+                                b3.ShowText = true;
+                                // The trailing space acts as Enter when the string is sent to the
+                                // command line, so the command runs.
+                                b3.CommandParameter = $"{button.CommandParameter} ";
+                                b3.CommandHandler = new AdskCommandHandler();
+                                if (button.ImageUrl != null)
+                                    b3.Image = new BitmapImage(
+                                        new System.Uri(path + "\\" + button.ImageUrl)
+                                    );
+                                if (button.LargeImageUrl != null)
+                                    b3.LargeImage = new BitmapImage(
+                                        new System.Uri(path + "\\" + button.LargeImageUrl)
+                                    );
+                                b3.Size = RibbonItemSize.Large;
+                                b3.Orientation = Orientation.Vertical;
+                                p1.Items.Add(b3);
+                            }
+                            break;
+                        case PanelType.RibbonRowPanel:
+                            //RibbonRowPanel
+                            var rowPanel = new RibbonRowPanel();
+                            foreach (var button in buttons)
+                            {
+                                if (button.ImageUrl == null && button.LargeImageUrl == null)
+                                    continue;
+                                RibbonButton b3 = new RibbonButton();
+                                b3.Text = button.Text;
+                                b3.ShowImage = true;
+                                b3.ShowText = true;
+                                b3.CommandParameter = $"{button.CommandParameter} ";
+                                b3.CommandHandler = new AdskCommandHandler();
+                                if (button.ImageUrl != null)
+                                    b3.Image = new BitmapImage(
+                                        new System.Uri(path + "\\" + button.ImageUrl)
+                                    );
+                                if (button.LargeImageUrl != null)
+                                    b3.LargeImage = new BitmapImage(
+                                        new System.Uri(path + "\\" + button.LargeImageUrl)
+                                    );
+                                b3.Size = RibbonItemSize.Standard;
+                                b3.Orientation = Orientation.Horizontal;
+
+                                //Add to rowPanel
+                                rowPanel.Items.Add(b3);
+                                // A row break after every button stacks the row panel's buttons
+                                // one per row.
+                                rowPanel.Items.Add(new RibbonRowBreak());
+                            }
+                            p1.Items.Add(rowPanel);
+                            break;
+                        case PanelType.RibbonSplitButton:
+                            // The first button sets the split button's face, and it also appears
+                            // again in the drop-down list below.
+                            var p = buttons.First();
+                            var rsb = new RibbonSplitButton();
+                            rsb.Text = p.Text;
+                            rsb.ShowImage = true;
+                            rsb.ShowText = true;
+                            rsb.CommandParameter = $"{p.CommandParameter} ";
+                            rsb.CommandHandler = new AdskCommandHandler();
+                            if (p.ImageUrl != null)
+                                rsb.Image = new BitmapImage(
+                                    new System.Uri(path + "\\" + p.ImageUrl)
+                                );
+                            if (p.LargeImageUrl != null)
+                                rsb.LargeImage = new BitmapImage(
+                                    new System.Uri(path + "\\" + p.LargeImageUrl)
+                                );
+                            rsb.Size = RibbonItemSize.Large;
+                            rsb.Orientation = Orientation.Horizontal;
+                            foreach (var button in buttons)
+                            {
+                                if (button.ImageUrl == null && button.LargeImageUrl == null)
+                                    continue;
+                                RibbonButton b3 = new RibbonButton();
+                                b3.Text = button.Text;
+                                b3.ShowImage = true;
+                                b3.ShowText = true;
+                                b3.CommandParameter = $"{button.CommandParameter} ";
+                                b3.CommandHandler = new AdskCommandHandler();
+                                if (button.ImageUrl != null)
+                                    b3.Image = new BitmapImage(
+                                        new System.Uri(path + "\\" + button.ImageUrl)
+                                    );
+                                if (button.LargeImageUrl != null)
+                                    b3.LargeImage = new BitmapImage(
+                                        new System.Uri(path + "\\" + button.LargeImageUrl)
+                                    );
+                                b3.Size = RibbonItemSize.Standard;
+                                b3.Orientation = Orientation.Horizontal;
+                                rsb.Items.Add(b3);
+                            }
+                            p1.Items.Add(rsb);
+                            break;
+                    }
+                }
+                RibbonPanel rp1 = new RibbonPanel();
+                rp1.Source = p1;
+                listPanel.Add(rp1);
+            }
+            return listPanel;
+        }
+
+        /// <summary>
+        /// 获取分组信息
+        /// 用于RibbonRowPanel进行布局
+        /// </summary>
+        /// <param name="panelInfos">菜单组</param>
+        /// <returns>Key为GroupIndex，Value为GroupIndex中具有相同PanelType的按钮集合</returns>
+        public static Dictionary<string, List<RibbonButtonData>> GetGroupInfos(List<RibbonButtonInfo> panelInfos)
+        {
+            Dictionary<string, List<RibbonButtonData>> dic = new Dictionary<string, List<RibbonButtonData>>();
+
+            List<RibbonButtonData> dics = new List<RibbonButtonData>();
+
+            foreach (var item in panelInfos)
+            {
+                // The three lists must be non-null; a panel XML that omits one of them makes Count
+                // throw.
+                if (item.RibbonButtons.Count != 0)
+                {
+                    foreach (var items in item.RibbonButtons)
+                    {
+                        items.PanelType = PanelType.RibbonButton;
+                        dics.Add(items);
+                    }
+                }
+                if (item.RibbonRowPanels.Count != 0)
+                {
+                    foreach (var items in item.RibbonRowPanels)
+                    {
+                        items.PanelType = PanelType.RibbonRowPanel;
+                        dics.Add(items);
+                    }
+                }
+                if (item.RibbonSplitButtons.Count != 0)
+                {
+                    foreach (var items in item.RibbonSplitButtons)
+                    {
+                        items.PanelType = PanelType.RibbonSplitButton;
+                        dics.Add(items);
+                    }
+                }
+            }
+
+            var length = dics.Count;
+            for (int i = 0; i < length; i++)
+            {
+                var item1 = dics[i];
+                var GroupIndex = item1.GroupIndex;
+                // Buttons without a GroupIndex are left out of every group and never shown.
+                if (GroupIndex == null)
+                    continue;
+                if (dic.ContainsKey(GroupIndex))
+                    continue;
+
+                List<RibbonButtonData> dicsList = new List<RibbonButtonData>();
+                // A quadratic scan, but it keeps the original order inside each group.
+                for (int j = 0; j < length; j++)
+                {
+                    var item2 = dics[j];
+                    var GroupIndex2 = item2.GroupIndex;
+                    if (GroupIndex.Equals(GroupIndex2))
+                    {
+                        dicsList.Add(item2);
+                    }
+                }
+
+                // Each key holds every button with that GroupIndex, of any type.
+                dic.Add(GroupIndex, dicsList);
+            }
+
+            return dic;
+        }
+    }
+}
