@@ -46,7 +46,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             Point3d lineEndPoint = line.EndPoint;
             // Only the first intersection of the line with the arc is used. If there is none, the
             // sentinel JtCADPoint.VaildPoint3d comes back and the method returns a zero vector.
-            var interPoint = line.GetInstersectWithPoints(arc,true,presion, true).GetFirst();
+            var interPoint = line.GetInstersectWithPoints<Curve>(arc,true,presion, true).GetFirst();
             if (interPoint.IsEqual(JtCADPoint.VaildPoint3d,1))
                 return JtCADVector3d.Zero;
             // The radius direction at the contact point; the tangent is perpendicular to it.
@@ -61,7 +61,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             var verticalList = JtCADVector3d.GetVertical(vector);
             Vector3d verticalVector = verticalList[0];
             Line tempLine = new Line(JtCADPoint.GetExtendPoint(lineEndPoint, verticalVector, 1), arcCenter);
-            if (tempLine.GetInstersectWithPoints(arc,false,99999, false).Count == 0)
+            if (tempLine.GetInstersectWithPoints<Curve>(arc,false,99999, false).Count == 0)
             {
                 verticalVector = verticalList[1];
             }
@@ -766,7 +766,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             var degreeTemp = 2 * ((chordLength / 2) / arc.Radius).Asin().RadianToAngle();
             // If the ray from the centre to the point misses the helper arc, the long way round is
             // taken: 360° minus the angle.
-            if (line.GetInstersectPoints(tempArc).Count == 0)
+            if (line.GetInstersectPoints<Curve>(tempArc).Count == 0)
                 degreeTemp = 360 - degreeTemp;
             // This converts degrees to length. For example, 60° at r = 10 gives about 10.47.
             double returnValue = (degreeTemp * Math.PI * arc.Radius) / 180;

@@ -223,7 +223,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <param name="colorIndex">颜色</param>
         /// <param name="layerId">图层ID</param>
         /// <returns></returns>
-        public static ObjectId CreateBlockByEntitys<T>(this List<T> entitys, string blockName, short colorIndex, ObjectId layerId) where T : Entity
+        public static ObjectId CreateBlockByEntitys<T>(this List<T> entitys, string blockName, short colorIndex, ObjectId layerId = default) where T : Entity
         {
             // This runs inside the current top transaction from RsDBTrans and never commits it.
             // The caller owns the commit.

@@ -7,7 +7,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using OBNOREX.CADNETCommon.ReconStruct;
-using Autodesk.AutoCAD.DatabaseServices.Filters;
 using Autodesk.AutoCAD.GraphicsInterface;
 
 namespace OBNOREX.CADNETCommon.ExtensionMethod

@@ -1,7 +1,6 @@
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
-using OBNOREX.CADNETCommon.CommonDefinition;
 using OBNOREX.CADNETCommon.ReconStruct;
 using System;
 using System.Collections.Generic;

@@ -681,7 +681,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             var resultCrosses = new List<Point3d>();
             foreach (var curve in curves)
             {
-                var cross = curve.GetInstersectPoints(line, false, 1, false, JtCADVector3d.BaseSpend).ToList();
+                var cross = curve.GetInstersectPoints<Curve>(line, false, 1, false, JtCADVector3d.BaseSpend).ToList();
                 resultCrosses.AddRange(cross);
             }
 

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using Autodesk.AutoCAD.Internal;
 using OBNOREX.CADNETCommon.ReconStruct;
 
 namespace OBNOREX.CADNETCommon.ExtensionMethod
@@ -105,6 +104,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 // running. An id that is already erased or invalid throws here.
                 item.GetObject(OpenMode.ForWrite).Erase();
             }
+        }
+
+        /// <summary>
+        /// Opens every id in trans and keeps the objects that are T.
+        /// </summary>
+        public static List<T> GetEntitys<T>(IEnumerable<ObjectId> ids, Transaction trans, OpenMode openMode) where T : Entity
+        {
+            return ids.Select(id => trans.GetObject(id, openMode) as T).Where(x => x != null).ToList();
         }
 
         /// <summary>

@@ -4,12 +4,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices.ComTypes;
-using Autodesk.AutoCAD.Internal;
 using OBNOREX.CADNETCommon;
 
 using OBNOREX.CADNETCommon.EnumLibrary;
 using OBNOREX.CADNETCommon.ExtensionMethod;
-using OBNOREX.CADNETCommon.MathExtend;
 using System.Drawing.Drawing2D;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.EditorInput;

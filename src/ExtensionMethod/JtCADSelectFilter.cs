@@ -62,7 +62,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <param name="Doc"></param>
         /// <param name="pc"></param>
         /// <returns></returns>
-        public static DBObjectCollection CrossingPolygon(Autodesk.AutoCAD.ApplicationServices.Document Doc, Point3dCollection pc)
+        public static DBObjectCollection CrossingPolygon(this Autodesk.AutoCAD.ApplicationServices.Document Doc, Point3dCollection pc)
         {
             RsDBTrans rs = new RsDBTrans(Doc, true, false);
             var objset = new DBObjectCollection();

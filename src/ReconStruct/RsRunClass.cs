@@ -10,6 +10,7 @@ namespace OBNOREX.CADNETCommon.ReconStruct;
 public class RsRunClass
 {
     private MethodInfo _methodInfo;
+    private object _instance;
     /// <summary>
     /// 顺序
     /// </summary>
@@ -19,10 +20,12 @@ public class RsRunClass
     /// </summary>
     /// <param name="method"></param>
     /// <param name="sequence"></param>
-    public RsRunClass(MethodInfo method, Sequence sequence)
+    /// <param name="instance">the object an instance method runs on; null creates one</param>
+    public RsRunClass(MethodInfo method, Sequence sequence, object instance = null)
     {
         _methodInfo = method;
         Sequence = sequence;
+        _instance = instance;
     }
 
     /// <summary>
@@ -34,7 +37,7 @@ public class RsRunClass
         {
             // This resolves to the RsMethodInfoHelper extension, since MethodInfo.Invoke needs two
             // arguments.
-            _methodInfo.Invoke();
+            _methodInfo.Invoke(_instance);
         }
         catch (System.Exception)
         {
