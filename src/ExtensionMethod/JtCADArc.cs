@@ -167,7 +167,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static Arc CreateRound(Point3d basePoint, double radius)
         {
             double startAngle = 0, endAngle = 360;
-            Arc circle = new Arc(basePoint, Vector3d.XAxis, radius, JtCADUnitConversion.AngleToRadian(startAngle),
+            Arc circle = new Arc(basePoint, Vector3d.ZAxis, radius, JtCADUnitConversion.AngleToRadian(startAngle),
                 JtCADUnitConversion.AngleToRadian(endAngle));
             return circle;
         }
@@ -316,7 +316,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 // pPts[0] and pPts[1] are both read, so a non-empty result is expected to hold the
                 // two unshared end points.
-                var pPts = arc1.GetDiffPoints(arc2,out var _, precision);
+                var pPts = arc1.StartPoint.IsEqual(arc2.EndPoint, precision) ? arc2.GetDiffPoints(arc1, out var _, precision) : arc1.GetDiffPoints(arc2,out var _, precision);
                 if (pPts.Count > 0)
                 {
                     Vector3d xAxis = JtCADLine.Direction(new Line(arc1.Center, pPts[0]));
@@ -378,10 +378,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 Vector3d endLine1Vector = JtCADLine.Direction(endLine1);
                 Vector3d startLine2Vector = JtCADLine.Direction(startLine2);
                 Vector3d endLine2Vector = JtCADLine.Direction(endLine2);
-                double startAngle1S = horLineVector.GetAngleTo(startLine1Vector,Vector3d.ZAxis).RadianToAngle();
-                double startAngle1E = horLineVector.GetAngleTo(endLine1Vector, Vector3d.ZAxis).RadianToAngle();
-                double startAngle2S = horLineVector.GetAngleTo(startLine2Vector, Vector3d.ZAxis).RadianToAngle();
-                double startAngle2E = horLineVector.GetAngleTo(endLine2Vector, Vector3d.ZAxis).RadianToAngle();
+                double startAngle1S = horLineVector.GetAngleTo(startLine1Vector,Vector3d.ZAxis);
+                double startAngle1E = horLineVector.GetAngleTo(endLine1Vector, Vector3d.ZAxis);
+                double startAngle2S = horLineVector.GetAngleTo(startLine2Vector, Vector3d.ZAxis);
+                double startAngle2E = horLineVector.GetAngleTo(endLine2Vector, Vector3d.ZAxis);
                 var arcA = new Arc(centerPoint, curveRadius, startAngle1S, startAngle2S);
                 var arcB = new Arc(centerPoint, curveRadius, startAngle1S, startAngle2E);
                 var arcC = new Arc(centerPoint, curveRadius, startAngle1E, startAngle2S);
@@ -744,17 +744,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             var startPoint = arc.StartPoint;
             var zeroVector = JtCADVector3d.GetVector(arc.Center, arc.Center.GetExtendPoint(Vector3d.XAxis, arc.Radius));
             var startVector = JtCADVector3d.GetVector(arc.Center, startPoint);
-            // The helper arc runs from the start direction to its perpendicular, mirrored for
-            // clockwise arcs. It is used to tell which half of the circle the point lies in.
-            var verticalVector = JtCADVector3d.GetVertical(JtCADVector3d.GetVector(arc.Center, startPoint))[0];
-
-            var startAngle = zeroVector.GetAngleTo(startVector);
-            var endAngle = zeroVector.GetAngleTo(verticalVector);
+            // The helper arc is the half circle that follows the start in the arc's turning
+            // direction. It is used to tell which half of the circle the point lies in.
+            var startAngle = zeroVector.GetAngleTo(startVector, Vector3d.ZAxis);
+            var endAngle = startAngle + Math.PI;
 
             if (!arc.IsOrder())
             {
-                startAngle = -startAngle;
-                endAngle = -endAngle;
+                startAngle -= Math.PI;
+                endAngle -= Math.PI;
             }
             Arc tempArc = new Arc(arc.Center, arc.Radius, startAngle, endAngle);
             //逆时针方向
@@ -799,8 +797,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         }
 
         /// <summary>
-        /// 先不使用该代码
-        /// 代码存在不准确
+        /// 延伸圆弧
         /// </summary>
         /// <param name="arc"></param>
         /// <param name="extendLength"></param>
@@ -817,7 +814,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             switch (mode)
             {
                 //修改起始端
-                case (int)EndEnum.BothEnds:
+                case (int)EndEnum.Start:
                     var tempLength = arc.Length + extendLength;
                     var tempArcReLength = tempLength / arc.Radius;
                     var tempChangeLength = tempArcReLength - beforeArcReLength;
@@ -831,8 +828,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     tempStartAngle = arc.StartAngle;
                     tempEndAngle = arc.EndAngle + tempChangeLength;
                     break;
-                case (int)EndEnum.Start:
-                    tempLength = arc.Length + extendLength * 2;
+                case (int)EndEnum.BothEnds:
+                    tempLength = arc.Length + extendLength;
                     tempArcReLength = tempLength / arc.Radius;
                     tempChangeLength = tempArcReLength - beforeArcReLength;
                     tempStartAngle = arc.StartAngle - tempChangeLength;

@@ -26,7 +26,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // The end lies one vector length away from the point, so a zero vector gives a
             // zero-length line at the point.
             Point3d ptEnd = point + 1.0 * vector;
-            return new Line(ptStar, ptEnd);
+            return new Line(ptStar, ptEnd) { ColorIndex = colrIndex };
         }
 
         /// <summary>

@@ -488,8 +488,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     if (item is Line line)
                     {
-                        // A line whose start point was already added is skipped, so shared
-                        // vertices are not doubled. Arc points are not recorded in this list.
+                        // A line whose start point was already added (as a line start or an
+                        // arc end) is skipped, so shared vertices are not doubled.
                         if (points.IsContains(line.StartPoint))
                         {
                             continue;
@@ -527,7 +527,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                             bound.AddVertexAt(count, arc.EndPoint.ToPoint2d(), 0, 0, 0);
                             count++;
                         }
-
+                        points.Add(arc.EndPoint);
                     }
                 }
 

@@ -456,20 +456,20 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                         {
                                             pointsList.Add(getUnitedpoint);
                                         }
-                                        Point3d comparePoint3 = curves[j].StartPoint.UniteZ(baseElevation);
-                                        Point3d comparePoint4 = curves[j].EndPoint.UniteZ(baseElevation);
-                                        if (!getUnitedpoint.IsEqual(comparePoint3, precision) &&
-                                            !getUnitedpoint.IsEqual(comparePoint4, precision))
-                                        {
-                                            if (pointsLists.ContainsKey(j))
-                                                pointsLists[j].Add(getUnitedpoint);
-                                            else
-                                                pointsLists.Add(j, new List<Point3d>() { getUnitedpoint });
-                                        }
                                     }
                                     else
                                     {
                                         pointsList.Add(getUnitedpoint);
+                                    }
+                                    Point3d comparePoint3 = curves[j].StartPoint.UniteZ(baseElevation);
+                                    Point3d comparePoint4 = curves[j].EndPoint.UniteZ(baseElevation);
+                                    if (!getUnitedpoint.IsEqual(comparePoint3, precision) &&
+                                        !getUnitedpoint.IsEqual(comparePoint4, precision))
+                                    {
+                                        if (pointsLists.ContainsKey(j))
+                                            pointsLists[j].Add(getUnitedpoint);
+                                        else
+                                            pointsLists.Add(j, new List<Point3d>() { getUnitedpoint });
                                     }
                                 }
                             }

@@ -172,7 +172,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 if (isMakeUnBound)
                 {
                     //线段共线条件
-                    if (JtCADLine.IsParallel(line,line1,0.1))
+                    if (JtCADLine.IsCollinear(line,line1))
                     {
                         List<Point3d> monitorList = line.Tessellate();
                         List<Point3d> monitorList1 = line1.Tessellate();

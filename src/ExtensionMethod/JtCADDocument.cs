@@ -216,7 +216,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
 
             //修改文字
-            if (listDBText.Count > 0)
+            if (listDBText.Count > 0 || listMText.Count > 0)
             {
                 // Created text styles are cached by a key built from the style's text size and X
                 // scale, so equal styles are reused instead of being created again. The same cache
@@ -300,10 +300,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 Double x2 = textStyleTableRecord.XScale;
                                 StringBuilder stringBuilder = new StringBuilder();
                                 stringBuilder.Append(x1);
-                                // The multiline key has no "x" separator. For example, 2.5 and 0.8
-                                // give "2.50.8", so it does not collide with the single-line key
-                                // "2.5x0.8". All new multiline styles ask for the same name
-                                // "DFCADTextStyle".
+                                // The key and the style name are built as for single-line text, so
+                                // equal sizes share one style.
+                                stringBuilder.Append("x");
                                 stringBuilder.Append(x2);
                                 if (dic.ContainsKey(stringBuilder.ToString() ?? ""))
                                 {
@@ -312,7 +311,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 else
                                 {
                                     if (x2 == 0) x2 = 1;
-                                    imgTextStyleTableRecordId = JtCADDBText.AddTextStyle("DFCADTextStyle", "Tssdeng2", "TSSDCHN", x1, x2, ts.Database);
+                                    imgTextStyleTableRecordId = JtCADDBText.AddTextStyle("DFCADTextStyle-" + stringBuilder.ToString(), "Tssdeng2", "TSSDCHN", x1, x2, ts.Database);
                                     dic.Add(stringBuilder.ToString() ?? "", imgTextStyleTableRecordId);
                                 }
                                 // The actual height and width are taken before the swap and

@@ -104,7 +104,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
             else
             {
-                btr.AppendEntitys(ents);
+                entIds = btr.AppendEntitys(ents);
                 transaction.AddNewlyCreatedDBObjects(ents, true);
             }
             return entIds;
@@ -140,7 +140,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     if (dBObject.GetType().Name.Equals(ExplodeTypeName))
                     {
-                        subents.AddRange(Explode(dBObject as Entity, isWhile));
+                        subents.AddRange(Explode(dBObject as Entity, isWhile, ExplodeTypeName));
                     }
                     else
                     {
@@ -182,7 +182,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     if (explodeTypeNames.Contains(dBObject.GetType().Name))
                     {
-                        subents.AddRange(Explode(dBObject as Entity, isWhile));
+                        subents.AddRange(Explode(dBObject as Entity, isWhile, explodeTypeNames));
                     }
                     else
                     {

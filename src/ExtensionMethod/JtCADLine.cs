@@ -881,9 +881,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             var newP1 = JtCADPoint.GetExtendPoint(p1, vector, distance);
             var newP2 = JtCADPoint.GetExtendPoint(p2, vector, distance);
 
-            // Ends that coincide after the move mean the move ran along the line, and the line
-            // itself is returned.
-            if (JtCADPoint.IsEqual(newP1, newP2, precision: presion))
+            // A move along the line itself leaves it where it is, and the line itself is returned.
+            if (vector.IsVectorsEqual(l1.Direction()))
             {
                 //相等说明偏移方向和线重合了，返回新的线段概念上就没有偏移
                 return l1;
@@ -1273,8 +1272,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     // Only parallel lines that share an end point are candidate pairs for merging.
                     if (!line1.IsParallel(line2)) continue;
 
-                    // baseZ is passed as the point-equality tolerance of GetParallelLinesPoint.
-                    var insterPoint = line1.GetParallelLinesPoint(line2, baseZ);
+                    var insterPoint = line1.GetParallelLinesPoint(line2);
 
                     // Point3d.Origin signals that no shared end was found, so a pair that really
                     // meets at the origin is never matched.

@@ -248,10 +248,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 foreach (var item in vertical)
                 {
                     // The candidate line runs from circlePoint perpendicular to the centre
-                    // direction, with length 2 × radius. The first candidate is returned.
+                    // direction, with length 2 × radius. The first that does not cross arc1 is returned.
                     Line line1 = new Line(circlePoint,circlePoint.GetExtendPoint(item,energeDis));
-                    Point3d p =line1.GetInstersectPoints(arc1).ToList().FirstOrDefault();
-                    return line1;
+                    if (line1.GetInstersectPoints(arc1).Count == 0)
+                        return line1;
                 }
                 return null;
             }

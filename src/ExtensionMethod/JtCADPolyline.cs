@@ -294,10 +294,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             if (pl3d.PolyType == Poly3dType.SimplePoly)
             {
-                pl3d.ToPolylineCurve3d();
-                return pl3d.ToNurbCurve3d();
+                return pl3d.ToPolylineCurve3d();
             }
-            return null;
+            return pl3d.ToNurbCurve3d();
         }
         /// <summary>
         /// 三维多段线转切向连续的非均匀有理B样条曲线

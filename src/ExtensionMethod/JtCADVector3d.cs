@@ -155,8 +155,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             double angle = yixian1.GetAngle(yixian2);
             Line yixian3 = yixian1.Copy();
             // A second candidate comes from rotating the first line by half the angle between
-            // them, about the X axis, which is treated as the reference.
-            yixian3.Rotation(Point3d.Origin, JtCADUnitConversion.AngleToRadian(angle) / 2, Vector3d.XAxis);
+            // them, about the Z axis.
+            yixian3.Rotation(Point3d.Origin, angle / 2, Vector3d.ZAxis);
             Vector3d twobxVector = yixian3.Direction();
             //与firstbxVector与twobxVector比较
 
@@ -270,18 +270,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     {
                         if (verctor2.X > 0 && verctor2.Y > 0)
                         {
-                            // This first-quadrant branch uses tolerance 1, not presion, so it is
-                            // much looser.
-                            if (p1.IsEqual(p2,1))
+                            if (p1.IsEqual(p2, presion))
                             {
                                 result = true;
                                 return result;
                             }
                         }
                     }
-                    // This is a separate if rather than an else-if, so after a first-quadrant miss
-                    // the checks go on, but the later branches all need other signs.
-                    if (verctor1.X < 0 && verctor1.Y < 0)
+                    else if (verctor1.X < 0 && verctor1.Y < 0)
                     {
                         if (verctor2.X < 0 && verctor2.Y < 0)
                         {

@@ -42,12 +42,14 @@ public class RsJig : DrawJig
         if(pPtRes.Status != PromptStatus.OK)
         {
             // Null means the user cancelled a prompt, so callers must check for it.
+            using (RsEnv.Document.LockDocument()) top.LayerTable.Delete(tempLayerName);
             return null;
         }
         var rectJig = new RsJig(pPtRes.Value);
         var pPtRes2 = top.Editor.Drag(rectJig);
         if(pPtRes2.Status != PromptStatus.OK)
         {
+            using (RsEnv.Document.LockDocument()) top.LayerTable.Delete(tempLayerName);
             return null;
         }
         //删除临时图层
@@ -76,12 +78,14 @@ public class RsJig : DrawJig
         var pPtRes = top.Editor.GetPoint("请选择直线起点");
         if (pPtRes.Status != PromptStatus.OK)
         {
+            using (RsEnv.Document.LockDocument()) top.LayerTable.Delete(tempLayerName);
             return null;
         }
         var rectJig = new RsJig(pPtRes.Value);
         var pPtRes2 = top.Editor.Drag(rectJig);
         if (pPtRes2.Status != PromptStatus.OK)
         {
+            using (RsEnv.Document.LockDocument()) top.LayerTable.Delete(tempLayerName);
             return null;
         }
         //删除临时图层
@@ -130,7 +134,7 @@ public class RsJig : DrawJig
     protected override SamplerStatus Sampler(JigPrompts prompts)
     {
         var options = new JigPromptPointOptions();
-        options.Message = "输入矩形的另一个对角点";
+        options.Message = TypeIndex == 1 ? "输入矩形的另一个对角点" : "输入直线的终点";
         // A blank response ends input. Any non-OK point status cancels the jig.
         options.UserInputControls = UserInputControls.NullResponseAccepted |
                                 UserInputControls.Accept3dCoordinates |

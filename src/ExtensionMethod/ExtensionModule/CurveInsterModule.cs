@@ -626,15 +626,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             if ((IsDoubleEquals(points[0].Y, points[1].Y) == true) &&
                 (IsDoubleEquals(points[0].X, points[1].X) == true))
             {
-                // This negates the Y value itself, not the offset from A's centre. It mirrors
-                // about y = 0 and not about the centre.
+                // The second point is mirrored about A's centre line y = A.Center.Y.
                 if (points[0].Y > 0)
                 {
-                    points[1].Y = -points[1].Y;
+                    points[1].Y = 2 * A.Center.Y - points[1].Y;
                 }
                 else
                 {
-                    points[0].Y = -points[0].Y;
+                    points[0].Y = 2 * A.Center.Y - points[0].Y;
                 }
             }
             return 2;
@@ -767,9 +766,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                     else if (!IsDoubleEquals(x1, x2) && !IsDoubleEquals(y1, y2))
                     {
                         // For internal tangency, the point lies on the line through the centres,
-                        // r1 away from the first centre on the side away from the second centre.
-                        tempArray[0].X = x1 + (x1 - x2) * r1 / d;
-                        tempArray[0].Y = y1 + (y1 - y2) * r1 / d;
+                        // r1 from the first centre: towards the second when r1 > r2, away when r1 < r2.
+                        tempArray[0].X = x1 + (x1 - x2) * r1 / (r2 - r1);
+                        tempArray[0].Y = y1 + (y1 - y2) * r1 / (r2 - r1);
                     }
                 }
 

@@ -145,8 +145,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                 {
                     Arc arc = minRegionBoundInfo as Arc;
                     // A tangent line stands in for an arc so that turning angles can be measured
-                    // between straight lines only. GetTangentLines returns null unless the arc is
-                    // closed.
+                    // between straight lines only. GetTangentLines returns null for a closed arc.
                     line = GetTangentLines(point, arc);
                 }
                 List<Curve> nextMinRegionBoundInfos = new List<Curve>();
@@ -315,9 +314,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
         /// <returns>切线</returns>
         private static Line GetTangentLines(Point3d circlePoint, Arc arc)
         {
-            // Only closed arcs (start equal to end) get a tangent; for any other arc this returns
-            // null.
-            if (!JtCADPoint.IsEqual(arc.StartPoint, arc.EndPoint))
+            // Only open arcs get a tangent; a closed arc (start equal to end) returns null.
+            if (JtCADPoint.IsEqual(arc.StartPoint, arc.EndPoint))
             {
                 return null;
             }

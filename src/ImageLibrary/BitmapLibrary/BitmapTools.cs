@@ -61,6 +61,7 @@ namespace OBNOREX.CADNETCommon.ImageLibrary.BitmapLibrary
             // The capture is sized from the window's device-independent size, and its pixel size
             // drives the crop below.
             Bitmap bitmap = Doc.CapturePreviewImage(Convert.ToUInt32(deviceSize.Width), Convert.ToUInt32(deviceSize.Height));
+            view.SetCurrentView(vr);
 
             double w = vrec.Width;
             double h = vrec.Height;
