@@ -794,9 +794,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns></returns>
         public static Extents3d GetExtents(this IEnumerable<Entity> ents)
         {
-            // The extents start out empty, so an empty sequence gives default extents. Any entity
-            // whose extents cannot be read throws out of the loop.
-            Extents3d extents3D = new Extents3d();
+            // The extents start from the first entity's, so an empty sequence gives default extents.
+            // Any entity whose extents cannot be read throws out of the loop.
+            Extents3d extents3D = ents.FirstOrDefault()?.GetGeometricExtents() ?? new Extents3d();
             foreach (var item in ents)
             {
                 extents3D.AddExtents(item.GetGeometricExtents());

@@ -181,17 +181,17 @@ namespace CADNETCommon.Tests
             using (var t = new RsDBTrans())
             {
                 var name = "DRW_B2" + Guid.NewGuid().ToString("N");
-                var lines = new List<Line> { new Line(P(0, 0), P(10, 0)), new Line(P(0, 0), P(0, 4)) };
+                var lines = new List<Line> { new Line(P(10, 10), P(20, 10)), new Line(P(10, 10), P(10, 14)) };
                 var refId = lines.CreateBlockByEntitys(name, 3, ObjectId.Null);
                 var btr = t.GetObject<BlockTableRecord>(t.BlockTable[name]);
                 Assert.Equal(new[] { 3, 3 }, btr.Cast<ObjectId>().Select(id => t.GetObject<Entity>(id).ColorIndex));
-                Pt(5, 2, btr.Origin);
+                Pt(15, 12, btr.Origin);
                 var br = t.GetObject<BlockReference>(refId);
                 Assert.Equal(t.CurrentSpace.Id, br.OwnerId);
-                Pt(5, 2, br.Position);
-                Ext(br.GeometricExtents, 0, 0, 10, 4);
+                Pt(15, 12, br.Position);
+                Ext(br.GeometricExtents, 10, 10, 20, 14);
                 Assert.Equal(3, br.ColorIndex);
-                Ln(lines[0], 0, 0, 10, 0);
+                Ln(lines[0], 10, 10, 20, 10);
                 Assert.Null(lines[0].Database);
 
                 var ins = t.CurrentSpace.Id.InsertBlockTableRecord("0", name, P(20, 0), new Scale3d(2), 0);
