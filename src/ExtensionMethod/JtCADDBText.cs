@@ -22,7 +22,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             Database dbH)
         {
             var docH = ReconStruct.RsDBTrans.Top;
-            TextStyleTable tha = docH.GetObject<TextStyleTable>(dbH.TextStyleTableId, OpenMode.ForWrite);
+            TextStyleTable tha = docH.GetObject<TextStyleTable>(dbH.TextStyleTableId, OpenMode.ForRead);
 
             ObjectId idtha = GetIdFromSymbolTable(tha, name);
             // An existing live style is returned unchanged, and the font, height and scale
@@ -35,8 +35,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 thtrNew.BigFontFileName = bigfont;
                 thtrNew.TextSize = height;
                 thtrNew.XScale = xscale;
-                // UpgradeOpen is on top of the earlier ForWrite open, so the table is writable
-                // before Add.
+                // The table is opened for read and upgraded only to add the new style.
                 tha.UpgradeOpen();
                 idtha = tha.Add(thtrNew);
                 docH.Transaction.AddNewlyCreatedDBObject(thtrNew, true);

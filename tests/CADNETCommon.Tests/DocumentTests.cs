@@ -255,12 +255,11 @@ namespace CADNETCommon.Tests
                 var s1 = db.CreateStyle("S1");
                 Assert.Equal(("txt", "gbcbig"), (Open<TextStyleTableRecord>(s1).FileName, Open<TextStyleTableRecord>(s1).BigFontFileName));
                 Assert.Equal(s1, db.CreateStyle("S1"));
-                // A new name makes AddTextStyle upgrade the table it opened for write, which AutoCAD refuses.
-                var e = Assert.Throws<Autodesk.AutoCAD.Runtime.Exception>(() => JtCADDBText.AddTextStyle("DF-2.5x0.8", "Tssdeng2", "TSSDCHN", 2.5, 0.8, db));
-                Assert.Equal(Autodesk.AutoCAD.Runtime.ErrorStatus.WasOpenForWrite, e.ErrorStatus);
+                var df = Open<TextStyleTableRecord>(JtCADDBText.AddTextStyle("DF-2.5x0.8", "Tssdeng2", "TSSDCHN", 2.5, 0.8, db));
+                Assert.Equal(("DF-2.5x0.8", "Tssdeng2", "TSSDCHN", 2.5, 0.8), (df.Name, df.FileName, df.BigFontFileName, df.TextSize, df.XScale));
                 Assert.Equal(s1, JtCADDBText.AddTextStyle("S1", "a", "b", 9, 9, db));
                 Assert.Equal(("txt", 0.0), (Open<TextStyleTableRecord>(s1).FileName, Open<TextStyleTableRecord>(s1).TextSize));
-                Assert.Equal(new[] { "Standard", "S1" }, JtCADDBText.GetTextStyleName(db));
+                Assert.Equal(new[] { "Standard", "S1", "DF-2.5x0.8" }, JtCADDBText.GetTextStyleName(db));
                 Assert.Equal(s1, db.GetTextStyleId("S1"));
 
                 Assert.Equal(ObjectId.Null, JtCADDBText.GetIdFromSymbolTable(t.TextStyleTable, "NOPE"));
@@ -317,19 +316,11 @@ namespace CADNETCommon.Tests
 
         private static TextStyleTableRecord StyleOf(ObjectId id) => Open<TextStyleTableRecord>(id);
 
-        /// <summary>Styles the conventions ask for, made beforehand in a transaction of their own: AddTextStyle cannot create them (see J23).</summary>
-        private static void Styles(params double[] sizes)
-        {
-            using (var t = new RsDBTrans())
-                foreach (var size in sizes) StyleOf(t.Database.CreateStyle("DFCADTextStyle-" + size + "x1")).ForWrite(x => x.TextSize = size);
-        }
-
         [Fact]
         public void Part4_J25_ProjectConventions_FontsLayersTextStyles()
         {
             var acad = Acad();
             NewDoc();
-            Styles(0);
             LayerTableRecord layer;
             TextStyleTableRecord romans;
             DBText text, inner;
@@ -357,7 +348,7 @@ namespace CADNETCommon.Tests
                 Assert.Equal(("A012", false, false), (layer.Name, layer.IsLocked, layer.IsOff));
                 Assert.Equal(acad + "\\Fonts\\Tssdeng2.SHX", romans.FileName);
                 var style = StyleOf(text.TextStyleId);
-                Assert.Equal(("DFCADTextStyle-0x1", acad + "\\Fonts\\Tssdeng2.SHX", acad + "\\Fonts\\TSSDCHN.SHX"), (style.Name, style.FileName, style.BigFontFileName));
+                Assert.Equal(("DFCADTextStyle-0x1", "Tssdeng2", "TSSDCHN"), (style.Name, style.FileName, style.BigFontFileName));
                 Assert.Equal((3.0, AttachmentPoint.BaseLeft), (text.Height, text.Justify));
                 Assert.Equal(text.TextStyleId, inner.TextStyleId);
                 Assert.Equal((5.0, 0.5), (inner.Height, inner.WidthFactor));
@@ -378,7 +369,6 @@ namespace CADNETCommon.Tests
 
                 var acad = Acad();
                 var standard = t.Database.GetTextStyleId("Standard");
-                Styles(0);
                 var zero = new[] { Text("A", 0, 0, 0), Text("B", 0, 0), Text("C", 0, 9) };
                 zero[1].WidthFactor = 0;
                 zero[0].TextStyleId = zero[1].TextStyleId = standard;
@@ -412,7 +402,6 @@ namespace CADNETCommon.Tests
             using (var t = new RsDBTrans())
             {
                 var m = MTextOn(t, 2.5);
-                Styles(2.5);
                 Assert.True(Conventions(false, true, false));
                 Assert.StartsWith("DFCADTextStyle", StyleOf(m.TextStyleId).Name);
             }
@@ -431,7 +420,6 @@ namespace CADNETCommon.Tests
                 var small = MTextOn(t, 2.5);
                 var big = MTextOn(t, 5);
                 t.Database.CreateStyle("DFCADTextStyle");
-                Styles(0, 2.5, 5);
                 Assert.True(Conventions(false, true, false));
                 Assert.Equal(new[] { 2.5, 5 }, new[] { small, big }.Select(x => StyleOf(x.TextStyleId).TextSize));
             }
