@@ -578,7 +578,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                             x.DBText = ts.GetObject<DBText>(x.DBText.Id, OpenMode.ForRead, false, false);
                             x.DBText.ForWrite((s) => s.Erase());
                         });
-                        aseDbtext.DBText.ForWrite((z) => z.Erase());
+                        // The sign is normally among the found texts and already erased with them.
+                        if (!aseDbtext.DBText.IsErased) aseDbtext.DBText.ForWrite((z) => z.Erase());
                         ts.CurrentSpace.AddEntity(newFirstDB);
                     }
                 }

@@ -425,22 +425,22 @@ namespace CADNETCommon.Tests
             }
         }
 
-        /// <summary>The sign joins its own search first, is erased with the found texts and then erased again (eWasErased),
-        /// so the joined text is never added.</summary>
-        private static void MergeFails(params DBText[] texts)
+        /// <summary>Runs the merge on a new drawing holding the texts; gives the texts left in it.</summary>
+        private static List<DBText> Merge(params DBText[] texts)
         {
             using (var t = new RsDBTrans(NewDoc())) t.CurrentSpace.AddEntity(texts.ToList());
-            var e = Assert.Throws<Autodesk.AutoCAD.Runtime.Exception>(() => JtCADDocument.DimensionTextMerge());
-            Assert.Equal(Autodesk.AutoCAD.Runtime.ErrorStatus.WasErased, e.ErrorStatus);
-            Assert.Equal(texts.Count(x => !x.IsErased), RsDBTrans.Top.CurrentSpace.Cast<ObjectId>().Count());
+            JtCADDocument.DimensionTextMerge();
+            using (var t = new RsDBTrans()) return t.CurrentSpace.Cast<ObjectId>().Select(id => t.GetObject<DBText>(id)).ToList();
         }
 
         [Fact]
-        public void Part4_J26_DimensionTextMerge_ErasesTheTextsAroundTheSign()
+        public void Part4_J26_DimensionTextMerge_JoinsTheTextsAroundTheSign()
         {
             var texts = new[] { Text("300", 0, 0), Text("X", 10, 0), Text("600", 20, 0) };
-            MergeFails(texts);
+            var merged = Assert.Single(Merge(texts));
             Assert.All(texts, x => Assert.True(x.IsErased));
+            Assert.Equal("300X600", merged.TextString);
+            Near(P(10, 0), merged.GetGeometricExtentsCenterPoint());
         }
 
         [Fact]
@@ -452,7 +452,7 @@ namespace CADNETCommon.Tests
             hidden[0].Visible = hidden[2].Visible = false;
             foreach (var row in new[] { letters, chinese, hidden })
             {
-                MergeFails(row);
+                Assert.Equal(3, Merge(row).Count);
                 Assert.Equal(new[] { false, true, false }, row.Select(x => x.IsErased));
             }
             var plain = new[] { Text("300", 0, 0), Text("600", 20, 0) };
