@@ -132,10 +132,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 lastCenterPos = blockRef.GetGeometricExtentsCenterPoint();
                 //重新调整块的原点
                 var btr = trans.GetObject<BlockTableRecord>(trans.BlockTable[blockName], OpenMode.ForWrite);
-                // Moving the block definition's origin to the old extents centre makes the
-                // reference's insertion point map to the geometry centre, so the reference's
-                // extents shift.
-                btr.Origin = lastCenterPos;
+                // Moving the block definition's origin to the old extents centre, in the block's
+                // own coordinates, makes the reference's insertion point map to the geometry
+                // centre, so the reference's extents shift.
+                btr.Origin = lastCenterPos.TransformBy(blockRef.BlockTransform.Inverse());
 
                 //重新获得块最新的位置
                 lastCenterPos = blockRef.GetGeometricExtentsCenterPoint();
@@ -214,6 +214,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             ReconStruct.RsDBTrans trans = ReconStruct.RsDBTrans.Top;
             var exts = new Extents3d();
             
+            // The extents start from the first block reference's, so the origin is not pulled in.
+            bool isFirst = true;
             var blockTable = trans.GetObject<BlockTable>(DB.BlockTableId, OpenMode.ForRead);
             var blockTableRecord = trans.GetObject<BlockTableRecord>(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
             // Only block references count toward the result. Other model-space entities add
@@ -226,7 +228,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 if (br != null)
                 {
                     Extents3d ext = br.GetBoundaryInfo();
-                    exts.AddExtents(ext);
+                    if (isFirst) exts = ext; else exts.AddExtents(ext);
+                    isFirst = false;
                 }
             }
             return exts;

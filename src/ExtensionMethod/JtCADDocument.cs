@@ -517,8 +517,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 listAllDBTextTemp.Add(item);
                             }
                         }
-                        // A sign with no texts found on either side is left unchanged.
-                        if (listMergedText.Count == 0 && listMergedText2.Count == 0)
+                        // A sign with no texts but itself found on either side is left unchanged.
+                        if (listMergedText.Concat(listMergedText2).All(x => x.DBText.Id == aseDbtext.DBText.Id))
                         {
                             continue;
                         }

@@ -441,6 +441,11 @@ namespace CADNETCommon.Tests
             Assert.All(texts, x => Assert.True(x.IsErased));
             Assert.Equal("300X600", merged.TextString);
             Near(P(10, 0), merged.GetGeometricExtentsCenterPoint());
+
+            var sign = Text("x", 200, 200);
+            Assert.Same(sign, Assert.Single(Merge(sign)));
+            Assert.False(sign.IsErased);
+            Near(P(200, 200), sign.AlignmentPoint);
         }
 
         [Fact]
@@ -453,7 +458,7 @@ namespace CADNETCommon.Tests
             foreach (var row in new[] { letters, chinese, hidden })
             {
                 Assert.Equal(3, Merge(row).Count);
-                Assert.Equal(new[] { false, true, false }, row.Select(x => x.IsErased));
+                Assert.All(row, x => Assert.False(x.IsErased));
             }
             var plain = new[] { Text("300", 0, 0), Text("600", 20, 0) };
             using (var t = new RsDBTrans(NewDoc())) t.CurrentSpace.AddEntity(plain.ToList());

@@ -234,7 +234,10 @@ namespace CADNETCommon.Tests
             using (var t = new RsDBTrans())
             {
                 var db = t.Database;
-                Ext(t.GetObject<BlockReference>(db.InsterDWGByRs(file, P(100, 100))).GeometricExtents, 95, 100, 105, 100);
+                var centred = t.GetObject<BlockReference>(db.InsterDWGByRs(file, P(100, 100)));
+                Ext(centred.GeometricExtents, 95, 100, 105, 100);
+                Pt(100, 100, centred.Position);
+                Ext(Add(new BlockReference(P(0, 0), centred.BlockTableRecord)).GeometricExtents, -5, 0, 5, 0);
                 Ext(t.GetObject<BlockReference>(db.InsterDWGByRs(file, P(100, 100), false)).GeometricExtents, 100, 100, 110, 100);
                 Ext(t.GetObject<BlockReference>(db.InsterDWG(file, P(100, 100))).GeometricExtents, 100, 100, 110, 100);
                 foreach (var toOwner in new[] { false, true })
@@ -427,15 +430,16 @@ namespace CADNETCommon.Tests
             Ln(sides[1], 0, 4, 10, 4);
             Ln(sides[2], 10, 4, 10, 0);
             Ln(sides[3], 10, 0, 0, 0);
-            Ext(new List<Entity> { new Line(P(-1, -1), P(1, 1)), new Circle(P(5, 0), Vector3d.ZAxis, 1) }.GetExtents(), -1, -1, 6, 1);
+            Ext(new List<Entity> { new Line(P(1, 1), P(3, 3)), new Circle(P(6, 2), Vector3d.ZAxis, 1) }.GetExtents(), 1, 1, 7, 3);
             InNewDoc(doc =>
             {
                 using (var t = new RsDBTrans())
                 {
                     var b = Block("DRW_F", new Line(P(0, 0), P(10, 10)));
-                    Add(new BlockReference(P(0, 0), b));
+                    Add(new BlockReference(P(20, 20), b));
+                    Add(new BlockReference(P(40, 20), b));
                     Add(new Line(P(500, 500), P(600, 600)));
-                    Ext(t.Database.GetDWGExtents3d(), 0, 0, 10, 10);
+                    Ext(t.Database.GetDWGExtents3d(), 20, 20, 50, 30);
                 }
             });
         }
