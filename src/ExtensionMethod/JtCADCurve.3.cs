@@ -463,8 +463,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                     }
                                     Point3d comparePoint3 = curves[j].StartPoint.UniteZ(baseElevation);
                                     Point3d comparePoint4 = curves[j].EndPoint.UniteZ(baseElevation);
-                                    if (!getUnitedpoint.IsEqual(comparePoint3, precision) &&
-                                        !getUnitedpoint.IsEqual(comparePoint4, precision))
+                                    if (curves[j].Closed || (!getUnitedpoint.IsEqual(comparePoint3, precision) &&
+                                        !getUnitedpoint.IsEqual(comparePoint4, precision)))
                                     {
                                         if (pointsLists.ContainsKey(j))
                                             pointsLists[j].Add(getUnitedpoint);
@@ -660,7 +660,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         {
                             for (int t = 0; t < points.Count; t++)
                             {
-                                Point3d getUnitedpoint = points[t];
+                                Point3d getUnitedpoint = points[t].UniteZ(tempiStartP.Z);
                                 // A point already recorded for curve i was found through an
                                 // earlier pair. It is not added to i again, but it is still passed
                                 // on to curve j so that j gets split there too.

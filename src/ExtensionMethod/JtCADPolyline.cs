@@ -255,7 +255,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static Polyline ToPolyline(this Polyline2d plineEnt)
         {
             var tenum = plineEnt.GetEnumerator();
-            var pline = new Polyline();
+            var pline = new Polyline { Elevation = plineEnt.Elevation };
             int num = 0;
             double bulgeBuffer = 0, startWidthBuffer = 0, EndWidthBuffer = 0;
             while (tenum.MoveNext())

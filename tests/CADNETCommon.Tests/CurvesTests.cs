@@ -129,6 +129,10 @@ namespace CADNETCommon.Tests
             JtCADCurve.SplitCurves(ref cross);
             Assert.Equal(4, cross.Count);
             Assert.All(cross, c => Assert.Equal(5, c.Length, 6));
+            var raised = new List<Line> { L(0, 3, 8, 3, 5), L(2, 0, 2, 6, 5) };
+            JtCADCurve.SplitCurves(ref raised);
+            Assert.Equal(4, raised.Count);
+            Assert.All(raised, c => Assert.True(c.StartPoint == P(2, 3, 5) || c.EndPoint == P(2, 3, 5), c.StartPoint + "-" + c.EndPoint));
             var stub = Square(0, 0, 10, 10);
             stub.Add(L(5, 0, 5, 5));
             JtCADCurve.SplitCurves(ref stub);
@@ -372,6 +376,10 @@ namespace CADNETCommon.Tests
             JtCADCurve.SplitCurves(ref cs, 0.0);
             Assert.Equal(3, cs.OfType<Line>().Count());
             Assert.Equal(2, cs.OfType<Arc>().Count());
+            cs = new List<Curve> { L(-10, 0, 10, 0), new Circle(P(0, 0), Vector3d.ZAxis, 5) };
+            JtCADCurve.SplitCurves(ref cs, 0.0);
+            var halves = cs.OfType<Arc>().OrderBy(a => a.StartAngle).ToList();
+            Assert.Equal(new double[] { 0, 180, 180, 0 }, halves.SelectMany(a => new[] { a.StartAngle, a.EndAngle }).Select(x => Math.Round(x * 180 / Math.PI, 6)));
         }
 
         [Fact]
