@@ -266,6 +266,8 @@ namespace CADNETCommon.Tests
                 JtCADCurve.GetReferSubtraction(a, Square(10, 0, 20, 10)));
             Assert.True(JtCADCurve.IsContains(a, Square(2, 2, 4, 4)));
             Assert.False(JtCADCurve.IsContains(a, b));
+            Same(Square(4, 2, 8, 6, 5), Square(0, 0, 8, 8, 5).GetAlienIntersection(Square(4, 2, 12, 6, 5)));
+            Assert.True(JtCADCurve.IsContains(Square(0, 0, 8, 8, 5), Square(4, 2, 8, 6, 5)));
         }
 
         [Fact]
