@@ -297,6 +297,10 @@ namespace CADNETCommon.Tests
             Assert.Equal(3, cp.NumberOfVertices);
             Assert.Equal(1, cp.GetBulgeAt(1), 9);
             Near(P(10, 10), cp.GetPoint3dAt(2));
+            string Vs(Polyline p) => string.Join(" ", Enumerable.Range(0, p.NumberOfVertices).Select(i => string.Join(",",
+                new[] { p.GetPoint2dAt(i).X, p.GetPoint2dAt(i).Y, p.GetBulgeAt(i) }.Select(v => Math.Round(v, 6) + 0))));
+            Assert.Equal("5,0,1 -5,0,1 5,0,0", Vs(new List<Curve> { A(0, 0, 5, 0, 180), A(0, 0, 5, 180, 360) }.ToPolyline(true)));
+            Assert.Equal("0,0,0 10,0,1 10,4,0", Vs(new List<Curve> { L(0, 0, 10, 0), A(10, 2, 2, 270, 90) }.ToPolyline(false)));
         }
 
         [Fact]
