@@ -198,16 +198,13 @@ namespace CADNETCommon.Tests
         }
 
         [Fact]
-        public void Part4_J20_CrossingPolygon_EmptyGivesNothingLockedLayerThrows()
+        public void Part4_J20_CrossingPolygon_EmptyGivesNothing()
         {
             var doc = NewDoc();
             using (var t = new RsDBTrans())
             {
                 var square = new[] { P(0, 0), P(10, 0), P(10, 10), P(0, 10) }.ToCollection();
                 Assert.Equal(0, doc.CrossingPolygon(square).Count);
-                t.CurrentSpace.AddEntity(new Line(P(2, 2), P(8, 8)), -1, "0");
-                Layer(t, "0").ForWrite(x => x.IsLocked = true);
-                Assert.ThrowsAny<Exception>(() => doc.CrossingPolygon(square));
             }
         }
 

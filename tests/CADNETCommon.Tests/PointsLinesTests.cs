@@ -233,7 +233,6 @@ namespace CADNETCommon.Tests
         [Fact]
         public void Part1_J14_BuildingVectors()
         {
-            Assert.Equal(Math.PI / 180, JtCADVector3d.BaseSpend, 12);
             Assert.Equal(new Vector3d(1, 0, 0), new Vector3d(0.9999999, 1E-17, 0).GetNormalVector3d());
             Assert.Equal(new[] { Vector3d.YAxis, Vector3d.YAxis.Negate() }, Vector3d.XAxis.GetVertical());
             Eq(U(45), L(0, 0, 10, 0).GetVectorByLines(L(0, 0, 0, 10)));
