@@ -40,8 +40,8 @@ namespace ObnoRex.CADNETCommon.LogHelper
         public DebugLog(string logFileName, SoftWareType softWareType)
         {
             logFileName = DateTime.Now.ToShortDateString().Replace("/", "") + "_" + logFileName + ".log";
-            // This path is built from the first non-C drive letter; if no such drive exists the
-            // letter part is empty and the path starts with "\OBNOREX".
+            // This path is built from the first non-C drive letter, or from C: if no such drive
+            // exists.
             var dir = OBNOREX.CADNETCommon.XmlConfig.Global.GetDFLogPath(softWareType);
             LogFilePath = FileAndPathHelp.CorrectionPath(dir) + logFileName;
             if (!Directory.Exists(dir))

@@ -157,8 +157,12 @@ public class RsJig : DrawJig
             // Z is forced to 0, so the preview lies in the XY plane whatever the picked elevation.
             Point3d p1 = new Point3d(BasePoint.X, BasePoint.Y, 0);
             Point3d p2 = new Point3d(AcquirePoint.X, BasePoint.Y, 0);
-            // Lines are rebuilt on every redraw. The fields keep the latest set for GetBounds and
-            // GetLine.
+            // Lines are rebuilt on every redraw, and the previous set is disposed. The fields keep
+            // the latest set for GetBounds and GetLine.
+            Line1?.Dispose();
+            Line2?.Dispose();
+            Line3?.Dispose();
+            Line4?.Dispose();
             Line1 = new Line(p1, p2);
             Point3d p3 = new Point3d(BasePoint.X, BasePoint.Y, 0);
             Point3d p4 = new Point3d(BasePoint.X, AcquirePoint.Y, 0);
@@ -182,6 +186,7 @@ public class RsJig : DrawJig
         {
             Point3d p1 = new Point3d(BasePoint.X, BasePoint.Y, 0);
             Point3d p2 = new Point3d(AcquirePoint.X, AcquirePoint.Y, 0);
+            Line1?.Dispose();
             Line1 = new Line(p1, p2); 
             Line1.LayerId = TempLayerId;
             draw.Geometry.Draw(Line1);

@@ -7,7 +7,7 @@ namespace OBNOREX.CADNETCommon.ReconStruct;
 public class RsMemory
 {
     [DllImport("kernel32.dll", EntryPoint = "SetProcessWorkingSetSize")]
-    public static extern bool SetProcessWorkingSetSize(IntPtr proc, int min, int max);
+    public static extern bool SetProcessWorkingSetSize(IntPtr proc, IntPtr min, IntPtr max);
 
     /// <summary>
     /// memoryValue is in MiB. The default 3000 trims once private memory exceeds 3000 * 1048576 =
@@ -23,7 +23,7 @@ public class RsMemory
             {
                 // Passing -1 for both sizes asks Windows to trim the working set. This happens
                 // only on NT platforms.
-                SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
+                SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, (IntPtr)(-1), (IntPtr)(-1));
             }
         }
     }

@@ -25,16 +25,22 @@ public static class RsReadWrite
         {
             obj.UpgradeOpen();
         }
-        // An exception from action skips the downgrade below.
-        action?.Invoke(obj);
-        if (isNotify)
+        // The downgrade below runs even if action throws.
+        try
         {
-            // Passing the original write flag restores the mode held before.
-            obj.DowngradeToNotify(isWrite);
+            action?.Invoke(obj);
         }
-        else if (!isWrite)
+        finally
         {
-            obj.DowngradeOpen();
+            if (isNotify)
+            {
+                // Passing the original write flag restores the mode held before.
+                obj.DowngradeToNotify(isWrite);
+            }
+            else if (!isWrite)
+            {
+                obj.DowngradeOpen();
+            }
         }
     }
 

@@ -65,9 +65,9 @@ namespace OBNOREX.CADNETCommon.Ribbons
             {
                 if (tab.Title == null)
                     continue;
-                // Substring match: an existing tab whose title contains TabName is reused, and no
-                // panels are added to it. With several matches, the last one wins.
-                if (tab.Title.Contains(ribbonTabInfo.TabName))
+                // An existing tab titled TabName is reused, and no panels are added to it. With
+                // several matches, the last one wins.
+                if (tab.Title == ribbonTabInfo.TabName)
                 {
                     isCanInit = false;
                     defaultRibbonTab = tab;

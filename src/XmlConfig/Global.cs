@@ -184,7 +184,10 @@ namespace OBNOREX.CADNETCommon.XmlConfig
                     case (int)System.IO.DriveType.NoRootDirectory:
                         break;
                 }
+                mo.Dispose();
             }
+            queryCollection.Dispose();
+            query.Dispose();
             // Order follows the WMI enumeration, usually by drive letter, e.g. "C:", "D:", "E:".
             return driveNames;
         }
@@ -205,9 +208,8 @@ namespace OBNOREX.CADNETCommon.XmlConfig
             }
             if (list.Count == 0)
             {
-                // Null when C: is the only local disk; callers that concatenate get a path
-                // starting with "\".
-                return null;
+                // C: is the only local disk, so the paths are built on it.
+                return "C:";
 
             }
             // Picks the first remaining drive, e.g. "D:" from ["C:", "D:", "E:"], giving
@@ -244,6 +246,7 @@ namespace OBNOREX.CADNETCommon.XmlConfig
             // the next line throws.
             rkAcad = rkAdsk.OpenSubKey("Software\\Autodesk\\AutoCAD\\" + softName.ToString(), false);
             str1 = rkAcad.GetValue("AcadLocation", "").ToString() + "\\";
+            rkAcad.Dispose();
 
 
             return str1;

@@ -594,7 +594,7 @@ namespace CADNETCommon.Tests
                 Assert.True(c.IsWriteEnabled);
                 t.GetObject<Circle>(id);
                 Assert.Throws<InvalidOperationException>(() => c.ForWrite(x => throw new InvalidOperationException()));
-                Assert.True(c.IsWriteEnabled);
+                Assert.False(c.IsWriteEnabled);
             }
         }
 

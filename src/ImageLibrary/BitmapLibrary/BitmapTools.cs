@@ -60,7 +60,7 @@ namespace OBNOREX.CADNETCommon.ImageLibrary.BitmapLibrary
             System.Windows.Size deviceSize = Doc.Window.DeviceIndependentSize;
             // The capture is sized from the window's device-independent size, and its pixel size
             // drives the crop below.
-            Bitmap bitmap = Doc.CapturePreviewImage(Convert.ToUInt32(deviceSize.Width), Convert.ToUInt32(deviceSize.Height));
+            using Bitmap bitmap = Doc.CapturePreviewImage(Convert.ToUInt32(deviceSize.Width), Convert.ToUInt32(deviceSize.Height));
             view.SetCurrentView(vr);
 
             double w = vrec.Width;
@@ -81,7 +81,7 @@ namespace OBNOREX.CADNETCommon.ImageLibrary.BitmapLibrary
             {
                 h = width / w * h;
                 w = width;
-                Bitmap bk = new Bitmap(Convert.ToInt32(w), Convert.ToInt32(h), PixelFormat.Format32bppArgb);
+                using Bitmap bk = new Bitmap(Convert.ToInt32(w), Convert.ToInt32(h), PixelFormat.Format32bppArgb);
                 using (Graphics gra = Graphics.FromImage(bk))
                 {
                     gra.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
@@ -98,7 +98,7 @@ namespace OBNOREX.CADNETCommon.ImageLibrary.BitmapLibrary
                 // so the full height is kept and a centred column w pixels wide is cropped.
                 w = height / h * w;
                 h = height;
-                Bitmap bk = new Bitmap(Convert.ToInt32(w), Convert.ToInt32(h), PixelFormat.Format32bppArgb);
+                using Bitmap bk = new Bitmap(Convert.ToInt32(w), Convert.ToInt32(h), PixelFormat.Format32bppArgb);
                 using (Graphics gra = Graphics.FromImage(bk))
                 {
                     gra.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
