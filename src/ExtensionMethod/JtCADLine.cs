@@ -1123,7 +1123,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns></returns>
         public static Line MergeLine(this Line line1, Line line2, double precision = 1)
         {
-            if (line1.Direction().IsVectorsEqual(line2.Direction(), false, precision))
+            if (line1.IsParallel(line2))
             {
                 var p1 = line1.Copy();
                 var p2 = line2.Copy();
@@ -1142,7 +1142,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     var newLine = new Line(diffPoints[0], diffPoints[1]);
 
                     // The merged line is turned to run the same way as line1.
-                    if (!newLine.Direction().IsVectorsEqual(line1.Direction(), true, precision))
+                    if (!newLine.Direction().IsVectorsEqual(line1.Direction(), true, 0.1))
                     {
                         newLine = newLine.CreateReversed<Line>();
                     }
@@ -1274,9 +1274,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
                     var insterPoint = line1.GetParallelLinesPoint(line2);
 
-                    // Point3d.Origin signals that no shared end was found, so a pair that really
-                    // meets at the origin is never matched.
-                    if (insterPoint != Point3d.Origin)
+                    // Point3d.Origin signals that no shared end was found; a pair that really
+                    // meets at the origin is told by its nearest ends.
+                    var nearPoints = line1.GetNearPoints(line2);
+                    if (insterPoint != Point3d.Origin || nearPoints[0].IsEqual(nearPoints[1]))
                     {
                         var addPoints = new List<Line>() { line1, line2 };
                         bool isContinue = false;

@@ -15,17 +15,17 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static double SubDouble(this double  nowValue,int indexf)
         {
             #region test
-            // The fraction length is counted on the default ToString text, which depends on the
-            // current culture's decimal separator and switches to exponent form for very large or
-            // small values.
-            int flength = nowValue.ToString().Length - nowValue.ToString().IndexOf(".") - 1;
+            // The fraction length is counted on the text written without exponent form, whose
+            // decimal separator depends on the current culture.
+            string text = nowValue.ToString("0." + new string('#', 339));
+            int flength = text.Length - text.IndexOf(".") - 1;
             // When there is no '.', or fewer fraction digits than asked for, the value is returned
             // unchanged.
-            if (nowValue.ToString().IndexOf(".") < 0 || flength < indexf)
+            if (text.IndexOf(".") < 0 || flength < indexf)
                 return nowValue;
             else
             {
-                var f = nowValue.ToString();
+                var f = text;
                 // This truncates rather than rounds. For example, 3.14159 with indexf 2 keeps
                 // "3.14" and returns 3.14.
                 double resultValue = double.Parse(f.Substring(0, f.IndexOf('.') + indexf + 1));
@@ -41,9 +41,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static double RepairE(this double value)
         {
             string str = value.ToString();
-            // Only values whose text has both an exponent and a minus sign are forced to 0. That
-            // covers tiny values such as 1E-10, and also large negative ones such as -1E+20.
-            if (value.ToString().Contains("E")&&str.Contains("-"))
+            // Only values whose text has a negative exponent, tiny values such as 1E-10, are forced
+            // to 0.
+            if (value.ToString().Contains("E")&&str.Contains("E-"))
                 return 0;
             else
                 return value;
@@ -207,11 +207,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             if (st.IsNumber())
             {
                 // Every digit run is joined, so "F1-2" becomes 12, not 1. A digit outside 0-9
-                // passes IsNumber but is removed here, which leaves int.Parse with empty text. Too
-                // many digits overflow int.Parse.
+                // passes IsNumber but is removed here; text left empty, or too many digits for an
+                // int, gives -1 as for no digit.
                 string floor = System.Text.RegularExpressions.Regex.Replace(st, "[^0-9]+", "");
 
-                int number = int.Parse(floor);
+                if (!int.TryParse(floor, out int number))
+                    return -1;
                 return number;
             }
             else

@@ -44,11 +44,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             double x = vector.X;
             double y = vector.Y;
             double z = vector.Z;
-            // The test is on the converter's text form: a value that prints with an exponent, such
-            // as 1.2E-16, is taken as noise and set to zero.
-            string xString = TypeDescriptor.GetConverter(x).ConvertToString(x);
-            string yString = TypeDescriptor.GetConverter(y).ConvertToString(y);
-            string zString = TypeDescriptor.GetConverter(z).ConvertToString(z);
+            // The test is on the converter's invariant text form: a value that prints with an
+            // exponent, such as 1.2E-16, is taken as noise and set to zero.
+            string xString = TypeDescriptor.GetConverter(x).ConvertToInvariantString(x);
+            string yString = TypeDescriptor.GetConverter(y).ConvertToInvariantString(y);
+            string zString = TypeDescriptor.GetConverter(z).ConvertToInvariantString(z);
             string upMin = "0.99";
             string dominMin = "0.00";
             string keyWord = "E";
@@ -59,10 +59,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
             else
             {
-                // Text containing "0.99" or "0.00" rounds to the nearest integer, so 0.9999
-                // becomes 1 and -0.0003 becomes 0. This is a substring match, so 10.995 also
-                // rounds, to 11.
-                if (xString.Contains(upMin) || xString.Contains(dominMin))
+                // Text whose magnitude starts "0.99" or "0.00" rounds to the nearest integer, so
+                // 0.9999 becomes 1 and -0.0003 becomes 0, while 10.995 is kept.
+                if (xString.TrimStart('-').StartsWith(upMin) || xString.TrimStart('-').StartsWith(dominMin))
                 {
                     x = Math.Round(vector.X);
                 }
@@ -74,7 +73,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
             else
             {
-                if (yString.Contains(upMin) || yString.Contains(dominMin))
+                if (yString.TrimStart('-').StartsWith(upMin) || yString.TrimStart('-').StartsWith(dominMin))
                 {
                     y = Math.Round(vector.Y);
                 }
@@ -86,7 +85,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
             else
             {
-                if (zString.Contains(upMin) || zString.Contains(dominMin))
+                if (zString.TrimStart('-').StartsWith(upMin) || zString.TrimStart('-').StartsWith(dominMin))
                 {
                     z = Math.Round(vector.Z);
                 }
@@ -313,10 +312,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     else
                     {
                         // Vectors with a zero X or Y that are off the axes end up here, and they
-                        // are compared with tolerance 1.
+                        // are compared with the given tolerance.
                         Point3d the1 = verctor1.ToPoint3d();
                         Point3d the2 = verctor2.ToPoint3d();
-                        if (the1.IsEqual(the2, 1))
+                        if (the1.IsEqual(the2, presion))
                         {
                             result = true;
                             return result;
@@ -384,8 +383,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         Point3d the1 = verctor1.ToPoint3d();
                         Point3d the2 = verctor2.ToPoint3d();
                         Point3d the3 = verctor2.Negate().ToPoint3d();
-                        // A loose tolerance of 1 is used against both v2 and -v2.
-                        if (the1.IsEqual(the2,1)|| the1.IsEqual(the3, 1))
+                        // The given tolerance is used against both v2 and -v2.
+                        if (the1.IsEqual(the2, presion)|| the1.IsEqual(the3, presion))
                         {
                             result = true;
                             return result;
