@@ -53,13 +53,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             var pstart = checkArc.StartPoint;
             var pend = checkArc.EndPoint;
             // Keys are distances measured along the circle from its start point. Points within 1
-            // unit of the start get key 0.
+            // unit of the start get key 0, and only the first of them is kept.
             Dictionary<double, Point3d> dic = new Dictionary<double, Point3d>();
             for (int i = 0; i < insters.Count; i++)
             {
                 if (insters[i].IsEqual(pstart, 1))
                 {
-                    dic.Add(0, insters[i]);
+                    if (!dic.ContainsKey(0))
+                        dic.Add(0, insters[i]);
                 }
                 else if (insters[i].IsEqual(pend, 1))
                 {
