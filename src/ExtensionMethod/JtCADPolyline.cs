@@ -241,8 +241,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static PolylineCurve3d ToPolylineCurve3d(this Polyline2d pl)
         {
             var points = new Point3dCollection();
-            foreach (Vertex2d vertex in pl)
+            foreach (var item in pl)
             {
+                // The enumeration yields vertex ids for a polyline in a drawing, opened for read
+                // and so needing a transaction, or the Vertex2d objects themselves.
+                var vertex = item is ObjectId id ? (Vertex2d)id.GetObject(OpenMode.ForRead) : (Vertex2d)item;
                 points.Add(vertex.Position);
             }
             return new PolylineCurve3d(points);
@@ -315,10 +318,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static PolylineCurve3d ToPolylineCurve3d(this Polyline3d pl)
         {
             var points = new Point3dCollection();
-            foreach (ObjectId id in pl)
+            foreach (var item in pl)
             {
-                // Each vertex is opened through its id, so a transaction must be active.
-                var vertex = (PolylineVertex3d)id.GetObject(OpenMode.ForRead);
+                // A vertex id, for a polyline in a drawing, is opened for read, so a transaction
+                // must be active; a polyline outside a drawing yields the vertex itself.
+                var vertex = item is ObjectId id ? (PolylineVertex3d)id.GetObject(OpenMode.ForRead) : (PolylineVertex3d)item;
                 points.Add(vertex.Position);
             }
             return new PolylineCurve3d(points);
