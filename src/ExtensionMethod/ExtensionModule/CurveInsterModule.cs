@@ -11,6 +11,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
     public static class CurveInsterModule
     {
         private const double ZERO = 0.000000001;
+        // The "no point" marker of GetArcCircleByLineIntersection; a real crossing is never NaN.
+        private static readonly Point2d NoPoint = new Point2d(double.NaN, double.NaN);
 
         /// <summary>
         /// 获取两条曲线的交点, 坐标值按照圆弧到直线的方向输出
@@ -35,7 +37,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                 }
                 else if (newC1 is Arc arc1)
                 {
-                    newC1 = arc1.Extend(makeLength, 0);
+                    // An arc grows at most to its full circle; a longer extension would wrap round.
+                    newC1 = arc1.Extend(Math.Min(makeLength, 2 * Math.PI * arc1.Radius - arc1.Length), 0);
                 }
                 if (newC2 is Line line2)
                 {
@@ -43,7 +46,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                 }
                 else if (newC2 is Arc arc2)
                 {
-                    newC2 = arc2.Extend(makeLength, 0);
+                    newC2 = arc2.Extend(Math.Min(makeLength, 2 * Math.PI * arc2.Radius - arc2.Length), 0);
                 }
             }
 
@@ -60,41 +63,40 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             else if (newC1 is Circle circle1 && newC2 is Line line3)
             {
                 var state = GetArcCircleByLineIntersection(circle1, line3, out Point2d point21, out Point2d point22);
-                // Origin is the "no point" marker used by GetArcCircleByLineIntersection. A real
-                // crossing at exactly (0,0) is therefore dropped.
-                if (!point21.IsEqualTo(Point2d.Origin)) _instersectPoints.Add(point21);
-                if (!point22.IsEqualTo(Point2d.Origin)) _instersectPoints.Add(point22);
+                // NaN is the "no point" marker used by GetArcCircleByLineIntersection.
+                if (!double.IsNaN(point21.X)) _instersectPoints.Add(point21);
+                if (!double.IsNaN(point22.X)) _instersectPoints.Add(point22);
             }
             else if (newC2 is Circle circle2 && newC1 is Line line4)
             {
                 var state = GetArcCircleByLineIntersection(circle2, line4, out Point2d point21, out Point2d point22);
-                if (!point21.IsEqualTo(Point2d.Origin)) _instersectPoints.Add(point21);
-                if (!point22.IsEqualTo(Point2d.Origin)) _instersectPoints.Add(point22);
+                if (!double.IsNaN(point21.X)) _instersectPoints.Add(point21);
+                if (!double.IsNaN(point22.X)) _instersectPoints.Add(point22);
             }
             //3、圆弧与直线
             else if (newC1 is Arc arc1 && newC2 is Line line5)
             {
                 var state = GetArcCircleByLineIntersection(arc1, line5, out Point2d point21, out Point2d point22);
-                if (!point21.IsEqualTo(Point2d.Origin)) _instersectPoints.Add(point21);
-                if (!point22.IsEqualTo(Point2d.Origin)) _instersectPoints.Add(point22);
-                // Both outputs still at Origin means nothing was accepted. The arc copy is then
+                if (!double.IsNaN(point21.X)) _instersectPoints.Add(point21);
+                if (!double.IsNaN(point22.X)) _instersectPoints.Add(point22);
+                // Both outputs still NaN means nothing was accepted. The arc copy is then
                 // grown by one unit of radius and tried again, so a line that only just misses the
                 // arc can still give a point. At most one point is added from this retry.
-                if (point21.IsEqualTo(Point2d.Origin) && point22.IsEqualTo(Point2d.Origin))
+                if (double.IsNaN(point21.X) && double.IsNaN(point22.X))
                 {
                     // This changes only the copy newC1. Because range is 1, a point on the larger
                     // radius can still pass the IsInCurve check against the arc.
                     arc1.Radius = arc1.Radius + 1;
                     state = GetArcCircleByLineIntersection(arc1, line5, out point21, out point22);
-                    if (!point21.IsEqualTo(Point2d.Origin) && !point22.IsEqualTo(Point2d.Origin))
+                    if (!double.IsNaN(point21.X) && !double.IsNaN(point22.X))
                     {
                         _instersectPoints.Add(point21);
                     }
-                    else if (!point21.IsEqualTo(Point2d.Origin))
+                    else if (!double.IsNaN(point21.X))
                     {
                         _instersectPoints.Add(point21);
                     }
-                    else if (!point22.IsEqualTo(Point2d.Origin))
+                    else if (!double.IsNaN(point22.X))
                     {
                         _instersectPoints.Add(point22);
                     }
@@ -103,21 +105,21 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             else if (newC2 is Arc arc2 && newC1 is Line line6)
             {
                 var state = GetArcCircleByLineIntersection(arc2, line6, out Point2d point21, out Point2d point22);
-                if (!point21.IsEqualTo(Point2d.Origin)) _instersectPoints.Add(point21);
-                if (!point22.IsEqualTo(Point2d.Origin)) _instersectPoints.Add(point22);
-                if (point21.IsEqualTo(Point2d.Origin) && point22.IsEqualTo(Point2d.Origin))
+                if (!double.IsNaN(point21.X)) _instersectPoints.Add(point21);
+                if (!double.IsNaN(point22.X)) _instersectPoints.Add(point22);
+                if (double.IsNaN(point21.X) && double.IsNaN(point22.X))
                 {
                     arc2.Radius = arc2.Radius + 1;
                     state = GetArcCircleByLineIntersection(arc2, line6, out point21, out point22);
-                    if (!point21.IsEqualTo(Point2d.Origin) && !point22.IsEqualTo(Point2d.Origin))
+                    if (!double.IsNaN(point21.X) && !double.IsNaN(point22.X))
                     {
                         _instersectPoints.Add(point21);
                     }
-                    else if (!point21.IsEqualTo(Point2d.Origin))
+                    else if (!double.IsNaN(point21.X))
                     {
                         _instersectPoints.Add(point21);
                     }
-                    else if (!point22.IsEqualTo(Point2d.Origin))
+                    else if (!double.IsNaN(point22.X))
                     {
                         _instersectPoints.Add(point22);
                     }
@@ -163,8 +165,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
         /// <returns>0、不相交，1、一个交点，2、二个交点</returns>
         private static int GetArcCircleByLineIntersection(Curve curve, Line line, out Point2d intersection1, out Point2d intersection2)
         {
-            intersection1 = Point2d.Origin;
-            intersection2 = Point2d.Origin;
+            intersection1 = NoPoint;
+            intersection2 = NoPoint;
             Point2d mpcenter;
             double mpradius;
             double t;
@@ -199,8 +201,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             // solve along. A negative delta means the line's supporting ray misses the circle.
             if (a <= t || delta < -t)
             {
-                intersection1 = Point2d.Origin;
-                intersection2 = Point2d.Origin;
+                intersection1 = NoPoint;
+                intersection2 = NoPoint;
                 return 0;
             }
             else if (delta < t && delta > -t)
@@ -211,33 +213,30 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                 // actual arc span, not only on the full circle.
                 if (!intersection1.IsInCurve(line, 0) || !intersection1.IsInCurve(curve, 0))
                 {
-                    intersection1 = Point2d.Origin;
+                    intersection1 = NoPoint;
                     return 0;
                 }
-                intersection2 = Point2d.Origin;
+                intersection2 = NoPoint;
                 return 1;
             }
             else
             {
                 int num = 0;
-                // The root is cast to float, so t keeps only about seven significant digits. On
-                // long lines the computed point can move far enough to fail the zero-tolerance
-                // IsInCurve test.
-                float t_a = (float)((-b + System.Math.Sqrt(delta)) / (2 * a));
+                double t_a = (-b + System.Math.Sqrt(delta)) / (2 * a);
                 intersection1 = new Point2d(lineStartPoint.X + t_a * dx, lineStartPoint.Y + t_a * dy);
                 if (!intersection1.IsInCurve(line, 0) || !intersection1.IsInCurve(curve, 0))
                 {
-                    intersection1 = Point2d.Origin;
+                    intersection1 = NoPoint;
                 }
                 else
                 {
                     num++;
                 }
-                t_a = (float)((-b - System.Math.Sqrt(delta)) / (2 * a));
+                t_a = (-b - System.Math.Sqrt(delta)) / (2 * a);
                 intersection2 = new Point2d(lineStartPoint.X + t_a * dx, lineStartPoint.Y + t_a * dy);
                 if (!intersection2.IsInCurve(line, 0) || !intersection2.IsInCurve(curve, 0))
                 {
-                    intersection2 = Point2d.Origin;
+                    intersection2 = NoPoint;
                 }
                 else
                 {
@@ -268,18 +267,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             double slope2 = 0;
             // Each bit records that a line is not vertical. Bit 1 is line1 and bit 2 is line2, so
             // 3 means both have a slope. A line counts as vertical when its ends differ in X by
-            // less than 1 drawing unit, not by a small epsilon.
+            // less than ZERO.
             int flag = 0;//0表示无交点，1表示线1不垂直，2表示线2不垂直；，3表示两条线都不垂直
 
-            // Lines narrower than 1 unit in X are handled as vertical, which also keeps the slope
-            // division away from a tiny denominator.
-            if (Math.Abs(point1.X - point2.X) >= 1)
+            if (!IsDoubleEquals(point1.X, point2.X))
             {
                 slope1 = (point2.Y - point1.Y) / (point2.X - point1.X);
                 flag |= 1;
             }
             // 计算线段 2 的斜率
-            if (Math.Abs(point3.X - point4.X) >= 1)
+            if (!IsDoubleEquals(point3.X, point4.X))
             {
                 slope2 = (point4.Y - point3.Y) / (point4.X - point3.X);
                 flag |= 2;
@@ -584,12 +581,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                 //两圆弧外切或内切的情况
                 x[0] = 0 - s / (p * 2);
                 // Only cos θ comes out of the quadratic, so sin θ is first taken as positive. The
-                // Y value is flipped below if the point does not land on B.
+                // Y value is flipped below if the flipped point lies nearer B.
                 y[0] = Math.Sqrt(1 - x[0] * x[0]);
                 points[0].X = A.Radius * x[0] + A.Center.X;
                 points[0].Y = A.Radius * y[0] + A.Center.Y;
                 //检验圆心判别出来的切点是否在B上
-                if (IsDoubleEquals(IsDistanceSqr(points[0], B.Center.ToPoint2d().ToPoint()), B.Radius * B.Radius) == false)
+                if (Math.Abs(IsDistanceSqr(points[0], B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius) >
+                    Math.Abs(IsDistanceSqr(new Point(points[0].X, A.Center.Y - A.Radius * y[0]), B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius))
                 {
 
                     points[0].Y = A.Center.Y - A.Radius * y[0];
@@ -600,9 +598,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             //情况三
             t = o * o - e * e;
             // These are the two roots of p·x² + s·x + t = 0 for x = cos θ. p is zero when the
-            // centres coincide, and that case returns earlier.
-            x[0] = (Math.Sqrt(s * s - 4 * p * t) - s) / p / 2;
-            x[1] = ((0 - Math.Sqrt(s * s - 4 * p * t)) - s) / p / 2;
+            // centres coincide, and that case returns earlier. The discriminant is 4e²(p − o²),
+            // zero when the centres share Y, where rounding can take it below zero.
+            x[0] = (Math.Sqrt(Math.Max(0, s * s - 4 * p * t)) - s) / p / 2;
+            x[1] = ((0 - Math.Sqrt(Math.Max(0, s * s - 4 * p * t))) - s) / p / 2;
             y[0] = Math.Sqrt(1 - x[0] * x[0]);
             y[1] = Math.Sqrt(1 - x[1] * x[1]);
             points[0].X = A.Radius * x[0] + A.Center.X;
@@ -610,14 +609,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             points[0].Y = A.Radius * y[0] + A.Center.Y;
             points[1].Y = A.Radius * y[1] + A.Center.Y;
 
-            // Each point is tested against B's radius squared with the 1e-9 tolerance. If it
-            // misses, the mirror point below A's centre is used instead.
-            if (IsDoubleEquals(IsDistanceSqr(points[0], B.Center.ToPoint2d().ToPoint()), B.Radius * B.Radius) == false)
+            // Each point is tested against B: if the mirror point below A's centre lies nearer
+            // B's circle, the mirror is used instead.
+            if (Math.Abs(IsDistanceSqr(points[0], B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius) >
+                Math.Abs(IsDistanceSqr(new Point(points[0].X, A.Center.Y - A.Radius * y[0]), B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius))
             {
 
                 points[0].Y = A.Center.Y - A.Radius * y[0];
             }
-            if (IsDoubleEquals(IsDistanceSqr(points[1], B.Center.ToPoint2d().ToPoint()), B.Radius * B.Radius) == false)
+            if (Math.Abs(IsDistanceSqr(points[1], B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius) >
+                Math.Abs(IsDistanceSqr(new Point(points[1].X, A.Center.Y - A.Radius * y[1]), B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius))
             {
 
                 points[1].Y = A.Center.Y - A.Radius * y[1];
@@ -651,7 +652,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
         /// <returns></returns>
         private static Point2d[] CircleInsect2(double aRadius, double bRadius, Point2d aCenter2d, Point2d bCenter2d, out Point2d[] resultPoints)
         {
-            Point[] tempArray = new Point[2];
+            // Slots left unset stay NaN, so a real crossing at the origin is kept.
+            Point[] tempArray = { new Point(double.NaN, double.NaN), new Point(double.NaN, double.NaN) };
             double x1 = aCenter2d.X;
             double y1 = aCenter2d.Y;
             double r1 = aRadius;
@@ -817,9 +819,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                     tempArray[1].Y = ny + n * (tempArray[1].X - nx);
                 }
             }
-            // Empty slots are (0,0) and are removed here with a tolerance of 1. This also removes
-            // any real crossing lying within 1 unit of the origin.
-            resultPoints = tempArray.Where(x => !JtCADPoint.IsEqual(x.ToPoint2d(), Point2d.Origin, 1)).Select(x => x.ToPoint2d()).ToArray();
+            // Empty slots are NaN and are removed here.
+            resultPoints = tempArray.Where(x => !double.IsNaN(x.X)).Select(x => x.ToPoint2d()).ToArray();
 
             return resultPoints;
         }
