@@ -99,10 +99,13 @@ namespace CADNETCommon.Tests
             Near(P(100, 100), V(flat, 3));
             Near(P(100, 100, 2), flat.GetPoint3dAt(3));
             Assert.False(flat.Closed);
+            Assert.Equal(3, p3.ToPolylineCurve3d().NumberOfControlPoints);
             using (var t = new RsDBTrans())
             {
                 t.CurrentSpace.AddEntity(p3);
                 Assert.Equal(3, p3.ToPolylineCurve3d().NumberOfControlPoints);
+                t.CurrentSpace.AddEntity(p2);
+                Near(P(110, 110, 2), p2.ToPolylineCurve3d().ControlPointAt(2));
             }
             Assert.Null(Pl(100, 100).ToNurbCurve3d());
         }
@@ -197,7 +200,7 @@ namespace CADNETCommon.Tests
             Assert.Equal(0, cir.GetInArcLength(P(110.5, 100)));
             Assert.Empty(cir.SortByRoundDistance(new List<Point3d>()));
             Assert.Single(cir.SortByRoundDistance(new List<Point3d> { P(100, 110), P(100, 110) }));
-            Assert.Throws<ArgumentException>(() => cir.SortByRoundDistance(new List<Point3d> { P(110, 100), P(110.5, 100) }));
+            Assert.Equal(new[] { P(110, 100) }, cir.SortByRoundDistance(new List<Point3d> { P(110, 100), P(110.5, 100) }));
         }
 
         [Fact]
@@ -301,6 +304,13 @@ namespace CADNETCommon.Tests
             Pts(A(5, 0, 180).GetIntersection(L(100, 90, 100, 110)), 100, 105);
             Pts(new Circle(C, Z, 5).GetIntersection(new Circle(P(106, 100), Z, 5)), 103, 96, 103, 104);
             Pts(A(5, 0, 180).GetIntersection(new Arc(P(106, 100), 5, 0, Math.PI)), 103, 104);
+            // a long line, arcs far out or with centres at one height, crossings at the origin, an extended arc
+            Pts(new Circle(C, Z, 5).GetIntersection(L(90, 100, 110, 100), true, 9999999), 105, 100, 95, 100);
+            Pts(new Arc(P(30000, 20000), 2000, 0, Math.PI).GetIntersection(new Arc(P(32000, 21000), 1500, 0, Math.PI)), 30763.165, 21848.670);
+            Pts(new Arc(P(17, 68), 21, 0, Math.PI).GetIntersection(new Arc(P(72.3, 68), 42, 0, Math.PI)), 32.688, 81.960);
+            Pts(new Circle(P(-3, 4), Z, 5).GetIntersection(new Circle(P(3, 4), Z, 5)), 0, 0, 0, 8);
+            Pts(new Circle(P(5, 0), Z, 5).GetIntersection(L(-10, 0, 20, 0)), 10, 0, 0, 0);
+            Pts(A(10, 0, 180).GetIntersection(L(90, 105, 110, 105), true), 108.66, 105, 91.34, 105);
         }
 
         [Fact]
@@ -355,7 +365,7 @@ namespace CADNETCommon.Tests
             Assert.All(regions, r => Assert.Equal(100, JtCADCurve.GetCalculateArea(r), 0.01));
             var square = new List<Curve> { L(0, 0, 10, 0), L(10, 0, 10, 10), L(10, 10, 0, 10), L(0, 10, 0, 0) };
             Assert.Equal(4, Assert.Single(RegionComputeModule.GetMinCloseRegion(square)).Count);
-            Assert.Throws<ArgumentOutOfRangeException>(() => RegionComputeModule.GetMinCloseRegion(new List<Curve>()));
+            Assert.Empty(RegionComputeModule.GetMinCloseRegion(new List<Curve>()));
         }
 
         [Fact]
