@@ -425,7 +425,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     else
                     {
                         //取CA最小
-                        pointAndLengths.Add(new List<Point3d>() { endPoint1 }, arcBLength);
+                        pointAndLengths.Add(new List<Point3d>() { endPoint1 }, arcCLength);
                         return pointAndLengths;
                     }
                 }

@@ -45,7 +45,6 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             List<List<T>> curveGroup = new List<List<T>>();
             for (int i = 0; i < loopNumber; i++)
             {
-                Polyline pl = new Polyline();
                 HatchLoop hatchLoop = null;
                 try
                 {
@@ -59,6 +58,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     // Polyline loops are copied vertex by vertex with their bulges, so arc
                     // segments survive.
+                    Polyline pl = new Polyline();
                     BulgeVertexCollection Vertices = hatchLoop.Polyline;
                     int count = Vertices.Count;
                     for (int j = 0; j < count; j++)
@@ -69,8 +69,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         pl.AddVertexAt(j, vertex, bulge, 0, 0);
                     }
 
-                    // The temporary polyline is split into its segment curves before casting to T.
+                    // The temporary polyline is split into its segment curves before casting to T,
+                    // then released.
                     curveGroup.Add(pl.GetCurves().Cast<T>().ToList());
+                    pl.Dispose();
                 }
                 // 如果Hatch loop的边界不是Polyline类型
                 else

@@ -26,7 +26,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // 遍历PolygonMesh对象
             DBObjectCollection objsFace = new DBObjectCollection();
             // Explode leaves the mesh itself unchanged; the produced entities are new and not in
-            // the database.
+            // the database, so each is released once read.
             polygonMesh.Explode(objsFace);
             foreach (var item in objsFace)
             {
@@ -37,6 +37,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     List<Line> lines = entFace.GetBounds();
                     ac3dPolyLines.Add(lines);
                 }
+                ((DBObject)item).Dispose();
             }
             return ac3dPolyLines;
         }

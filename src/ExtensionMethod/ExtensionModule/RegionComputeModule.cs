@@ -36,10 +36,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             // a and end are only counted and set here; the loop stops when copyDatas is empty, not
             // by either value.
             int a = 0, end = copyDatas.Count;
-            while (true)
+            while (copyDatas.Count > 0)
             {
-                // Each pass starts from whatever curve is first, so an empty input would throw
-                // here on the first pass.
+                // Each pass starts from whatever curve is first.
                 Curve baseNowCurve = copyDatas[0];
                 // The start curve is always removed at the end of the pass, so every pass shrinks
                 // copyDatas by at least one and the loop ends.
