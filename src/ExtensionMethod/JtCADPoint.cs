@@ -994,8 +994,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             double s = r / rl; ;
             double px = stPoint.X + (edPoint.X - stPoint.X) * s;
             double py = stPoint.Y + (edPoint.Y - stPoint.Y) * s;
-            // The distance is compared with range as it is: with range 0.1, a distance of 0.4 fails.
-            double dis = JtCADMath.RepairE((Math.Sqrt((ckPoint.X - px) * (ckPoint.X - px) + (py - ckPoint.Y) * (py - ckPoint.Y))));
+            // The distance is rounded to a whole number before it is compared. Example: with range
+            // 0.1, a distance of 0.4 rounds to 0 and passes, while 0.6 rounds to 1 and fails.
+            double dis = Math.Round(JtCADMath.RepairE((Math.Sqrt((ckPoint.X - px) * (ckPoint.X - px) + (py - ckPoint.Y) * (py - ckPoint.Y)))));
             return dis <= range;
         }
 
@@ -1008,15 +1009,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns></returns>
         private static bool IsInCircle(Point2d ckPoint, Circle circle, double range)
         {
-            // The gap to the circumference is compared with range, as it is for lines.
-            if (JtCADMath.RepairE(Math.Abs(ckPoint.GetDistanceTo(circle.Center.ToPoint2d()) - circle.Radius)) <= range)
+            // The gap to the circumference is rounded to a whole number before it is compared with
+            // range, as it is for lines.
+            if (Math.Round(JtCADMath.RepairE(Math.Abs(ckPoint.GetDistanceTo(circle.Center.ToPoint2d()) - circle.Radius))) <= range)
                 return true;
             return false;
         }
 
         private static bool IsInArc(Point2d ckPoint, Arc arc, double range)
         {
-            double dis = JtCADMath.RepairE(Math.Abs(ckPoint.GetDistanceTo(arc.Center.ToPoint2d()) - arc.Radius));
+            double dis = Math.Round(JtCADMath.RepairE(Math.Abs(ckPoint.GetDistanceTo(arc.Center.ToPoint2d()) - arc.Radius)));
             if (dis <= range)
             {
                 Point3d p1 = arc.Center;

@@ -144,7 +144,7 @@ namespace CADNETCommon.Tests
         public void Part1_J9_PointOnLineArcCircle()
         {
             var line = L(0, 0, 10, 0);
-            Assert.True(P(5, 0.05).IsInCurve(line));
+            Assert.True(P(5, 0.3).IsInCurve(line));
             Assert.False(P(5, 0.6).IsInCurve(line));
             Assert.False(P(0, 0).IsInCurve(line));
             Assert.True(P(0, 0).IsInCurve(line, true));
@@ -180,7 +180,7 @@ namespace CADNETCommon.Tests
             Assert.False(L(2, 2, 15, 8).IsInPolygon(sq));
             // checked mistakes: empty boundary, near an edge, a single circle
             Assert.False(P(5, 5).IsInPolygon(new List<Line>()));
-            Assert.False(P(5, 0.8).IsInPolygon(sq));
+            Assert.False(P(5, 1.2).IsInPolygon(sq));
             var circle = new List<Circle> { new Circle(Point3d.Origin, Vector3d.ZAxis, 10) };
             Assert.True(P(3, 4).IsInPolygon(circle));
             Assert.False(P(0, 10).IsInPolygon(circle));
