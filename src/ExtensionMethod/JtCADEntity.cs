@@ -990,9 +990,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             IdMapping idMapping = new IdMapping();
             ObjectIdCollection objectIds = new ObjectIdCollection();
             objectIds.Add(ent.Id);
-            // The clones go into the current space of Doc's database. With Replace, records of the
-            // same name in that database are overwritten by default.
-            dbtrans.Database.WblockCloneObjects(objectIds,
+            // The clones go from the entity's own database into the current space of Doc's
+            // database. With Replace, records of the same name in that database are overwritten by
+            // default.
+            ent.Database.WblockCloneObjects(objectIds,
                 dbtrans.CurrentSpace.Id,
                 idMapping,
                 duplicateRecordCloning,
@@ -1009,7 +1010,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             IdMapping idMapping = new IdMapping();
             ObjectIdCollection objectIds = new ObjectIdCollection();
             ents.ForEach(x => objectIds.Add(x.Id));
-            dbtrans.Database.WblockCloneObjects(objectIds,
+            // The clone is run on the entities' own database; an empty list clones nothing.
+            (ents.FirstOrDefault()?.Database ?? dbtrans.Database).WblockCloneObjects(objectIds,
                 dbtrans.CurrentSpace.Id,
                 idMapping,
                  duplicateRecordCloning,

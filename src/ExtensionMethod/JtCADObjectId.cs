@@ -181,8 +181,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             IdMapping idMapping = new IdMapping();
             ObjectIdCollection ObjectIds = new ObjectIdCollection();
             objectIdLists.ForEach(x => ObjectIds.Add(x));
-            // The clone goes into the current space of the database held by RsDBTrans for Doc.
-            DBTrans.Database.WblockCloneObjects(ObjectIds, DBTrans.CurrentSpace.Id, idMapping, duplicateRecordCloning, deferTranslation);
+            // The clone goes from the ids' own database into the current space of the database
+            // held by RsDBTrans for Doc; an empty list clones nothing.
+            (objectIdLists.FirstOrDefault().Database ?? DBTrans.Database).WblockCloneObjects(ObjectIds, DBTrans.CurrentSpace.Id, idMapping, duplicateRecordCloning, deferTranslation);
             List<ObjectId> result = new List<ObjectId>();
             foreach (ObjectId item in ObjectIds)
             {
@@ -202,7 +203,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             IdMapping idMapping = new IdMapping();
             ObjectIdCollection ObjectIds = new ObjectIdCollection();
             ObjectIds.Add(objectId);
-            DBTrans.Database.WblockCloneObjects(ObjectIds, DBTrans.CurrentSpace.Id, idMapping, duplicateRecordCloning, deferTranslation);
+            objectId.Database.WblockCloneObjects(ObjectIds, DBTrans.CurrentSpace.Id, idMapping, duplicateRecordCloning, deferTranslation);
             return idMapping[objectId].Value;
         }
         /// <summary>

@@ -93,6 +93,10 @@ namespace CADNETCommon.Tests
                 Assert.IsType<Circle>(Open<Entity>(ids[0]));
                 Assert.Equal(P(10, 0), Open<Line>(ids[1]).EndPoint);
                 Assert.Equal(5, Layer(RsDBTrans.Top, "KEEP").Color.ColorIndex);
+                var ents = new List<Entity> { t.GetObject<Entity>(circle), line }.WblockCloneObjects(b);
+                Assert.Equal(new[] { b.Database, b.Database }, ents.Select(x => x.Database));
+                Assert.Equal(P(10, 0), ((Line)ents[1]).EndPoint);
+                Assert.Equal(b.Database, circle.WblockCloneObjects(b).Database);
             }
         }
 
