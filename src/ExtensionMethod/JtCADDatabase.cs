@@ -217,12 +217,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // The extents start from the first block reference's, so the origin is not pulled in.
             bool isFirst = true;
             var blockTable = trans.GetObject<BlockTable>(DB.BlockTableId, OpenMode.ForRead);
-            var blockTableRecord = trans.GetObject<BlockTableRecord>(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
+            var blockTableRecord = trans.GetObject<BlockTableRecord>(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForRead);
             // Only block references count toward the result. Other model-space entities add
             // nothing, and with no block references the extents stay at their default value.
             foreach (var id in blockTableRecord)
             {
-                var ent = trans.GetObject<Entity>(id, OpenMode.ForWrite);
+                // Read only, so entities on locked layers are measured too.
+                var ent = trans.GetObject<Entity>(id, OpenMode.ForRead);
 
                 var br = ent as BlockReference;
                 if (br != null)

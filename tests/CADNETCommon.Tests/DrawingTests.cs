@@ -426,7 +426,9 @@ namespace CADNETCommon.Tests
                 {
                     var b = Block("DRW_F", new Line(P(0, 0), P(10, 10)));
                     Add(new BlockReference(P(20, 20), b));
-                    Add(new BlockReference(P(40, 20), b));
+                    var locked = t.GetObject<LayerTableRecord>(t.Database.AddLayer("LOCKED"), OpenMode.ForWrite);
+                    Add(new BlockReference(P(40, 20), b)).Layer = "LOCKED";
+                    locked.IsLocked = true;
                     Add(new Line(P(500, 500), P(600, 600)));
                     Ext(t.Database.GetDWGExtents3d(), 20, 20, 50, 30);
                 }
