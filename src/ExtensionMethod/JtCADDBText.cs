@@ -266,9 +266,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // The length comes from the unrotated extents, but the centre comes from the rotated
             // extents, so the line is centred on the rotated text's box centre.
             var textLength = GetTextLength(text);
+            // The face vector turned -90° is the reading direction, so the line runs from the
+            // text's start to its end.
             var vec = text
                 .GetFaceVector()
-                .RotateBy(90d.AngleToRadian(), Vector3d.ZAxis);
+                .RotateBy(-90d.AngleToRadian(), Vector3d.ZAxis);
             //求中点
             var centerpoint = text.GetGeometricExtentsCenterPoint();
             //求运行向量

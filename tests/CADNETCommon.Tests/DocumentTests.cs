@@ -285,8 +285,8 @@ namespace CADNETCommon.Tests
                 var text = new DBText { TextString = "ABCD", Height = 2.5 };
                 t.CurrentSpace.AddEntity(text);
                 var hor = text.GetTextHorLine();
-                Near(P(10, 1.25), hor.StartPoint);
-                Near(P(0, 1.25), hor.EndPoint);
+                Near(P(0, 1.25), hor.StartPoint);
+                Near(P(10, 1.25), hor.EndPoint);
                 Assert.Equal(P(0, 1.25), text.GetTextHorLines().StartPoint);
                 var ver = text.GetTextVerLine();
                 Near(P(5, 2.5), ver.StartPoint);
