@@ -242,7 +242,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             RsDBTrans dbtrans = RsDBTrans.Top;
             ent.SelectEntitys();
-            dbtrans.Editor.Command("EXPLODE", "ALL");
+            // Should EXPLODE prompt for objects, it gets the target alone, so nothing else is exploded.
+            dbtrans.Editor.Command("EXPLODE", ent.Id, "");
         }
 
         /// <summary>
@@ -253,7 +254,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             RsDBTrans dbtrans = RsDBTrans.Top;
             ents.SelectEntity();
-            dbtrans.Editor.Command("EXPLODE", "ALL");
+            dbtrans.Editor.Command(ents.Select(x => (object)x.Id).Prepend("EXPLODE").Append("").ToArray());
         }
 
         /// <summary>

@@ -213,10 +213,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static void Explode(ObjectId id)
         {
             RsDBTrans trans = RsDBTrans.Top;
-            // EXPLODE acts on the current selection, so the target has to be selected first. The
-            // "ALL" argument answers the command's prompt.
+            // EXPLODE acts on the current selection, so the target has to be selected first. Should
+            // it prompt for objects instead, it gets the target alone, so nothing else is exploded.
             JtCADSelectFilter.SelectObjectId(id);
-            trans.Editor.Command("EXPLODE", "ALL");
+            trans.Editor.Command("EXPLODE", id, "");
         }
         /// <summary>
         /// 分解某个图元
@@ -226,7 +226,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             RsDBTrans trans = RsDBTrans.Top;
             JtCADSelectFilter.SelectObjectIds(ids);
-            trans.Editor.Command("EXPLODE", "ALL");
+            trans.Editor.Command(ids.Cast<object>().Prepend("EXPLODE").Append("").ToArray());
         }
     }
 }
