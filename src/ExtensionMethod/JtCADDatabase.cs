@@ -108,7 +108,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
                 trans = ReconStruct.RsDBTrans.Top;
                 // The document is locked here because Insert and AppendEntity write to the
-                // database. The centring step further down runs outside this lock.
+                // database. The centring step further down takes the lock again.
                 using (trans.Document.LockDocument())
                 {
                     // add block to Block Table
@@ -125,8 +125,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // current top transaction.
             trans = ReconStruct.RsDBTrans.Top;
             // With isCenter false, the reference keeps the inserted drawing's own base point at
-            // the given point.
+            // the given point. The centring writes too, so it holds the document lock.
             if (isCenter)
+            using (trans.Document.LockDocument())
             {
                 var blockRef = trans.GetObject<BlockReference>(blockRefID, OpenMode.ForWrite);
                 lastCenterPos = blockRef.GetGeometricExtentsCenterPoint();
