@@ -84,7 +84,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     file2.CopyTo(paht2, true);
                 }
             }
-            catch (IOException)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
                 return false;
             }
