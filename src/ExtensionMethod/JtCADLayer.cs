@@ -234,7 +234,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             var ts = RsDBTrans.Top;
             var layerTable = ts.GetObject<LayerTable>(DB.LayerTableId, OpenMode.ForRead);
             // Every layer not named in layers is turned off and every named layer is turned on; an
-            // empty list turns all layers off. Name comparison is exact and case sensitive.
+            // empty list turns all layers off. Names are compared without case, as the drawing does.
             foreach (var objectId in layerTable)
             {
                 var layerli = ts.GetObject<LayerTableRecord>(objectId, OpenMode.ForWrite);
@@ -243,7 +243,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     bool isLayer = false;
                     foreach (var layer in layers)
                     {
-                        if (layer.Equals(layerli.Name))
+                        if (layer.Equals(layerli.Name, StringComparison.OrdinalIgnoreCase))
                         {
                             isLayer = true;
                             break;

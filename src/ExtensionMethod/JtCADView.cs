@@ -98,12 +98,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     {
                         dWidth = view.Width;
                         dHeight = view.Height;
-                        if (dFactor == 0)
-                        {
-                            // Only when dFactor is 0 is the centre moved into view coordinates.
-                            // Otherwise it is used as given.
-                            pCenter = pCenter.TransformBy(matWcs2Dcs); 
-                        }
+                        // The centre is moved into view coordinates, whatever the factor.
+                        pCenter = pCenter.TransformBy(matWcs2Dcs); 
                         point2d = new Point2d(pCenter.X, pCenter.Y);
                     }
                     else//将长宽设置为pMin到pMax的具体
