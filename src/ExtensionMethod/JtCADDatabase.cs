@@ -108,7 +108,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
                 trans = ReconStruct.RsDBTrans.Top;
                 // The document is locked here because Insert and AppendEntity write to the
-                // database. The centring step further down runs outside this lock.
+                // database. The centring step further down takes the lock again.
                 using (trans.Document.LockDocument())
                 {
                     // add block to Block Table
@@ -125,8 +125,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // current top transaction.
             trans = ReconStruct.RsDBTrans.Top;
             // With isCenter false, the reference keeps the inserted drawing's own base point at
-            // the given point.
+            // the given point. The centring writes too, so it holds the document lock.
             if (isCenter)
+            using (trans.Document.LockDocument())
             {
                 var blockRef = trans.GetObject<BlockReference>(blockRefID, OpenMode.ForWrite);
                 lastCenterPos = blockRef.GetGeometricExtentsCenterPoint();
@@ -217,12 +218,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // The extents start from the first block reference's, so the origin is not pulled in.
             bool isFirst = true;
             var blockTable = trans.GetObject<BlockTable>(DB.BlockTableId, OpenMode.ForRead);
-            var blockTableRecord = trans.GetObject<BlockTableRecord>(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
+            var blockTableRecord = trans.GetObject<BlockTableRecord>(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForRead);
             // Only block references count toward the result. Other model-space entities add
             // nothing, and with no block references the extents stay at their default value.
             foreach (var id in blockTableRecord)
             {
-                var ent = trans.GetObject<Entity>(id, OpenMode.ForWrite);
+                // Read only, so entities on locked layers are measured too.
+                var ent = trans.GetObject<Entity>(id, OpenMode.ForRead);
 
                 var br = ent as BlockReference;
                 if (br != null)

@@ -181,8 +181,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             IdMapping idMapping = new IdMapping();
             ObjectIdCollection ObjectIds = new ObjectIdCollection();
             objectIdLists.ForEach(x => ObjectIds.Add(x));
-            // The clone goes into the current space of the database held by RsDBTrans for Doc.
-            DBTrans.Database.WblockCloneObjects(ObjectIds, DBTrans.CurrentSpace.Id, idMapping, duplicateRecordCloning, deferTranslation);
+            // The clone goes from the ids' own database into the current space of the database
+            // held by RsDBTrans for Doc; an empty list clones nothing.
+            (objectIdLists.FirstOrDefault().Database ?? DBTrans.Database).WblockCloneObjects(ObjectIds, DBTrans.CurrentSpace.Id, idMapping, duplicateRecordCloning, deferTranslation);
             List<ObjectId> result = new List<ObjectId>();
             foreach (ObjectId item in ObjectIds)
             {
@@ -202,7 +203,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             IdMapping idMapping = new IdMapping();
             ObjectIdCollection ObjectIds = new ObjectIdCollection();
             ObjectIds.Add(objectId);
-            DBTrans.Database.WblockCloneObjects(ObjectIds, DBTrans.CurrentSpace.Id, idMapping, duplicateRecordCloning, deferTranslation);
+            objectId.Database.WblockCloneObjects(ObjectIds, DBTrans.CurrentSpace.Id, idMapping, duplicateRecordCloning, deferTranslation);
             return idMapping[objectId].Value;
         }
         /// <summary>
@@ -212,10 +213,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static void Explode(ObjectId id)
         {
             RsDBTrans trans = RsDBTrans.Top;
-            // EXPLODE acts on the current selection, so the target has to be selected first. The
-            // "ALL" argument answers the command's prompt.
+            // EXPLODE acts on the current selection, so the target has to be selected first. Should
+            // it prompt for objects instead, it gets the target alone, so nothing else is exploded.
             JtCADSelectFilter.SelectObjectId(id);
-            trans.Editor.Command("EXPLODE", "ALL");
+            trans.Editor.Command("EXPLODE", id, "");
         }
         /// <summary>
         /// 分解某个图元
@@ -225,7 +226,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             RsDBTrans trans = RsDBTrans.Top;
             JtCADSelectFilter.SelectObjectIds(ids);
-            trans.Editor.Command("EXPLODE", "ALL");
+            trans.Editor.Command(ids.Cast<object>().Prepend("EXPLODE").Append("").ToArray());
         }
     }
 }
