@@ -48,7 +48,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
                 bool isRetun = false;
                 // The centre check always uses a tolerance of 1, whatever presion is passed in;
-                // presion only affects the line end points.
+                // presion only affects the end points.
                 if (!centerPoint1.IsEqual(centerPoint2, 1))
                 {
                     isRetun = false;
@@ -66,6 +66,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     return isRetun;
                 }
 
+                // The end points must match, in either order, so an arc covering only part of
+                // the other is not equal to it.
+                if (!((arc1.StartPoint.IsEqual(arc2.StartPoint, presion) && arc1.EndPoint.IsEqual(arc2.EndPoint, presion)) ||
+                    arc1.StartPoint.IsEqual(arc2.EndPoint, presion) && arc2.StartPoint.IsEqual(arc1.EndPoint, presion)))
+                {
+                    isRetun = false;
+                    return isRetun;
+                }
+
                 // Only points sampled strictly inside each arc are compared, so two arcs sharing a
                 // centre and radius can match even when drawn in opposite directions. The first
                 // and last samples are the end points and are dropped.
@@ -77,8 +86,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 point3ds2.RemoveAt(0);
                 point3ds2.RemoveAt(point3ds2.Count - 1);
 
-                // One interior point of the first arc is enough: with an equal centre and radius
-                // already proven, a hit on any interior sample of the second arc counts as equal.
+                // One interior point of the first arc is enough: with an equal centre, radius and
+                // end points already proven, a hit on any interior sample of the second arc tells
+                // the arc from the rest of its circle.
                 Point3d point3d1 = point3ds1.First();
 
                 foreach (var item in point3ds2)
@@ -471,8 +481,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
 
             // The all-arc branch tests the original bounds, not the copies, so it ignores any
-            // closing line. It applies only when closing is not requested.
-            if (bounds.Where(x => x is Arc).Count() == bounds.Count && !isClose)
+            // closing line. It applies only when closing is not requested and the arcs do not
+            // already form a ring, which ArcCreatePolyline cannot walk.
+            if (bounds.Where(x => x is Arc).Count() == bounds.Count && !isClose && (bounds.Count == 0 || !cloneBounds.IsClose()))
             {
                 var arcs = bounds.Cast<Arc>().ToList();
                 bound = ArcCreatePolyline(arcs);

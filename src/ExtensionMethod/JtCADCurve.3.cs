@@ -249,14 +249,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             //合并相交线分组
             List<List<string>> newIntersectionList = new List<List<string>>();
             // Each intersecting pair is widened with every other pair that shares a key, and then
-            // folded into the first existing group it overlaps. A pair whose two keys are already
-            // in a group is skipped.
+            // folded into the first existing group it overlaps, which also takes in any later group
+            // it overlaps. A pair whose two keys are already in one group is skipped.
             foreach (var intersection in lineCodeToIntersection)
             {
                 bool isFind = false;
                 bool isFind1 = false;
                 foreach (var tempInter in newIntersectionList)
                 {
+                    isFind = isFind1 = false;
                     foreach (var inter in tempInter)
                     {
                         if (inter.Equals(intersection[0]))
@@ -340,6 +341,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                             }
 
                             temps.Add(intersection1);
+                        }
+
+                        for (int k = newIntersectionList.Count - 1; k > i; k--)
+                        {
+                            if (newIntersectionList[k].Any(x => inters.Contains(x)))
+                            {
+                                temps.AddRange(newIntersectionList[k].Where(x => !temps.Contains(x)));
+                                newIntersectionList.RemoveAt(k);
+                            }
                         }
 
                         newIntersectionList[i] = temps;
@@ -490,7 +500,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     else if (curves[i] is Circle tempCircle)
                     {
                         List<Arc> tempReturnArcs = tempCircle.SplitRound(pointsList);
-                        if (tempReturnArcs.Count > 0)
+                        // A list of circles cannot hold the arcs, so there a circle stays whole.
+                        if (tempReturnArcs.Count > 0 && tempReturnArcs[0] is T)
                         {
                             newCurves.AddRange(tempReturnArcs);
                             deletedCurves.Add(curves[i]);
@@ -731,7 +742,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     else if (tempi is Circle tempCircle)
                     {
                         List<Arc> tempReturnArcs = tempCircle.SplitRound(pointsList);
-                        if (tempReturnArcs.Count > 0)
+                        // A list of circles cannot hold the arcs, so there a circle stays whole.
+                        if (tempReturnArcs.Count > 0 && tempReturnArcs[0] is T)
                         {
                             newCurves.AddRange(tempReturnArcs);
                             deletedCurves.Add(tempi);

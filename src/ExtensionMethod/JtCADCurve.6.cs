@@ -57,7 +57,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     int j = i;
                     MergeDrawData<T> mdd = mdds[j];
-                    tasks[j] = Task.Factory.StartNew(() => GetAlienIntersMain(mdd));
+                    // Each pair runs on the calling thread, one after another, since the curve API
+                    // is not thread-safe; a fault is still kept in its task.
+                    tasks[j] = new Task<MergeDrawData<T>>(() => GetAlienIntersMain(mdd));
+                    tasks[j].RunSynchronously();
                 }
                 StringBuilder Sb = new StringBuilder();
                 try
@@ -193,7 +196,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                             if (resultX1[i] == null) continue;
                             for (int j = 0; j < count3; j++)
                             {
-                                if (i == j || resultX1[j] == null) continue;
+                                if (i == j || resultX1[j] == null || resultX1[i] == null) continue;
                                 #region 结交集的相互关系
                                 List<T> interr = GetAlienIntersMain(resultX1[i], resultX1[j]);
                                 if (interr.Count != 0)
@@ -207,12 +210,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                         #region 结果是分割交集
                                         // The first regrouped part replaces the slot and the rest
                                         // are appended, so later passes see them, because count3
-                                        // was fixed before the loop began.
+                                        // was fixed before the loop began. When nothing is left,
+                                        // as for two equal pieces, the slot is nulled.
                                         for (int r = 1; r < rrr.Count; r++)
                                         {
                                             resultX1.Add(rrr[r]);
                                         }
-                                        resultX1[j] = rrr.First();
+                                        resultX1[j] = rrr.FirstOrDefault();
                                         // Nulled slots are skipped by both loops and removed once
                                         // the passes finish.
                                         resultX1[i] = null;
@@ -231,7 +235,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                         {
                                             resultX1.Add(rrr[r]);
                                         }
-                                        resultX1[i] = rrr.First();
+                                        resultX1[i] = rrr.FirstOrDefault();
                                         resultX1[j] = null;
                                         #endregion
                                     }
@@ -341,15 +345,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// </summary>
         public static List<T> GetAlienIntersMain<T>(List<T> bounds1, List<T> bounds2, double presion = 1.0) where T : Curve
         {
-            double Z = 0;
-
-            // The Z of the first curve, taken only when it is a Line, flattens every curve onto
-            // one plane; for any other type Z stays 0. An empty bounds1 throws here.
+            // The Z of the first curve flattens every curve onto one plane. An empty bounds1
+            // throws here.
             Curve preLine = bounds1.First();
-            if (preLine is Line)
-            {
-                Z = GetEvaluate(preLine).Z;
-            }
+            double Z = GetEvaluate(preLine).Z;
 
             List<Curve> bounds = new List<Curve>();
             bounds.AddRange(bounds1);
@@ -361,7 +360,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             //拆原曲线上的相交点
             for (int i = 0; i < bounds.Count; i++)
             {
-                Curve b1 = UniteZ(Copy(bounds[i]), Z);
+                // The flattened copy takes the curve's place, so a split curve is found below and
+                // an unsplit one lies at Z with the pieces.
+                Curve b1 = bounds[i] = UniteZ(Copy(bounds[i]), Z);
                 Point3d cureSp = b1.StartPoint;
                 Point3d cureEp = b1.EndPoint;
 

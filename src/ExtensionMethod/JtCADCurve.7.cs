@@ -31,20 +31,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             where T : Curve
         {
             // Every input curve is copied and flattened to one elevation, baseH, before any test.
-            // The elevation is the Z of the first curve's evaluated point when that curve is a
-            // Line, and 0 otherwise. This makes curves at different heights meet in the
-            // intersection and containment tests.
+            // The elevation is the Z of the first curve's evaluated point. This makes curves at
+            // different heights meet in the intersection and containment tests.
             RsDBTrans vector3D = RsDBTrans.Top;
             var bound1 = mergeDrawData.Bound1;
             var bound2 = mergeDrawData.Bound2;
             var persion = mergeDrawData.Presion;
 
-            double baseH = 0;
             Curve firstCurve = (Curve)bound1.First();
-            if (firstCurve is Line)
-            {
-                baseH = GetEvaluate(firstCurve).Z;
-            }
+            double baseH = GetEvaluate(firstCurve).Z;
 
             List<Curve> allSn = new List<Curve>();
             allSn.AddRange(bound1);
@@ -55,8 +50,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             for (int i = 0; i < allSn.Count; i++)
             {
                 // Work on a copy so that flattening and splitting never change the caller's curves
-                // in Bound1 or Bound2.
-                var edge = allSn[i].Copy().UniteZ(baseH);
+                // in Bound1 or Bound2. The flattened copy takes the curve's place in allSn, so a
+                // split edge is found there below and an unsplit one lies at baseH with the pieces.
+                var edge = allSn[i] = allSn[i].Copy().UniteZ(baseH);
                 var es = edge.StartPoint;
                 var ee = edge.EndPoint;
 
