@@ -375,7 +375,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                             var codex = LinesTemp1[i];
                             if (otherLine.IsEqual(codex))
                             {
-                                LinesTemp1.RemoveAt(i);
+                                LinesTemp1.RemoveAt(i--);
                             }
                         }
                     }

@@ -266,12 +266,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             Point3d startPoint = arc.StartPoint;
             Point3d endPoint = arc.EndPoint;
             Point3d point3d = JtCADPoint.VaildPoint3d;
-            // The point one unit along the arc from the matching end is used. When the given point
-            // matches neither end, null is returned.
+            // The point one unit along the arc from the matching end is used, or the other end of
+            // a shorter arc. When the given point matches neither end, null is returned.
             if (startPoint.IsEqual(point, persion))
-                point3d = arc.GetPointAtDist(1);
+                point3d = arc.GetPointAtDist(Math.Min(1, arc.Length));
             else if (endPoint.IsEqual(point, persion))
-                point3d = arc.GetPointAtDist(arc.Length - 1);
+                point3d = arc.GetPointAtDist(Math.Max(arc.Length - 1, 0));
             if (!point3d.IsEqual(JtCADPoint.VaildPoint3d, 1))
             {
                 line = new Line(point, point3d);

@@ -165,7 +165,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                             // IsEqual skips comparing a piece with itself; the first crossing pair
                             // found is enough to set flag.
                             if (IsEqual(rx1, rx2)) continue;
-                            List<T> interrx = GetAlienIntersMain(rx1, rx2);
+                            List<T> interrx = GetAlienIntersMain(rx1, rx2, presion);
                             if (interrx.Count != 0)
                             {
                                 flag = true;
@@ -198,7 +198,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                             {
                                 if (i == j || resultX1[j] == null || resultX1[i] == null) continue;
                                 #region 结交集的相互关系
-                                List<T> interr = GetAlienIntersMain(resultX1[i], resultX1[j]);
+                                List<T> interr = GetAlienIntersMain(resultX1[i], resultX1[j], presion);
                                 if (interr.Count != 0)
                                 {
                                     // When the intersection equals piece i, i lies wholly inside

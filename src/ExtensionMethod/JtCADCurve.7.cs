@@ -592,11 +592,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         // counts as touching at a vertex, not crossing, and is discarded.
                         if (points_Connect.IsContains(insets[i], presion))
                         {
-                            insets[i] = Point3d.Origin;
+                            insets.RemoveAt(i--);
                         }
                     }
 
-                    insets = insets.Where(x => x != Point3d.Origin).ToList();
                     if (insets.Count > 0)
                     {
                         isInset = true;

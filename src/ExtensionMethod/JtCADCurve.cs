@@ -202,11 +202,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     return vps;
 
                 }
-                // Without extension, a parallel pair yields a point only when
-                // GetParallelLinesPoint returns something other than the origin; a real touch
-                // exactly at the origin is treated as no point.
+                // Without extension, a parallel pair yields a point only when it shares an end;
+                // GetParallelLinesPoint gives the origin for no shared end, so a touch at the
+                // origin is confirmed by GetDiffPoints.
                 Point3d inp = JtCADLine.GetParallelLinesPoint(line, line1);
-                if (!JtCADPoint.IsEqual(inp, Point3d.Origin))
+                if (!JtCADPoint.IsEqual(inp, Point3d.Origin) || line.GetDiffPoints(line1, 1).Count > 0)
                 {
                     Point3dCollection pts = new Point3dCollection();
                     pts.Add(inp);
@@ -224,8 +224,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 return vps;
             }
             #endregion
-            // Reached only when non-extended parallel lines give the origin, meaning no shared
-            // point.
+            // Reached only when non-extended parallel lines share no end.
             return new Point3dCollection();
         }
         /// <summary>
@@ -379,7 +378,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static List<Point3d> GetDiffPoints(this Curve c1, Curve c2, double presion = 0.1)
         {
             //排除圆
-            if (c1 is Arc arc&&arc.Closed || c2 is Arc arc1 && arc1.Closed)
+            if (c1 is Circle || c2 is Circle || c1 is Arc arc&&arc.Closed || c2 is Arc arc1 && arc1.Closed)
             {
                 return new List<Point3d>();
             }
@@ -425,7 +424,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // this value, to see whether the curves met.
             repeatPoint = Point3d.Origin;
             //排除圆
-            if (c1 is Arc arc && arc.Closed || c2 is Arc arc1 && arc1.Closed)
+            if (c1 is Circle || c2 is Circle || c1 is Arc arc && arc.Closed || c2 is Arc arc1 && arc1.Closed)
             {
                 return new List<Point3d>();
             }
@@ -556,7 +555,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             Point3d p3 = new Point3d(minX, maxY, zindex);
             Point3d p4 = new Point3d(maxX, minY, zindex);
             // The centre is the midpoint of the p1 to p2 diagonal, e.g. (5,2) for the box above.
-            Point3d pm = new Line(p1, p2).GetEvaluate();
+            Point3d pm = p1.GetEvPoint(p2);
             CADExtents cADExtents = new CADExtents(p1, p2, pm, p3, p4);
             return cADExtents;
         } 
