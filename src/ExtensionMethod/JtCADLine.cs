@@ -1275,9 +1275,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     var insterPoint = line1.GetParallelLinesPoint(line2);
 
                     // Point3d.Origin signals that no shared end was found; a pair that really
-                    // meets at the origin is told by its nearest ends.
-                    var nearPoints = line1.GetNearPoints(line2);
-                    if (insterPoint != Point3d.Origin || nearPoints[0].IsEqual(nearPoints[1]))
+                    // meets at the origin is confirmed by GetDiffPoints, as in GetInstersectPoints.
+                    if (insterPoint != Point3d.Origin || line1.GetDiffPoints(line2, 1).Count > 0)
                     {
                         var addPoints = new List<Line>() { line1, line2 };
                         bool isContinue = false;
