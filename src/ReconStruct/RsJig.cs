@@ -97,8 +97,7 @@ public class RsJig : DrawJig
     }
     private static Line GetLine(RsJig rectJig)
     {
-        var line1 = rectJig.Line1;
-        return line1;
+        return rectJig.Line1;
     }
     /// <summary>
     /// Order for base (0,0) dragged to (4,3): Line1 (0,0)-(4,0), Line2 (0,0)-(0,3), Line3
@@ -106,14 +105,13 @@ public class RsJig : DrawJig
     /// </summary>
     private static List<Line> GetBounds(RsJig rectJig)
     {
-        var bounds = new List<Line>()
+        return new List<Line>()
         {
            rectJig.Line1,
            rectJig.Line2,
            rectJig.Line3,
            rectJig.Line4
         };
-        return bounds;
     }
     private RsJig(Point3d basePoint)
     {

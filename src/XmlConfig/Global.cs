@@ -137,9 +137,7 @@ namespace OBNOREX.CADNETCommon.XmlConfig
         {
             get
             {
-                var path = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\";
-
-                return path;
+                return Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\";
             }
         }
 
@@ -214,15 +212,12 @@ namespace OBNOREX.CADNETCommon.XmlConfig
             }
             // Picks the first remaining drive, e.g. "D:" from ["C:", "D:", "E:"], giving
             // "D:\OBNOREX\...".
-            var path = list.First();
-
-            return path;
+            return list.First();
         }
 
         public static string GetDFRevitStorePath()
         {
-            string path = GetDriveLetterExceptC() + "\\OBNOREX\\CADPlugin\\RevitStore\\";
-            return path;
+            return GetDriveLetterExceptC() + "\\OBNOREX\\CADPlugin\\RevitStore\\";
         }
 
         public static string GetDataPath(Autodesk.AutoCAD.ApplicationServices.Document Doc)
