@@ -229,22 +229,19 @@ namespace OBNOREX.CADNETCommon.XmlConfig
         public static string GetSoftwarePath(string softName)
         {
             string result = string.Empty;//引擎位置
-            string str1 = "";
             Microsoft.Win32.RegistryKey rkAdsk;
             Microsoft.Win32.RegistryKey rkAcad;
-            Microsoft.Win32.RegistryValueKind valueKind;
-            object value = null;
 
 
             rkAdsk = Microsoft.Win32.Registry.LocalMachine;
             // Reads HKLM without a null check; if the key is absent, OpenSubKey returns null and
             // the next line throws.
             rkAcad = rkAdsk.OpenSubKey("Software\\Autodesk\\AutoCAD\\" + softName.ToString(), false);
-            str1 = rkAcad.GetValue("AcadLocation", "").ToString() + "\\";
+            result = rkAcad.GetValue("AcadLocation", "").ToString() + "\\";
             rkAcad.Dispose();
 
 
-            return str1;
+            return result;
         }
 
         public static string GetSoftwareName()

@@ -18,7 +18,6 @@ namespace OBNOREX.CADNETCommon.XmlConfig
             {
                 // The runtime type is used instead of T, so a base-typed reference still
                 // serializes every derived member.
-                var t = obj.GetType();
                 var xz = new XmlSerializer(obj.GetType());
                 xz.Serialize(sw, obj);
                 // Closing a StringWriter keeps its buffer readable, so ToString still returns the
