@@ -46,8 +46,8 @@ public class RsJig : DrawJig
             return null;
         }
         var rectJig = new RsJig(pPtRes.Value);
-        var pPtRes2 = top.Editor.Drag(rectJig);
-        if(pPtRes2.Status != PromptStatus.OK)
+        var dragRes = top.Editor.Drag(rectJig);
+        if(dragRes.Status != PromptStatus.OK)
         {
             using (RsEnv.Document.LockDocument()) top.LayerTable.Delete(tempLayerName);
             return null;
@@ -81,9 +81,9 @@ public class RsJig : DrawJig
             using (RsEnv.Document.LockDocument()) top.LayerTable.Delete(tempLayerName);
             return null;
         }
-        var rectJig = new RsJig(pPtRes.Value);
-        var pPtRes2 = top.Editor.Drag(rectJig);
-        if (pPtRes2.Status != PromptStatus.OK)
+        var lineJig = new RsJig(pPtRes.Value);
+        var dragRes = top.Editor.Drag(lineJig);
+        if (dragRes.Status != PromptStatus.OK)
         {
             using (RsEnv.Document.LockDocument()) top.LayerTable.Delete(tempLayerName);
             return null;
@@ -93,11 +93,11 @@ public class RsJig : DrawJig
         {
             top.LayerTable.Delete(tempLayerName);
         }
-        return GetLine(rectJig);
+        return GetLine(lineJig);
     }
-    private static Line GetLine(RsJig rectJig)
+    private static Line GetLine(RsJig lineJig)
     {
-        return rectJig.Line1;
+        return lineJig.Line1;
     }
     /// <summary>
     /// Order for base (0,0) dragged to (4,3): Line1 (0,0)-(4,0), Line2 (0,0)-(0,3), Line3

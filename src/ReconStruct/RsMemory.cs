@@ -16,8 +16,8 @@ public class RsMemory
     public static void Fulsh(int memoryValue = 3000)
     {
         var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-        var memeryNow = currentProcess.PrivateMemorySize64;
-        if (memeryNow > 1048576L * memoryValue)  //1048576 = 1024 * 1024
+        var privateBytes = currentProcess.PrivateMemorySize64;
+        if (privateBytes > 1048576L * memoryValue)  //1048576 = 1024 * 1024
         {
             if (Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
@@ -31,10 +31,10 @@ public class RsMemory
     public static void GCRun(int memeryValue = 3000)
     {
         var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-        var memeryNow = currentProcess.PrivateMemorySize64;
-        var value = Math.Pow(1024, 2);
+        var privateBytes = currentProcess.PrivateMemorySize64;
+        var bytesPerMiB = Math.Pow(1024, 2);
         // Bytes are divided by 1024² in floating point, so the threshold is also in MiB.
-        if (memeryNow / value > memeryValue)
+        if (privateBytes / bytesPerMiB > memeryValue)
         {
             System.GC.Collect();
             System.GC.WaitForPendingFinalizers();

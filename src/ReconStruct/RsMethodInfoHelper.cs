@@ -9,7 +9,7 @@ public static class RsMethodInfoHelper
     /// <summary>
     /// Holds the instance created for each non-static method, so later calls reuse that object.
     /// </summary>
-    private static Dictionary<MethodInfo, object> methodDic = new Dictionary<MethodInfo, object>();
+    private static Dictionary<MethodInfo, object> instanceCache = new Dictionary<MethodInfo, object>();
 
     /// <summary>
     /// 执行方法
@@ -21,16 +21,16 @@ public static class RsMethodInfoHelper
         if (methodInfo.IsStatic)
         {
             var parameterInfos = methodInfo.GetParameters();
-            var val = new List<object>();
+            var arguments = new List<object>();
             // Static methods receive null for every parameter.
             for (var i = 0; i < parameterInfos.Length; i++)
-                val.Add(null);
-            returnValue = methodInfo.Invoke(null, val.ToArray());
+                arguments.Add(null);
+            returnValue = methodInfo.Invoke(null, arguments.ToArray());
         }
         else
         {
             // A cached instance takes precedence over the one passed in.
-            if (methodDic.ContainsKey(methodInfo)) instance = methodDic[methodInfo];
+            if (instanceCache.ContainsKey(methodInfo)) instance = instanceCache[methodInfo];
 
             if (instance == null)
             {
@@ -44,7 +44,7 @@ public static class RsMethodInfoHelper
                 // The type needs a parameterless constructor, or Activator throws.
                 instance = Activator.CreateInstance(t);
 
-                if (!t.IsAbstract) methodDic.Add(methodInfo, instance);
+                if (!t.IsAbstract) instanceCache.Add(methodInfo, instance);
             }
 
             // Instance methods are called with no arguments.
