@@ -18,8 +18,8 @@ namespace OBNOREX.CADNETCommon.XmlConfig
             {
                 // The runtime type is used instead of T, so a base-typed reference still
                 // serializes every derived member.
-                var xz = new XmlSerializer(obj.GetType());
-                xz.Serialize(sw, obj);
+                var serializer = new XmlSerializer(obj.GetType());
+                serializer.Serialize(sw, obj);
                 // Closing a StringWriter keeps its buffer readable, so ToString still returns the
                 // text.
                 sw.Close();
@@ -39,9 +39,9 @@ namespace OBNOREX.CADNETCommon.XmlConfig
             {
                 using (var sr = new StringReader(strXML))
                 {
-                    var xmldes = new XmlSerializer(typeof(T));
+                    var serializer = new XmlSerializer(typeof(T));
                     // Returns null when the root object is not a T.
-                    return xmldes.Deserialize(sr) as T;
+                    return serializer.Deserialize(sr) as T;
                 }
             }
             catch (Exception)
