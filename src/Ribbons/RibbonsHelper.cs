@@ -22,25 +22,25 @@ namespace OBNOREX.CADNETCommon.Ribbons
         public static void InitRibbonTab(string tag = "")
         {
             // Only the assembly folder is scanned, not subfolders.
-            var xmls = Directory.GetFiles(Global.ProgramPath, "df_ribbon-*.xml");
-            foreach (var xml in xmls)
+            var xmlFiles = Directory.GetFiles(Global.ProgramPath, "df_ribbon-*.xml");
+            foreach (var xmlFile in xmlFiles)
             {
                 //按标记筛选
                 if (tag != "")
                 {
                     // The tag is matched anywhere in the full path, including folder names, and
                     // case-sensitively.
-                    if (!xml.Contains(tag))
+                    if (!xmlFile.Contains(tag))
                     {
                         continue;
                     }
                 }
 
-                var item = new RibbonTabInfo();
+                var tabInfo = new RibbonTabInfo();
                 // Load returns null for an unreadable XML file, and AutoRibbon would then fail on
                 // it.
-                item = item.Load<RibbonTabInfo>(xml);
-                AutoRibbon(item);
+                tabInfo = tabInfo.Load<RibbonTabInfo>(xmlFile);
+                AutoRibbon(tabInfo);
             }
         }
 
@@ -53,9 +53,9 @@ namespace OBNOREX.CADNETCommon.Ribbons
             //创建Ribbon面板集
             Autodesk.AutoCAD.Ribbon.RibbonServices.CreateRibbonPaletteSet();
 
-            var ribbons = ComponentManager.Ribbon;
+            var ribbon = ComponentManager.Ribbon;
 
-            RibbonTabCollection tabs = ribbons.Tabs;
+            RibbonTabCollection tabs = ribbon.Tabs;
 
             RibbonTab defaultRibbonTab = null;
 
@@ -75,13 +75,13 @@ namespace OBNOREX.CADNETCommon.Ribbons
             }
             if (isCanInit)
             {
-                var df_Market = new RibbonTab();
-                df_Market.Title = ribbonTabInfo.TabName;//参数可设置
-                df_Market.Id = ribbonTabInfo.Id;
-                ribbons.Tabs.Add(df_Market);
-                defaultRibbonTab = df_Market;
-                var listDF_Market = AddPanel(ribbonTabInfo);
-                listDF_Market.ForEach(x => defaultRibbonTab.Panels.Add(x));
+                var newTab = new RibbonTab();
+                newTab.Title = ribbonTabInfo.TabName;//参数可设置
+                newTab.Id = ribbonTabInfo.Id;
+                ribbon.Tabs.Add(newTab);
+                defaultRibbonTab = newTab;
+                var newPanels = AddPanel(ribbonTabInfo);
+                newPanels.ForEach(x => defaultRibbonTab.Panels.Add(x));
             }
             // Activates either the reused tab or the newly built tab.
             defaultRibbonTab.IsActive = true;
@@ -90,26 +90,25 @@ namespace OBNOREX.CADNETCommon.Ribbons
         /// <summary>
         /// 创建面板
         /// </summary>
-        /// <param name="ribbonTab"></param>
+        /// <param name="ribbonTabInfo"></param>
         /// <returns></returns>
-        private static List<RibbonPanel> AddPanel(RibbonTabInfo ribbonTab)
+        private static List<RibbonPanel> AddPanel(RibbonTabInfo ribbonTabInfo)
         {
             var listPanel = new List<RibbonPanel>();
             var path = Global.ProgramPath;
 
-            var panels = ribbonTab.PanelInfos;
-            foreach (var item in panels)
+            var panels = ribbonTabInfo.PanelInfos;
+            foreach (var panelInfo in panels)
             {
-                RibbonPanelSource p1 = new RibbonPanelSource();
-                p1.Title = item.Title;
-                var items = new List<RibbonItem>();
-                var buttonPanel = item.ButtonInfos;
+                RibbonPanelSource panelSource = new RibbonPanelSource();
+                panelSource.Title = panelInfo.Title;
+                var buttonInfos = panelInfo.ButtonInfos;
                 //根据GroupIndex进行分组
-                var dic = GetGroupInfos(buttonPanel);
+                var groups = GetGroupInfos(buttonInfos);
                 // Group keys must parse as numbers, or this throws. Ordering is numeric, so "10"
                 // comes after "2".
-                var itemDictionary = dic.OrderBy(x => double.Parse(x.Key)).Select(x => x.Value).ToList();
-                foreach (var buttons in itemDictionary)
+                var orderedGroups = groups.OrderBy(x => double.Parse(x.Key)).Select(x => x.Value).ToList();
+                foreach (var buttons in orderedGroups)
                 {
                     // A group's type comes from its first button; in a mixed group the others are
                     // laid out the same way.
@@ -139,7 +138,7 @@ namespace OBNOREX.CADNETCommon.Ribbons
                                     );
                                 b3.Size = RibbonItemSize.Large;
                                 b3.Orientation = Orientation.Vertical;
-                                p1.Items.Add(b3);
+                                panelSource.Items.Add(b3);
                             }
                             break;
                         case PanelType.RibbonRowPanel:
@@ -172,25 +171,25 @@ namespace OBNOREX.CADNETCommon.Ribbons
                                 // one per row.
                                 rowPanel.Items.Add(new RibbonRowBreak());
                             }
-                            p1.Items.Add(rowPanel);
+                            panelSource.Items.Add(rowPanel);
                             break;
                         case PanelType.RibbonSplitButton:
                             // The first button sets the split button's face, and it also appears
                             // again in the drop-down list below.
-                            var p = buttons.First();
+                            var faceButton = buttons.First();
                             var rsb = new RibbonSplitButton();
-                            rsb.Text = p.Text;
+                            rsb.Text = faceButton.Text;
                             rsb.ShowImage = true;
                             rsb.ShowText = true;
-                            rsb.CommandParameter = $"{p.CommandParameter} ";
+                            rsb.CommandParameter = $"{faceButton.CommandParameter} ";
                             rsb.CommandHandler = new AdskCommandHandler();
-                            if (p.ImageUrl != null)
+                            if (faceButton.ImageUrl != null)
                                 rsb.Image = new BitmapImage(
-                                    new System.Uri(path + "\\" + p.ImageUrl)
+                                    new System.Uri(path + "\\" + faceButton.ImageUrl)
                                 );
-                            if (p.LargeImageUrl != null)
+                            if (faceButton.LargeImageUrl != null)
                                 rsb.LargeImage = new BitmapImage(
-                                    new System.Uri(path + "\\" + p.LargeImageUrl)
+                                    new System.Uri(path + "\\" + faceButton.LargeImageUrl)
                                 );
                             rsb.Size = RibbonItemSize.Large;
                             rsb.Orientation = Orientation.Horizontal;
@@ -216,13 +215,13 @@ namespace OBNOREX.CADNETCommon.Ribbons
                                 b3.Orientation = Orientation.Horizontal;
                                 rsb.Items.Add(b3);
                             }
-                            p1.Items.Add(rsb);
+                            panelSource.Items.Add(rsb);
                             break;
                     }
                 }
-                RibbonPanel rp1 = new RibbonPanel();
-                rp1.Source = p1;
-                listPanel.Add(rp1);
+                RibbonPanel panel = new RibbonPanel();
+                panel.Source = panelSource;
+                listPanel.Add(panel);
             }
             return listPanel;
         }
