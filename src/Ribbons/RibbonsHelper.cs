@@ -230,72 +230,72 @@ namespace OBNOREX.CADNETCommon.Ribbons
         /// 获取分组信息
         /// 用于RibbonRowPanel进行布局
         /// </summary>
-        /// <param name="panelInfos">菜单组</param>
+        /// <param name="buttonInfos">菜单组</param>
         /// <returns>Key为GroupIndex，Value为GroupIndex中具有相同PanelType的按钮集合</returns>
-        public static Dictionary<string, List<RibbonButtonData>> GetGroupInfos(List<RibbonButtonInfo> panelInfos)
+        public static Dictionary<string, List<RibbonButtonData>> GetGroupInfos(List<RibbonButtonInfo> buttonInfos)
         {
-            Dictionary<string, List<RibbonButtonData>> dic = new Dictionary<string, List<RibbonButtonData>>();
+            Dictionary<string, List<RibbonButtonData>> groups = new Dictionary<string, List<RibbonButtonData>>();
 
-            List<RibbonButtonData> dics = new List<RibbonButtonData>();
+            List<RibbonButtonData> buttons = new List<RibbonButtonData>();
 
-            foreach (var item in panelInfos)
+            foreach (var item in buttonInfos)
             {
                 // The three lists must be non-null; a panel XML that omits one of them makes Count
                 // throw.
                 if (item.RibbonButtons.Count != 0)
                 {
-                    foreach (var items in item.RibbonButtons)
+                    foreach (var button in item.RibbonButtons)
                     {
-                        items.PanelType = PanelType.RibbonButton;
-                        dics.Add(items);
+                        button.PanelType = PanelType.RibbonButton;
+                        buttons.Add(button);
                     }
                 }
                 if (item.RibbonRowPanels.Count != 0)
                 {
-                    foreach (var items in item.RibbonRowPanels)
+                    foreach (var button in item.RibbonRowPanels)
                     {
-                        items.PanelType = PanelType.RibbonRowPanel;
-                        dics.Add(items);
+                        button.PanelType = PanelType.RibbonRowPanel;
+                        buttons.Add(button);
                     }
                 }
                 if (item.RibbonSplitButtons.Count != 0)
                 {
-                    foreach (var items in item.RibbonSplitButtons)
+                    foreach (var button in item.RibbonSplitButtons)
                     {
-                        items.PanelType = PanelType.RibbonSplitButton;
-                        dics.Add(items);
+                        button.PanelType = PanelType.RibbonSplitButton;
+                        buttons.Add(button);
                     }
                 }
             }
 
-            var length = dics.Count;
+            var length = buttons.Count;
             for (int i = 0; i < length; i++)
             {
-                var item1 = dics[i];
-                var GroupIndex = item1.GroupIndex;
+                var item1 = buttons[i];
+                var groupIndex = item1.GroupIndex;
                 // Buttons without a GroupIndex are left out of every group and never shown.
-                if (GroupIndex == null)
+                if (groupIndex == null)
                     continue;
-                if (dic.ContainsKey(GroupIndex))
+                if (groups.ContainsKey(groupIndex))
                     continue;
 
-                List<RibbonButtonData> dicsList = new List<RibbonButtonData>();
+                List<RibbonButtonData> group = new List<RibbonButtonData>();
                 // A quadratic scan, but it keeps the original order inside each group.
                 for (int j = 0; j < length; j++)
                 {
-                    var item2 = dics[j];
-                    var GroupIndex2 = item2.GroupIndex;
-                    if (GroupIndex.Equals(GroupIndex2))
+                    var item2 = buttons[j];
+                    var groupIndex2 = item2.GroupIndex;
+                    if (groupIndex.Equals(groupIndex2))
                     {
-                        dicsList.Add(item2);
+                        group.Add(item2);
                     }
                 }
 
                 // Each key holds every button with that GroupIndex, of any type.
-                dic.Add(GroupIndex, dicsList);
+                groups.Add(groupIndex, group);
             }
 
-            return dic;
+            return groups;
         }
     }
 }
