@@ -44,8 +44,8 @@ namespace OBNOREX.CADNETCommon.ImageLibrary.BitmapLibrary
             Point3d max1 = max.GetExtendPoint(JtCADVector3d.BaseFirst45Vector, exDistance);
 
 
-            var view = Doc.Editor;
-            ViewTableRecord vr = view.GetCurrentView();
+            var editor = Doc.Editor;
+            ViewTableRecord vr = editor.GetCurrentView();
             ViewTableRecord vrec = new ViewTableRecord();
             // Math.Abs makes the size independent of which corner is which.
             vrec.Width = Math.Abs(min1.X - max1.X);
@@ -53,15 +53,15 @@ namespace OBNOREX.CADNETCommon.ImageLibrary.BitmapLibrary
             vrec.CenterPoint = new Point2d((min1.X + max1.X) / 2, (min1.Y + max1.Y) / 2);
             // The view frames the widened window and is then regenerated, so the capture shows
             // that region together with the guide lines.
-            view.SetCurrentView(vrec);
-            view.Regen();
+            editor.SetCurrentView(vrec);
+            editor.Regen();
             if (selectEnts != null)
                 selectEnts.SelectEntity();
             System.Windows.Size deviceSize = Doc.Window.DeviceIndependentSize;
             // The capture is sized from the window's device-independent size, and its pixel size
             // drives the crop below.
             using Bitmap bitmap = Doc.CapturePreviewImage(Convert.ToUInt32(deviceSize.Width), Convert.ToUInt32(deviceSize.Height));
-            view.SetCurrentView(vr);
+            editor.SetCurrentView(vr);
 
             double w = vrec.Width;
             double h = vrec.Height;
