@@ -60,7 +60,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// The part shared by two collinear lines, or by two arcs on one circle (the first part when
         /// they share two), running like c1; null when they share no more than precision.
         /// </summary>
-        public static T GetOverlappingCurve<T>(this T c1, T c2, double precision = 1, double precisionIsParallel = 0.0174532925199433) where T : Curve
+        public static T GetOverlappingCurve<T>(this T c1, T c2, double precision = 1, double precisionIsParallel = Math.PI / 180) where T : Curve
         {
             if (c1 is Line l1 && c2 is Line l2 && l1.IsCollinear(l2, precision, precisionIsParallel))
             {
