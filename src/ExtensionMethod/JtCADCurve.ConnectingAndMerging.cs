@@ -222,7 +222,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 connectedLines.AddRange(otherLine);
             }
 
-            var resLin = connectedLines.ToList().Cast<T>().ToList();
+            var resLin = connectedLines.Cast<T>().ToList();
             return resLin; 
         }
         #region 找到首尾连续的线段

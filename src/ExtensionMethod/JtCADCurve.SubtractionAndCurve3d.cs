@@ -38,7 +38,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             var bound2 = mergeDrawData.Bound2;
             var persion = mergeDrawData.Presion;
 
-            Curve firstCurve = (Curve)bound1.First();
+            Curve firstCurve = bound1.First();
             double baseH = GetEvaluate(firstCurve).Z;
 
             List<Curve> allSn = new List<Curve>();
@@ -510,7 +510,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
             // Requires at least one repair curve. Splitting is done at the start elevation of the
             // first repair curve.
-            var h = ((Curve)repairCurves[0]).StartPoint.Z;
+            var h = repairCurves[0].StartPoint.Z;
 
             SplitCurves(ref results, h, true);
             // After splitting, shared pieces appear once from each source. Duplicates are removed
