@@ -18,8 +18,6 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             RsDBTrans trans = RsDBTrans.Top;
 
-            List<T> poolLtx = new List<T>();
-
             #region 1、根据线条连续性和交叉度进行分组
 
             Dictionary<List<T>, string> keyValueList = new Dictionary<List<T>, string>();//用于对进行组合分组
@@ -80,8 +78,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     // Task.WaitAll rethrows faults as an AggregateException that is only gathered
                     // into Sb here, so reading Result on a faulted task throws again and leaves
                     // this method.
-                    MergeDrawData<T> result = tasks[i].Result;
-                    mdds2.Add(result);
+                    mdds2.Add(tasks[i].Result);
                 }
 
                 foreach (MergeDrawData<T> mdd in mdds2)
@@ -276,8 +273,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // Overlapping outlines gathered from different group pairs are merged again before
             // they are joined into loops.
             planBX = GetInterCurves(planBX, presion);
-            poolLtx = JtCADCollection.MergeCollection(planBX);
-            return poolLtx;
+            return JtCADCollection.MergeCollection(planBX);
             #endregion
         }
 

@@ -222,8 +222,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 connectedLines.AddRange(otherLine);
             }
 
-            var resLin = connectedLines.Cast<T>().ToList();
-            return resLin; 
+            return connectedLines.Cast<T>().ToList();
         }
         #region 找到首尾连续的线段
         /// <summary>
@@ -485,8 +484,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 // the groups were formed.
                 for (int m = 0; m < count; m++)
                 {
-                    var mem = thread[m].Result;
-                    ResIfnos.Add(mem);
+                    ResIfnos.Add(thread[m].Result);
                 }
                 #endregion
 

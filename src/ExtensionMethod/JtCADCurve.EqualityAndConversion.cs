@@ -46,13 +46,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 Point3d centerPoint1 = arc1.Center;
                 Point3d centerPoint2 = arc2.Center;
 
-                bool isRetun = false;
                 // The centre check always uses a tolerance of 1, whatever presion is passed in;
                 // presion only affects the end points.
                 if (!centerPoint1.IsEqual(centerPoint2, 1))
                 {
-                    isRetun = false;
-                    return isRetun;
+                    return false;
                 }
 
                 // Radii are rounded to five decimals and compared exactly, so 2.000004 and
@@ -62,8 +60,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
                 if (!radius1.Equals(radius2))
                 {
-                    isRetun = false;
-                    return isRetun;
+                    return false;
                 }
 
                 // The end points must match, in either order, so an arc covering only part of
@@ -71,8 +68,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 if (!((arc1.StartPoint.IsEqual(arc2.StartPoint, presion) && arc1.EndPoint.IsEqual(arc2.EndPoint, presion)) ||
                     arc1.StartPoint.IsEqual(arc2.EndPoint, presion) && arc2.StartPoint.IsEqual(arc1.EndPoint, presion)))
                 {
-                    isRetun = false;
-                    return isRetun;
+                    return false;
                 }
 
                 // Only points sampled strictly inside each arc are compared, so two arcs sharing a
@@ -95,8 +91,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     if (item.IsEqual(point3d1, 1))
                     {
-                        isRetun = true;
-                        return isRetun;
+                        return true;
                     }
                 }
             }

@@ -90,8 +90,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             List<T> resultList = new List<T>();
             foreach (var line in lines)
             {
-                T tempLine = line.Copy();
-                resultList.Add(tempLine);
+                resultList.Add(line.Copy());
             }
             return resultList;
         }
@@ -109,8 +108,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 newCurves.Add(curve.UniteZ(value));
             }
 
-            var result = newCurves.Where(x => x != null).ToList();
-            return result;
+            return newCurves.Where(x => x != null).ToList();
         }
 
         /// <summary>

@@ -74,7 +74,6 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns></returns>
         public static double GetCalculateArea(List<Curve> curves)
         {
-            double area = 0;
             RsDBTrans CityPipe = RsDBTrans.Top;
             // The curves must be ordered end to end before their shared corners are read.
             // Otherwise the points would not follow the outline and the shoelace sum would be
@@ -139,8 +138,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // result does not depend on whether the points run clockwise or counter-clockwise.
             // Unit square (0,0),(1,0),(1,1),(0,1): sumU = 0+1+1+0 = 2, sumD = 0+0+0+0 = 0, area =
             // 0.5 * |2 - 0| = 1.
-            area = 0.5 * Math.Abs(sumU - sumD);
-            return area;
+            return 0.5 * Math.Abs(sumU - sumD);
         }
 
         /// <summary>
@@ -348,8 +346,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 regionCloseSelectInfo.AllCurves = allCurves;
                 regionCloseSelectInfo.Resv = resv;
                 regionCloseSelectInfo.CloseCurves = closeCurves;
-                regionCloseSelectInfo = GetRegion(regionCloseSelectInfo);
-                return regionCloseSelectInfo;
+                return GetRegion(regionCloseSelectInfo);
             }
         }
 

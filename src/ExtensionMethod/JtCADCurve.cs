@@ -556,8 +556,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             Point3d p4 = new Point3d(maxX, minY, zindex);
             // The centre is the midpoint of the p1 to p2 diagonal, e.g. (5,2) for the box above.
             Point3d pm = p1.GetEvPoint(p2);
-            CADExtents cADExtents = new CADExtents(p1, p2, pm, p3, p4);
-            return cADExtents;
+            return new CADExtents(p1, p2, pm, p3, p4);
         } 
         #endregion
 
