@@ -47,7 +47,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     // loop variable.
                     thread[index] = (Task.Factory.StartNew(() =>
                     {
-                        return DoSomework(threadNews[index]);
+                        return GetSplitPoints(threadNews[index]);
                     }));
                 }
                 Task[] waits = thread;
@@ -118,12 +118,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 }
             }
         }
-        static List<Point3d> DoSomework(ThreadNewConnectMembers info)
+        static List<Point3d> GetSplitPoints(ThreadNewConnectMembers info)
         {
             List<Point3d> pts = new List<Point3d>();
             // The lock means only one task at a time runs the intersection, so the tasks started
             // by the caller run one after another.
-            lock (Lock_Object)
+            lock (Lock_Split)
             {
                 //找交点
                 #region 交线批量操作
@@ -521,7 +521,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         static CurveMergeInfo MergeCurveThread(CurveMergeInfo curveMergeInfo, bool endpointMerge)
         {
             CurveMergeInfo mergeInfo = null;
-            lock (Lock_Info11)
+            lock (Lock_Merge)
             {
                 List<Curve> curves = curveMergeInfo.Curves.ToList();
                 double persion = curveMergeInfo.Persion;

@@ -607,7 +607,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 var isBaseLine = false;
                                 var baseCenterPoint = tempjLine.GetEvaluate();
                                 // 2000 is a fixed distance in drawing units. Lines farther apart
-                                // than this are only paired when GetNearColumnWallInfos confirms
+                                // than this are only paired when AreBoxesNear confirms
                                 // that their boxes overlap.
                                 if (baseCenterPoint.GetProject(tempiLine).DistanceTo(baseCenterPoint) < 2000)
                                 {
@@ -615,7 +615,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 }
                                 else
                                 {
-                                    isBaseLine = GetNearColumnWallInfos(tempiStartP, tempiEndP, tempjStartP, tempjEndP);
+                                    isBaseLine = AreBoxesNear(tempiStartP, tempiEndP, tempjStartP, tempjEndP);
                                 }
 
                                 if (!isBaseLine)
@@ -806,7 +806,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// both directions, so the result does not depend on which segment is passed as base and
         /// which as check.
         /// </summary>
-        private static bool GetNearColumnWallInfos(Point3d baseP1, Point3d baseP2, Point3d checkP1, Point3d checkP2)
+        private static bool AreBoxesNear(Point3d baseP1, Point3d baseP2, Point3d checkP1, Point3d checkP2)
         {
             // Each min/max pair is put in order first, so the tests below hold whatever the
             // direction of the segment.

@@ -287,7 +287,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             // The lock is held across the recursion. This is possible because a lock in .NET may
             // be re-entered by the same thread.
-            lock (Lock_Info)
+            lock (Lock_Region)
             {
                 Curve curve = regionCloseSelectInfo.BaseCurve;
                 Point3d basePoint = regionCloseSelectInfo.StartPoint;
