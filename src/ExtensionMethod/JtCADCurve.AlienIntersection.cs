@@ -152,7 +152,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         }
                     }
 
-                    bool flag = false;
+                    bool hasCrossing = false;
                     // Checks whether any two leftover intersection pieces still cross one another,
                     // which decides how the leftovers are resolved below.
                     foreach (List<T> rx1 in resultX1)//判断出剩于线与相交线有交线 
@@ -160,19 +160,19 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         foreach (List<T> rx2 in resultX1)
                         {
                             // IsEqual skips comparing a piece with itself; the first crossing pair
-                            // found is enough to set flag.
+                            // found is enough to set hasCrossing.
                             if (IsEqual(rx1, rx2)) continue;
                             List<T> interrx = GetAlienIntersMain(rx1, rx2, presion);
                             if (interrx.Count != 0)
                             {
-                                flag = true;
+                                hasCrossing = true;
                                 break;
                             }
                         }
-                        if (flag) break;
+                        if (hasCrossing) break;
                     }
 
-                    if (!flag)
+                    if (!hasCrossing)
                     {
                         // With no crossing among the leftovers, the subtraction results are merged
                         // and only merged sets lying in both input sets are kept.
@@ -252,15 +252,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     {
                         if (BD.Value.Equals(item.Value)) continue;
 
-                        bool f3 = IsContains(bound1, BD.Key, presion);
-                        if (f3 && IsContains(bounds1, BD.Key, presion) && IsContains(bounds2, BD.Key, presion))
+                        bool containsOther = IsContains(bound1, BD.Key, presion);
+                        if (containsOther && IsContains(bounds1, BD.Key, presion) && IsContains(bounds2, BD.Key, presion))
                         {
                             planBX.Add(BD.Key);
                         }
                         else
                         {
-                            bool f6 = IsContains(BD.Key, bound1, presion);
-                            if (f6 && IsContains(bounds1, bound1, presion) && IsContains(bounds2, bound1, presion))
+                            bool isContained = IsContains(BD.Key, bound1, presion);
+                            if (isContained && IsContains(bounds1, bound1, presion) && IsContains(bounds2, bound1, presion))
                             {
                                 planBX.Add(bound1);
                             }
@@ -480,7 +480,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 List<List<Curve>> bg4 = CombinationGrouping(listDrawCurve, presion);
 
-                bool lineFortrue = true;
+                bool isAllSorted = true;
 
                 for (int i = 0; i < bg4.Count; i++)
                 {
@@ -495,14 +495,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     // dropped and an empty list is returned.
                     if (!isSorting)
                     {
-                        lineFortrue = false;
+                        isAllSorted = false;
                     }
                     bg4[i] = bound;
                 }
 
                 List<Curve> resdraw = JtCADCollection.MergeCollection(bg4);
 
-                if (lineFortrue)
+                if (isAllSorted)
                 {
                     return resdraw.Cast<T>().ToList();
                 }

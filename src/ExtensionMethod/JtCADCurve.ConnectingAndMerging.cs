@@ -408,7 +408,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 List<T> duplicateLinesTemp = new List<T>();//类型异常暂时归属于这里
                 List<Curve> duplicateLinesTemp2 = new List<Curve>();//空间曲线寻找数据源
                 List<CurveMergeInfo> CurveMergeInfos = new List<CurveMergeInfo>();
-                List<CurveMergeInfo> ResIfnos = new List<CurveMergeInfo>();
+                List<CurveMergeInfo> mergedInfos = new List<CurveMergeInfo>();
 
                 #region 直线分类
                 foreach (T item in duplicateLines)
@@ -464,7 +464,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 }
                 #endregion
                 #region 多组曲线合并操作
-                ResIfnos = new List<CurveMergeInfo>();
+                mergedInfos = new List<CurveMergeInfo>();
                 int count = CurveMergeInfos.Count;
                 // One task is started per group. MergeCurveThread takes a shared lock, so the
                 // merges still run one group at a time.
@@ -484,12 +484,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 // the groups were formed.
                 for (int m = 0; m < count; m++)
                 {
-                    ResIfnos.Add(thread[m].Result);
+                    mergedInfos.Add(thread[m].Result);
                 }
                 #endregion
 
                 List<Curve> curves = new List<Curve>();
-                foreach (var item in ResIfnos)
+                foreach (var item in mergedInfos)
                 {
                     //所有的重合线组装结果
                     curves.AddRange(item.MergedCurves);

@@ -225,16 +225,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 foreach (var item1 in cs1)
                 {
-                    bool sr = false;
+                    bool isMatched = false;
                     foreach (var item2 in cs2)
                     {
                         if (item1.IsEqual(item2, presion))
                         {
-                            sr = true;
+                            isMatched = true;
                             break;
                         }
                     }
-                    if (!sr)
+                    if (!isMatched)
                     {
                         return false;
                     }
@@ -292,8 +292,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 var startPoint = line.StartPoint;
                 var endPoint = line.EndPoint;
 
-                bool sign1 = false;
-                bool sign2 = false;
+                bool isStartLinked = false;
+                bool isEndLinked = false;
 
                 foreach (var item in lines)
                 {
@@ -314,16 +314,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     if (startPoint.IsEqual(startPoint1, precision)
                         || startPoint.IsEqual(endPoint1, precision))
                     {
-                        sign1 = true;
+                        isStartLinked = true;
                     }
 
                     if (endPoint.IsEqual(startPoint1, precision)
                         || endPoint.IsEqual(endPoint1, precision))
                     {
-                        sign2 = true;
+                        isEndLinked = true;
                     }
                 }
-                if (false == (sign1 && sign2))
+                if (false == (isStartLinked && isEndLinked))
                 {
                     return false;
                 }
@@ -622,14 +622,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
 
             Polyline pls = new Polyline();
-            int newConnt = 0;
+            int vertexIndex = 0;
             foreach (var item in topLines)
             {
                 // Bulge = tan(sweep/4). For a 90° sweep that is tan(22.5°) ≈ 0.414, and a negative
                 // sweep gives a clockwise segment. Dictionary order matches insertion order here
                 // because entries are only ever added.
-                pls.AddVertexAt(newConnt, item.Key.ToPoint2d(), Math.Tan(item.Value.AngleToRadian() / 4), 0, 0);
-                newConnt++;
+                pls.AddVertexAt(vertexIndex, item.Key.ToPoint2d(), Math.Tan(item.Value.AngleToRadian() / 4), 0, 0);
+                vertexIndex++;
             }
             return pls;
         }
@@ -644,8 +644,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             double startAngle = arc1.StartAngle.RadianToAngle();
             double endAngle = arc1.EndAngle.RadianToAngle();
             double arcAngle = 0;
-            Point3d pl2EndPoint = JtCADPoint.VaildPoint3d;
-            JtCADCurve.ArcConectInfo currentArc = null;
+            Point3d farEnd = JtCADPoint.VaildPoint3d;
+            JtCADCurve.ArcConectInfo nextInfo = null;
             // If conectEnd matches neither end, the sweep stays 0 and the next point is the
             // invalid sentinel point. The last Add then stores that point.
             if (conectEnd.IsEqual(startInfo.StartPoint))
@@ -655,8 +655,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 else
                     arcAngle = 360 - startAngle + endAngle;
 
-                pl2EndPoint = startInfo.EndPoint;
-                currentArc = startInfo.EndConectInfo;
+                farEnd = startInfo.EndPoint;
+                nextInfo = startInfo.EndConectInfo;
             }
             else if (conectEnd.IsEqual(startInfo.EndPoint))
             {
@@ -665,17 +665,17 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 else
                     arcAngle = -(360 - startAngle + endAngle);
 
-                pl2EndPoint = startInfo.StartPoint;
-                currentArc = startInfo.StartConectInfo;
+                farEnd = startInfo.StartPoint;
+                nextInfo = startInfo.StartConectInfo;
             }
 
             // Dictionary.Add throws if a point repeats, for example when a chain of arcs loops
             // back on itself.
             arcEndByAngle.Add(conectEnd, arcAngle);
-            if (currentArc != null)
-                arcEndByAngle.GetArcPolyLineVertex(pl2EndPoint, currentArc);
+            if (nextInfo != null)
+                arcEndByAngle.GetArcPolyLineVertex(farEnd, nextInfo);
             else
-                arcEndByAngle.Add(pl2EndPoint, 0);
+                arcEndByAngle.Add(farEnd, 0);
         }
     }
 }

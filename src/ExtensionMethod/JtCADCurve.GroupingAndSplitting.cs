@@ -163,8 +163,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 n -= tempCurves.Count;
             }
 
-            Dictionary<string, List<T>> lineCodeTodtsLine = new Dictionary<string, List<T>>();
-            Dictionary<string, List<Point3d>> lineCodeTodtsPnts = new Dictionary<string, List<Point3d>>();
+            Dictionary<string, List<T>> lineCodeToLines = new Dictionary<string, List<T>>();
+            Dictionary<string, List<Point3d>> lineCodeToPoints = new Dictionary<string, List<Point3d>>();
             foreach (List<T> tempLines in listRes)
             {
                 // Each chain gets a random key that exists only inside this call, so that
@@ -188,18 +188,18 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     }
                 }
 
-                lineCodeTodtsLine.Add(lineCode, tempLines);
-                lineCodeTodtsPnts.Add(lineCode, tempPnts);
+                lineCodeToLines.Add(lineCode, tempLines);
+                lineCodeToPoints.Add(lineCode, tempPnts);
             }
 
             List<String> lineCodeToUnIntersection = new List<string>();
             List<List<String>> lineCodeToIntersection = new List<List<string>>();
-            foreach (var lineCodeAndPnts in lineCodeTodtsPnts)
+            foreach (var lineCodeAndPnts in lineCodeToPoints)
             {
                 string lineCode1 = lineCodeAndPnts.Key;
                 List<Point3d> line1Pnts = lineCodeAndPnts.Value;
-                bool isNoIntersection = false;
-                foreach (var compareLineCodeAndPnts in lineCodeTodtsPnts)
+                bool hasIntersection = false;
+                foreach (var compareLineCodeAndPnts in lineCodeToPoints)
                 {
                     string compareLineCode1 = compareLineCodeAndPnts.Key;
                     List<Point3d> compareLine1Pnts = compareLineCodeAndPnts.Value;
@@ -212,7 +212,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                             ((tempCode[1].Equals(lineCode1) && tempCode[0].Equals(compareLineCode1))))
                         {
                             isRepeat = true;
-                            isNoIntersection = true;
+                            hasIntersection = true;
                             break;
                         }
                     }
@@ -234,11 +234,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         tempCons.Add(lineCode1);
                         tempCons.Add(compareLineCode1);
                         lineCodeToIntersection.Add(tempCons);
-                        isNoIntersection = true;
+                        hasIntersection = true;
                     }
                 }
 
-                if (!isNoIntersection)
+                if (!hasIntersection)
                 {
                     lineCodeToUnIntersection.Add(lineCode1);
                 }
@@ -367,14 +367,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 List<T> tempResultLine = new List<T>();
                 foreach (string lineCode in codes)
                 {
-                    tempResultLine.AddRange(lineCodeTodtsLine[lineCode]);
+                    tempResultLine.AddRange(lineCodeToLines[lineCode]);
                 }
                 resultList.Add(tempResultLine);
             }
 
             foreach (string lineCode in lineCodeToUnIntersection)
             {
-                resultList.Add(lineCodeTodtsLine[lineCode]);
+                resultList.Add(lineCodeToLines[lineCode]);
             }
 
             return resultList;
@@ -596,9 +596,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         // unit.
                         if (tempj is Line tempjLine && tempi is Line tempiLine)
                         {
-                            var tempjLineVertor = tempjLine.Direction();
-                            var tempiLineVertor = tempiLine.Direction();
-                            if (tempjLineVertor.IsVectorsEqual(tempiLineVertor, false))
+                            var tempjLineVector = tempjLine.Direction();
+                            var tempiLineVector = tempiLine.Direction();
+                            if (tempjLineVector.IsVectorsEqual(tempiLineVector, false))
                             {
                                 continue;
                             }
@@ -639,26 +639,26 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 tempjCenter = tempjCircle.Center;
                             }
 
-                            double temoiRadius = 0;
-                            Point3d temoiCenter = JtCADPoint.VaildPoint3d;
+                            double tempiRadius = 0;
+                            Point3d tempiCenter = JtCADPoint.VaildPoint3d;
                             if (tempi is Arc tempiArc)
                             {
-                                temoiRadius = tempiArc.Radius;
-                                temoiCenter = tempiArc.Center;
+                                tempiRadius = tempiArc.Radius;
+                                tempiCenter = tempiArc.Center;
                             }
                             else if (tempi is Circle tempiCircle)
                             {
-                                temoiRadius = tempiCircle.Radius;
-                                temoiCenter = tempiCircle.Center;
+                                tempiRadius = tempiCircle.Radius;
+                                tempiCenter = tempiCircle.Center;
                             }
 
                             // Two circles or arcs can only meet when the distance between their
                             // centres is no more than the sum of their radii. Example: radii 3 and
                             // 4 with centres 8 apart gives 8 > 7, so the pair is skipped. Arc
                             // pairs that pass this test can still have no common point.
-                            var radins = tempjRadius + temoiRadius;
-                            var distance = tempjCenter.DistanceTo(temoiCenter);
-                            if (distance > radins)
+                            var radiusSum = tempjRadius + tempiRadius;
+                            var distance = tempjCenter.DistanceTo(tempiCenter);
+                            if (distance > radiusSum)
                             {
                                 continue;
                             }

@@ -74,7 +74,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns></returns>
         public static double GetCalculateArea(List<Curve> curves)
         {
-            RsDBTrans CityPipe = RsDBTrans.Top;
+            RsDBTrans trans = RsDBTrans.Top;
             // The curves must be ordered end to end before their shared corners are read.
             // Otherwise the points would not follow the outline and the shoelace sum would be
             // meaningless.

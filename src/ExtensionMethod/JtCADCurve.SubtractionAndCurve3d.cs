@@ -33,7 +33,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // Every input curve is copied and flattened to one elevation, baseH, before any test.
             // The elevation is the Z of the first curve's evaluated point. This makes curves at
             // different heights meet in the intersection and containment tests.
-            RsDBTrans vector3D = RsDBTrans.Top;
+            RsDBTrans trans = RsDBTrans.Top;
             var bound1 = mergeDrawData.Bound1;
             var bound2 = mergeDrawData.Bound2;
             var persion = mergeDrawData.Presion;
@@ -215,10 +215,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     var group = groups[i];
                     Merge(ref group, persion);
-                    var isTrue = group.LineGroupSorting(null, persion, false);
+                    var isSorted = group.LineGroupSorting(null, persion, false);
                     // A single group that cannot be sorted into a chain makes the whole result
                     // empty, not partial.
-                    if (!isTrue)
+                    if (!isSorted)
                     {
                         isOK = false;
                     }

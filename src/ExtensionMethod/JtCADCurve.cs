@@ -291,9 +291,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // The line is moved to the Z of the first curve's midpoint before testing; an empty
             // lines list throws here.
             line = line.UniteZ(lines.FirstOrDefault().GetEvaluate().Z);
-            foreach (T ltem in lines)
+            foreach (T curve in lines)
             {
-                Curve cp2 = ltem;
+                Curve cp2 = curve;
                 var ps = line.GetInstersectPoints(cp2, isMakeUnBound, makeLength, isSetPlane).ToList();
                 if (ps.Count != 0)
                 {
@@ -326,9 +326,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             lines1.UniteZ(lines.FirstOrDefault().GetEvaluate().Z);
             foreach (T line in lines)
             {
-                foreach (T ltem in lines1)
+                foreach (T curve in lines1)
                 {
-                    var ps = ltem.GetInstersectPoints(line, isMakeUnBound, makeLength, isSetPlane).ToList();
+                    var ps = curve.GetInstersectPoints(line, isMakeUnBound, makeLength, isSetPlane).ToList();
                     if (ps.Count != 0)
                     {
                         vpoint.AddRange(ps);
