@@ -157,24 +157,24 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <summary>
         /// 叠层和断点曲线处理
         /// </summary>
-        public static List<T> FindConnectCurveTwoWay<T>(this T rvtCurve, List<T> rvtCurves, double presion = 1, bool isCloseRvtCurves = false) where T : Curve
+        public static List<T> FindConnectCurveTwoWay<T>(this T startCurve, List<T> allCurves, double presion = 1, bool isCloseCurves = false) where T : Curve
         {
             List<Curve> connectedLines = new List<Curve>();
             List<Curve> curves = new List<Curve>();
             //叠线
-            foreach (T curveParam in rvtCurves)
+            foreach (T curveParam in allCurves)
             {
                 // Candidates equal to the seed, or overlapping it, are left out. This keeps
                 // stacked duplicate geometry out of the chain.
-                if (!curveParam.IsEqual(rvtCurve) && curveParam.GetOverlappingCurve(rvtCurve) is null)
+                if (!curveParam.IsEqual(startCurve) && curveParam.GetOverlappingCurve(startCurve) is null)
                 {
                     curves.Add(curveParam);
                 }
             }
             // The first pass walks from the seed's start point. The second pass further down walks
             // from its end point.
-            var lines = rvtCurve.FindConnectCurve(true, curves, presion).Cast<Curve>().ToList();
-            if (isCloseRvtCurves)
+            var lines = startCurve.FindConnectCurve(true, curves, presion).Cast<Curve>().ToList();
+            if (isCloseCurves)
             {
                 foreach (var line in lines)
                 {
@@ -190,7 +190,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         }
                     }
                 }
-                List<Curve> tempLines = new List<Curve>() { rvtCurve };
+                List<Curve> tempLines = new List<Curve>() { startCurve };
                 tempLines.AddRange(lines);
                 // In closed mode a chain is kept only if LineGroupSorting accepts the seed plus
                 // that chain, tested with a fixed 0.1 tolerance instead of presion.
@@ -207,10 +207,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 connectedLines.AddRange(lines);
             }
             //断点
-            var otherLine = rvtCurve.FindConnectCurve(false, curves, presion).Cast<Curve>().ToList();
-            if (isCloseRvtCurves)
+            var otherLine = startCurve.FindConnectCurve(false, curves, presion).Cast<Curve>().ToList();
+            if (isCloseCurves)
             {
-                List<Curve> tempLines = new List<Curve>() { rvtCurve };
+                List<Curve> tempLines = new List<Curve>() { startCurve };
                 tempLines.AddRange(otherLine);
                 if (LineGroupSorting(tempLines, null, 0.1, false))
                 {
@@ -228,18 +228,18 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <summary>
         /// 找到首尾连续的线段 allLines
         /// </summary>
-        public static List<T> FindConnectCurve<T>(this T rvtCurve, bool direction, List<T> rvtCurves, double presion = 1) where T : Curve
+        public static List<T> FindConnectCurve<T>(this T startCurve, bool direction, List<T> allCurves, double presion = 1) where T : Curve
         {
             List<T> lins = new List<T>();
             List<int> ids = new List<int>();
-            Point3d startPt = rvtCurve.StartPoint;
-            Point3d endPt = rvtCurve.EndPoint;
+            Point3d startPt = startCurve.StartPoint;
+            Point3d endPt = startCurve.EndPoint;
             // With direction false the ends are swapped. The walk then starts at EndPoint and
             // stops when it comes back to StartPoint.
             if (!direction)
             {
-                startPt = rvtCurve.EndPoint;
-                endPt = rvtCurve.StartPoint;
+                startPt = startCurve.EndPoint;
+                endPt = startCurve.StartPoint;
             }
             // Each pass scans the pool until one curve touches the current free end within
             // presion. That curve's far end becomes the new free end, and the scan starts over.
@@ -247,12 +247,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 int count = 0;
                 bool isFind = false;
-                foreach (var item in rvtCurves)
+                foreach (var item in allCurves)
                 {
                     count += 1;
                     // Curves are identified by hash code. The seed and any curve already in the
                     // chain are never added twice.
-                    if (rvtCurve.GetHashCode() == item.GetHashCode())
+                    if (startCurve.GetHashCode() == item.GetHashCode())
                     {
                         continue;
                     }
@@ -265,7 +265,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         lins.Add(item);
                         ids.Add(item.GetHashCode());
                         startPt = item.EndPoint;
-                        // count is reset after every match. It reaches rvtCurves.Count only when a
+                        // count is reset after every match. It reaches allCurves.Count only when a
                         // whole pass finds nothing, and that ends the walk.
                         count = 0;
                         //找到整体线头部分
@@ -299,7 +299,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 }
                 // The loop also stops once no unused curve touches the free end. In that case lins
                 // holds an open chain, and it is empty if nothing connected.
-                if (count == rvtCurves.Count)
+                if (count == allCurves.Count)
                 {
                     break;
                 }
