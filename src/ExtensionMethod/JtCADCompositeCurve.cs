@@ -92,27 +92,27 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             for (int i = 0; i < pars.Count - 1; i++)
             {
                 List<Curve3d> cs = new List<Curve3d>();
-                var cp_s_sn = (CompositeParameter)c3d.GlobalToLocalParameter(pars[i]);
-                var cp_e_sn = (CompositeParameter)c3d.GlobalToLocalParameter(pars[i + 1]);
+                var startParam = (CompositeParameter)c3d.GlobalToLocalParameter(pars[i]);
+                var endParam = (CompositeParameter)c3d.GlobalToLocalParameter(pars[i + 1]);
                 // A piece inside one segment is a single subcurve. Otherwise it takes the tail of
                 // the start segment, clones of whole middle segments and the head of the end
                 // segment.
-                if (cp_s_sn.SegmentIndex == cp_e_sn.SegmentIndex)
+                if (startParam.SegmentIndex == endParam.SegmentIndex)
                 {
-                    cs.Add(member[cp_s_sn.SegmentIndex].GetSubCurve(cp_s_sn.LocalParameter, cp_e_sn.LocalParameter));
+                    cs.Add(member[startParam.SegmentIndex].GetSubCurve(startParam.LocalParameter, endParam.LocalParameter));
                 }
                 else
                 {
-                    interval = member[cp_s_sn.SegmentIndex].GetInterval();
-                    cs.Add(member[cp_s_sn.SegmentIndex].GetSubCurve(cp_s_sn.LocalParameter, interval.UpperBound));
+                    interval = member[startParam.SegmentIndex].GetInterval();
+                    cs.Add(member[startParam.SegmentIndex].GetSubCurve(startParam.LocalParameter, interval.UpperBound));
 
-                    for (int k = cp_s_sn.SegmentIndex + 1; k < cp_e_sn.SegmentIndex; k++)
+                    for (int k = startParam.SegmentIndex + 1; k < endParam.SegmentIndex; k++)
                     {
                         cs.Add((Curve3d)member[k].Clone());
                     }
 
-                    interval = member[cp_e_sn.SegmentIndex].GetInterval();
-                    cs.Add(member[cp_e_sn.SegmentIndex].GetSubCurve(interval.LowerBound, cp_e_sn.LocalParameter));
+                    interval = member[endParam.SegmentIndex].GetInterval();
+                    cs.Add(member[endParam.SegmentIndex].GetSubCurve(interval.LowerBound, endParam.LocalParameter));
                 }
 
                 ccs.Add(new CompositeCurve3d(cs.ToArray()));
@@ -151,19 +151,19 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
             else
             {
-                bool bNurb_Ellip = false;
+                bool hasNurbOrEllipse = false;
                 foreach (var cv in cv3ds)
                 {
                     if (cv is NurbCurve3d || cv is EllipticalArc3d)
                     {
-                        bNurb_Ellip = true;
+                        hasNurbOrEllipse = true;
                         break;
                     }
                 }
 
                 // One NURBS or elliptical member makes every member join as NURBS; otherwise lines
                 // and circular arcs become a polyline.
-                if (bNurb_Ellip)
+                if (hasNurbOrEllipse)
                 {
                     var ncv = cv3ds[0].ToNurbCurve3d();
                     for (int i = 1; i < cv3ds.Length; i++)

@@ -18,15 +18,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             Spline sp;
             if (nc3d.HasFitData)
             {
-                NurbCurve3dFitData temcurve3dfitdata = nc3d.FitData;
-                if (temcurve3dfitdata.TangentsExist)
+                NurbCurve3dFitData fitData = nc3d.FitData;
+                if (fitData.TangentsExist)
                 {
                     // End tangents are passed only when the fit data holds them.
-                    sp = new Spline(temcurve3dfitdata.FitPoints, temcurve3dfitdata.StartTangent, temcurve3dfitdata.EndTangent, nc3d.Order, temcurve3dfitdata.FitTolerance.EqualPoint);
+                    sp = new Spline(fitData.FitPoints, fitData.StartTangent, fitData.EndTangent, nc3d.Order, fitData.FitTolerance.EqualPoint);
                 }
                 else
                 {
-                    sp = new Spline(temcurve3dfitdata.FitPoints, nc3d.Order, temcurve3dfitdata.FitTolerance.EqualPoint);
+                    sp = new Spline(fitData.FitPoints, nc3d.Order, fitData.FitTolerance.EqualPoint);
                 }
             }
 
@@ -34,12 +34,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 // Knots are copied into a DoubleCollection because the Spline constructor takes
                 // that type.
-                DoubleCollection dc = new DoubleCollection();
-                foreach (double da in nc3d.Knots)
-                    dc.Add(da);
-                NurbCurve3dData state = nc3d.DefinitionData;
+                DoubleCollection knots = new DoubleCollection();
+                foreach (double knot in nc3d.Knots)
+                    knots.Add(knot);
+                NurbCurve3dData definition = nc3d.DefinitionData;
                 // Closedness is read from the curve itself rather than the definition data.
-                sp = new Spline(state.Degree, state.Rational, nc3d.IsClosed(), state.Periodic, state.ControlPoints, dc, state.Weights, Tolerance.Global.EqualPoint, state.Knots.Tolerance);
+                sp = new Spline(definition.Degree, definition.Rational, nc3d.IsClosed(), definition.Periodic, definition.ControlPoints, knots, definition.Weights, Tolerance.Global.EqualPoint, definition.Knots.Tolerance);
 
             }
             return sp;
