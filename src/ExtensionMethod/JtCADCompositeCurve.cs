@@ -92,8 +92,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             for (int i = 0; i < pars.Count - 1; i++)
             {
                 List<Curve3d> cs = new List<Curve3d>();
-                var startParam = (CompositeParameter)c3d.GlobalToLocalParameter(pars[i]);
-                var endParam = (CompositeParameter)c3d.GlobalToLocalParameter(pars[i + 1]);
+                var startParam = c3d.GlobalToLocalParameter(pars[i]);
+                var endParam = c3d.GlobalToLocalParameter(pars[i + 1]);
                 // A piece inside one segment is a single subcurve. Otherwise it takes the tail of
                 // the start segment, clones of whole middle segments and the head of the end
                 // segment.
