@@ -202,18 +202,18 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                     // j, so i is removed from j and i is dropped.
                                     if (IsEqual(interr, resultX1[i]))
                                     {
-                                        List<T> re3 = GetReferSubtraction(resultX1[j], resultX1[i]);
-                                        List<List<T>> rrr = CombinationGrouping(CopyCurves(re3), presion);
+                                        List<T> remainder = GetReferSubtraction(resultX1[j], resultX1[i]);
+                                        List<List<T>> parts = CombinationGrouping(CopyCurves(remainder), presion);
                                         #region 结果是分割交集
                                         // The first regrouped part replaces the slot and the rest
                                         // are appended, so later passes see them, because count3
                                         // was fixed before the loop began. When nothing is left,
                                         // as for two equal pieces, the slot is nulled.
-                                        for (int r = 1; r < rrr.Count; r++)
+                                        for (int r = 1; r < parts.Count; r++)
                                         {
-                                            resultX1.Add(rrr[r]);
+                                            resultX1.Add(parts[r]);
                                         }
-                                        resultX1[j] = rrr.FirstOrDefault();
+                                        resultX1[j] = parts.FirstOrDefault();
                                         // Nulled slots are skipped by both loops and removed once
                                         // the passes finish.
                                         resultX1[i] = null;
@@ -224,15 +224,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                     }
                                     else
                                     {
-                                        List<T> re3 = GetReferSubtraction(resultX1[i], resultX1[j]);
+                                        List<T> remainder = GetReferSubtraction(resultX1[i], resultX1[j]);
 
-                                        List<List<T>> rrr = CombinationGrouping(CopyCurves(re3), presion);
+                                        List<List<T>> parts = CombinationGrouping(CopyCurves(remainder), presion);
                                         #region 结果是分割交集
-                                        for (int r = 1; r < rrr.Count; r++)
+                                        for (int r = 1; r < parts.Count; r++)
                                         {
-                                            resultX1.Add(rrr[r]);
+                                            resultX1.Add(parts[r]);
                                         }
-                                        resultX1[i] = rrr.FirstOrDefault();
+                                        resultX1[i] = parts.FirstOrDefault();
                                         resultX1[j] = null;
                                         #endregion
                                     }
