@@ -18,8 +18,6 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             RsDBTrans trans = RsDBTrans.Top;
 
-            List<T> poolLtx = new List<T>();
-
             #region 1、根据线条连续性和交叉度进行分组
 
             Dictionary<List<T>, string> keyValueList = new Dictionary<List<T>, string>();//用于对进行组合分组
@@ -80,8 +78,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     // Task.WaitAll rethrows faults as an AggregateException that is only gathered
                     // into Sb here, so reading Result on a faulted task throws again and leaves
                     // this method.
-                    MergeDrawData<T> result = tasks[i].Result;
-                    mdds2.Add(result);
+                    mdds2.Add(tasks[i].Result);
                 }
 
                 foreach (MergeDrawData<T> mdd in mdds2)
@@ -155,7 +152,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         }
                     }
 
-                    bool flag = false;
+                    bool hasCrossing = false;
                     // Checks whether any two leftover intersection pieces still cross one another,
                     // which decides how the leftovers are resolved below.
                     foreach (List<T> rx1 in resultX1)//判断出剩于线与相交线有交线 
@@ -163,19 +160,19 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         foreach (List<T> rx2 in resultX1)
                         {
                             // IsEqual skips comparing a piece with itself; the first crossing pair
-                            // found is enough to set flag.
+                            // found is enough to set hasCrossing.
                             if (IsEqual(rx1, rx2)) continue;
                             List<T> interrx = GetAlienIntersMain(rx1, rx2, presion);
                             if (interrx.Count != 0)
                             {
-                                flag = true;
+                                hasCrossing = true;
                                 break;
                             }
                         }
-                        if (flag) break;
+                        if (hasCrossing) break;
                     }
 
-                    if (!flag)
+                    if (!hasCrossing)
                     {
                         // With no crossing among the leftovers, the subtraction results are merged
                         // and only merged sets lying in both input sets are kept.
@@ -205,18 +202,18 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                     // j, so i is removed from j and i is dropped.
                                     if (IsEqual(interr, resultX1[i]))
                                     {
-                                        List<T> re3 = GetReferSubtraction(resultX1[j], resultX1[i]);
-                                        List<List<T>> rrr = CombinationGrouping(CopyCurves(re3), presion);
+                                        List<T> remainder = GetReferSubtraction(resultX1[j], resultX1[i]);
+                                        List<List<T>> parts = CombinationGrouping(CopyCurves(remainder), presion);
                                         #region 结果是分割交集
                                         // The first regrouped part replaces the slot and the rest
                                         // are appended, so later passes see them, because count3
                                         // was fixed before the loop began. When nothing is left,
                                         // as for two equal pieces, the slot is nulled.
-                                        for (int r = 1; r < rrr.Count; r++)
+                                        for (int r = 1; r < parts.Count; r++)
                                         {
-                                            resultX1.Add(rrr[r]);
+                                            resultX1.Add(parts[r]);
                                         }
-                                        resultX1[j] = rrr.FirstOrDefault();
+                                        resultX1[j] = parts.FirstOrDefault();
                                         // Nulled slots are skipped by both loops and removed once
                                         // the passes finish.
                                         resultX1[i] = null;
@@ -227,15 +224,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                     }
                                     else
                                     {
-                                        List<T> re3 = GetReferSubtraction(resultX1[i], resultX1[j]);
+                                        List<T> remainder = GetReferSubtraction(resultX1[i], resultX1[j]);
 
-                                        List<List<T>> rrr = CombinationGrouping(CopyCurves(re3), presion);
+                                        List<List<T>> parts = CombinationGrouping(CopyCurves(remainder), presion);
                                         #region 结果是分割交集
-                                        for (int r = 1; r < rrr.Count; r++)
+                                        for (int r = 1; r < parts.Count; r++)
                                         {
-                                            resultX1.Add(rrr[r]);
+                                            resultX1.Add(parts[r]);
                                         }
-                                        resultX1[i] = rrr.FirstOrDefault();
+                                        resultX1[i] = parts.FirstOrDefault();
                                         resultX1[j] = null;
                                         #endregion
                                     }
@@ -255,15 +252,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     {
                         if (BD.Value.Equals(item.Value)) continue;
 
-                        bool f3 = IsContains(bound1, BD.Key, presion);
-                        if (f3 && IsContains(bounds1, BD.Key, presion) && IsContains(bounds2, BD.Key, presion))
+                        bool containsOther = IsContains(bound1, BD.Key, presion);
+                        if (containsOther && IsContains(bounds1, BD.Key, presion) && IsContains(bounds2, BD.Key, presion))
                         {
                             planBX.Add(BD.Key);
                         }
                         else
                         {
-                            bool f6 = IsContains(BD.Key, bound1, presion);
-                            if (f6 && IsContains(bounds1, bound1, presion) && IsContains(bounds2, bound1, presion))
+                            bool isContained = IsContains(BD.Key, bound1, presion);
+                            if (isContained && IsContains(bounds1, bound1, presion) && IsContains(bounds2, bound1, presion))
                             {
                                 planBX.Add(bound1);
                             }
@@ -276,8 +273,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // Overlapping outlines gathered from different group pairs are merged again before
             // they are joined into loops.
             planBX = GetInterCurves(planBX, presion);
-            poolLtx = JtCADCollection.MergeCollection(planBX);
-            return poolLtx;
+            return JtCADCollection.MergeCollection(planBX);
             #endregion
         }
 
@@ -484,7 +480,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 List<List<Curve>> bg4 = CombinationGrouping(listDrawCurve, presion);
 
-                bool lineFortrue = true;
+                bool isAllSorted = true;
 
                 for (int i = 0; i < bg4.Count; i++)
                 {
@@ -499,14 +495,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     // dropped and an empty list is returned.
                     if (!isSorting)
                     {
-                        lineFortrue = false;
+                        isAllSorted = false;
                     }
                     bg4[i] = bound;
                 }
 
                 List<Curve> resdraw = JtCADCollection.MergeCollection(bg4);
 
-                if (lineFortrue)
+                if (isAllSorted)
                 {
                     return resdraw.Cast<T>().ToList();
                 }

@@ -47,7 +47,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     // loop variable.
                     thread[index] = (Task.Factory.StartNew(() =>
                     {
-                        return DoSomework(threadNews[index]);
+                        return GetSplitPoints(threadNews[index]);
                     }));
                 }
                 Task[] waits = thread;
@@ -118,12 +118,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 }
             }
         }
-        static List<Point3d> DoSomework(ThreadNewConnectMembers info)
+        static List<Point3d> GetSplitPoints(ThreadNewConnectMembers info)
         {
             List<Point3d> pts = new List<Point3d>();
             // The lock means only one task at a time runs the intersection, so the tasks started
             // by the caller run one after another.
-            lock (Lock_Object)
+            lock (Lock_Split)
             {
                 //找交点
                 #region 交线批量操作
@@ -157,24 +157,24 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <summary>
         /// 叠层和断点曲线处理
         /// </summary>
-        public static List<T> FindConnectCurveTwoWay<T>(this T rvtCurve, List<T> rvtCurves, double presion = 1, bool isCloseRvtCurves = false) where T : Curve
+        public static List<T> FindConnectCurveTwoWay<T>(this T startCurve, List<T> allCurves, double presion = 1, bool isCloseCurves = false) where T : Curve
         {
             List<Curve> connectedLines = new List<Curve>();
             List<Curve> curves = new List<Curve>();
             //叠线
-            foreach (T curveParam in rvtCurves)
+            foreach (T curveParam in allCurves)
             {
                 // Candidates equal to the seed, or overlapping it, are left out. This keeps
                 // stacked duplicate geometry out of the chain.
-                if (!curveParam.IsEqual(rvtCurve) && curveParam.GetOverlappingCurve(rvtCurve) is null)
+                if (!curveParam.IsEqual(startCurve) && curveParam.GetOverlappingCurve(startCurve) is null)
                 {
                     curves.Add(curveParam);
                 }
             }
             // The first pass walks from the seed's start point. The second pass further down walks
             // from its end point.
-            var lines = rvtCurve.FindConnectCurve(true, curves, presion).Cast<Curve>().ToList();
-            if (isCloseRvtCurves)
+            var lines = startCurve.FindConnectCurve(true, curves, presion).Cast<Curve>().ToList();
+            if (isCloseCurves)
             {
                 foreach (var line in lines)
                 {
@@ -190,7 +190,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         }
                     }
                 }
-                List<Curve> tempLines = new List<Curve>() { rvtCurve };
+                List<Curve> tempLines = new List<Curve>() { startCurve };
                 tempLines.AddRange(lines);
                 // In closed mode a chain is kept only if LineGroupSorting accepts the seed plus
                 // that chain, tested with a fixed 0.1 tolerance instead of presion.
@@ -207,10 +207,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 connectedLines.AddRange(lines);
             }
             //断点
-            var otherLine = rvtCurve.FindConnectCurve(false, curves, presion).Cast<Curve>().ToList();
-            if (isCloseRvtCurves)
+            var otherLine = startCurve.FindConnectCurve(false, curves, presion).Cast<Curve>().ToList();
+            if (isCloseCurves)
             {
-                List<Curve> tempLines = new List<Curve>() { rvtCurve };
+                List<Curve> tempLines = new List<Curve>() { startCurve };
                 tempLines.AddRange(otherLine);
                 if (LineGroupSorting(tempLines, null, 0.1, false))
                 {
@@ -222,25 +222,24 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 connectedLines.AddRange(otherLine);
             }
 
-            var resLin = connectedLines.ToList().Cast<T>().ToList();
-            return resLin; 
+            return connectedLines.Cast<T>().ToList();
         }
         #region 找到首尾连续的线段
         /// <summary>
         /// 找到首尾连续的线段 allLines
         /// </summary>
-        public static List<T> FindConnectCurve<T>(this T rvtCurve, bool direction, List<T> rvtCurves, double presion = 1) where T : Curve
+        public static List<T> FindConnectCurve<T>(this T startCurve, bool direction, List<T> allCurves, double presion = 1) where T : Curve
         {
             List<T> lins = new List<T>();
             List<int> ids = new List<int>();
-            Point3d startPt = rvtCurve.StartPoint;
-            Point3d endPt = rvtCurve.EndPoint;
+            Point3d startPt = startCurve.StartPoint;
+            Point3d endPt = startCurve.EndPoint;
             // With direction false the ends are swapped. The walk then starts at EndPoint and
             // stops when it comes back to StartPoint.
             if (!direction)
             {
-                startPt = rvtCurve.EndPoint;
-                endPt = rvtCurve.StartPoint;
+                startPt = startCurve.EndPoint;
+                endPt = startCurve.StartPoint;
             }
             // Each pass scans the pool until one curve touches the current free end within
             // presion. That curve's far end becomes the new free end, and the scan starts over.
@@ -248,12 +247,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 int count = 0;
                 bool isFind = false;
-                foreach (var item in rvtCurves)
+                foreach (var item in allCurves)
                 {
                     count += 1;
                     // Curves are identified by hash code. The seed and any curve already in the
                     // chain are never added twice.
-                    if (rvtCurve.GetHashCode() == item.GetHashCode())
+                    if (startCurve.GetHashCode() == item.GetHashCode())
                     {
                         continue;
                     }
@@ -266,7 +265,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         lins.Add(item);
                         ids.Add(item.GetHashCode());
                         startPt = item.EndPoint;
-                        // count is reset after every match. It reaches rvtCurves.Count only when a
+                        // count is reset after every match. It reaches allCurves.Count only when a
                         // whole pass finds nothing, and that ends the walk.
                         count = 0;
                         //找到整体线头部分
@@ -300,7 +299,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 }
                 // The loop also stops once no unused curve touches the free end. In that case lins
                 // holds an open chain, and it is empty if nothing connected.
-                if (count == rvtCurves.Count)
+                if (count == allCurves.Count)
                 {
                     break;
                 }
@@ -409,7 +408,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 List<T> duplicateLinesTemp = new List<T>();//类型异常暂时归属于这里
                 List<Curve> duplicateLinesTemp2 = new List<Curve>();//空间曲线寻找数据源
                 List<CurveMergeInfo> CurveMergeInfos = new List<CurveMergeInfo>();
-                List<CurveMergeInfo> ResIfnos = new List<CurveMergeInfo>();
+                List<CurveMergeInfo> mergedInfos = new List<CurveMergeInfo>();
 
                 #region 直线分类
                 foreach (T item in duplicateLines)
@@ -465,7 +464,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 }
                 #endregion
                 #region 多组曲线合并操作
-                ResIfnos = new List<CurveMergeInfo>();
+                mergedInfos = new List<CurveMergeInfo>();
                 int count = CurveMergeInfos.Count;
                 // One task is started per group. MergeCurveThread takes a shared lock, so the
                 // merges still run one group at a time.
@@ -485,13 +484,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 // the groups were formed.
                 for (int m = 0; m < count; m++)
                 {
-                    var mem = thread[m].Result;
-                    ResIfnos.Add(mem);
+                    mergedInfos.Add(thread[m].Result);
                 }
                 #endregion
 
                 List<Curve> curves = new List<Curve>();
-                foreach (var item in ResIfnos)
+                foreach (var item in mergedInfos)
                 {
                     //所有的重合线组装结果
                     curves.AddRange(item.MergedCurves);
@@ -523,7 +521,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         static CurveMergeInfo MergeCurveThread(CurveMergeInfo curveMergeInfo, bool endpointMerge)
         {
             CurveMergeInfo mergeInfo = null;
-            lock (Lock_Info11)
+            lock (Lock_Merge)
             {
                 List<Curve> curves = curveMergeInfo.Curves.ToList();
                 double persion = curveMergeInfo.Persion;

@@ -74,8 +74,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns></returns>
         public static double GetCalculateArea(List<Curve> curves)
         {
-            double area = 0;
-            RsDBTrans CityPipe = RsDBTrans.Top;
+            RsDBTrans trans = RsDBTrans.Top;
             // The curves must be ordered end to end before their shared corners are read.
             // Otherwise the points would not follow the outline and the shoelace sum would be
             // meaningless.
@@ -139,8 +138,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // result does not depend on whether the points run clockwise or counter-clockwise.
             // Unit square (0,0),(1,0),(1,1),(0,1): sumU = 0+1+1+0 = 2, sumD = 0+0+0+0 = 0, area =
             // 0.5 * |2 - 0| = 1.
-            area = 0.5 * Math.Abs(sumU - sumD);
-            return area;
+            return 0.5 * Math.Abs(sumU - sumD);
         }
 
         /// <summary>
@@ -289,7 +287,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             // The lock is held across the recursion. This is possible because a lock in .NET may
             // be re-entered by the same thread.
-            lock (Lock_Info)
+            lock (Lock_Region)
             {
                 Curve curve = regionCloseSelectInfo.BaseCurve;
                 Point3d basePoint = regionCloseSelectInfo.StartPoint;
@@ -348,8 +346,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 regionCloseSelectInfo.AllCurves = allCurves;
                 regionCloseSelectInfo.Resv = resv;
                 regionCloseSelectInfo.CloseCurves = closeCurves;
-                regionCloseSelectInfo = GetRegion(regionCloseSelectInfo);
-                return regionCloseSelectInfo;
+                return GetRegion(regionCloseSelectInfo);
             }
         }
 

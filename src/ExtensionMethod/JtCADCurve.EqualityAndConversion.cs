@@ -46,13 +46,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 Point3d centerPoint1 = arc1.Center;
                 Point3d centerPoint2 = arc2.Center;
 
-                bool isRetun = false;
                 // The centre check always uses a tolerance of 1, whatever presion is passed in;
                 // presion only affects the end points.
                 if (!centerPoint1.IsEqual(centerPoint2, 1))
                 {
-                    isRetun = false;
-                    return isRetun;
+                    return false;
                 }
 
                 // Radii are rounded to five decimals and compared exactly, so 2.000004 and
@@ -62,8 +60,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
                 if (!radius1.Equals(radius2))
                 {
-                    isRetun = false;
-                    return isRetun;
+                    return false;
                 }
 
                 // The end points must match, in either order, so an arc covering only part of
@@ -71,8 +68,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 if (!((arc1.StartPoint.IsEqual(arc2.StartPoint, presion) && arc1.EndPoint.IsEqual(arc2.EndPoint, presion)) ||
                     arc1.StartPoint.IsEqual(arc2.EndPoint, presion) && arc2.StartPoint.IsEqual(arc1.EndPoint, presion)))
                 {
-                    isRetun = false;
-                    return isRetun;
+                    return false;
                 }
 
                 // Only points sampled strictly inside each arc are compared, so two arcs sharing a
@@ -95,8 +91,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     if (item.IsEqual(point3d1, 1))
                     {
-                        isRetun = true;
-                        return isRetun;
+                        return true;
                     }
                 }
             }
@@ -230,16 +225,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 foreach (var item1 in cs1)
                 {
-                    bool sr = false;
+                    bool isMatched = false;
                     foreach (var item2 in cs2)
                     {
                         if (item1.IsEqual(item2, presion))
                         {
-                            sr = true;
+                            isMatched = true;
                             break;
                         }
                     }
-                    if (!sr)
+                    if (!isMatched)
                     {
                         return false;
                     }
@@ -297,8 +292,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 var startPoint = line.StartPoint;
                 var endPoint = line.EndPoint;
 
-                bool sign1 = false;
-                bool sign2 = false;
+                bool isStartLinked = false;
+                bool isEndLinked = false;
 
                 foreach (var item in lines)
                 {
@@ -319,16 +314,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     if (startPoint.IsEqual(startPoint1, precision)
                         || startPoint.IsEqual(endPoint1, precision))
                     {
-                        sign1 = true;
+                        isStartLinked = true;
                     }
 
                     if (endPoint.IsEqual(startPoint1, precision)
                         || endPoint.IsEqual(endPoint1, precision))
                     {
-                        sign2 = true;
+                        isEndLinked = true;
                     }
                 }
-                if (false == (sign1 && sign2))
+                if (false == (isStartLinked && isEndLinked))
                 {
                     return false;
                 }
@@ -627,14 +622,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
 
             Polyline pls = new Polyline();
-            int newConnt = 0;
+            int vertexIndex = 0;
             foreach (var item in topLines)
             {
                 // Bulge = tan(sweep/4). For a 90° sweep that is tan(22.5°) ≈ 0.414, and a negative
                 // sweep gives a clockwise segment. Dictionary order matches insertion order here
                 // because entries are only ever added.
-                pls.AddVertexAt(newConnt, item.Key.ToPoint2d(), Math.Tan(item.Value.AngleToRadian() / 4), 0, 0);
-                newConnt++;
+                pls.AddVertexAt(vertexIndex, item.Key.ToPoint2d(), Math.Tan(item.Value.AngleToRadian() / 4), 0, 0);
+                vertexIndex++;
             }
             return pls;
         }
@@ -649,8 +644,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             double startAngle = arc1.StartAngle.RadianToAngle();
             double endAngle = arc1.EndAngle.RadianToAngle();
             double arcAngle = 0;
-            Point3d pl2EndPoint = JtCADPoint.VaildPoint3d;
-            JtCADCurve.ArcConectInfo currentArc = null;
+            Point3d farEnd = JtCADPoint.VaildPoint3d;
+            JtCADCurve.ArcConectInfo nextInfo = null;
             // If conectEnd matches neither end, the sweep stays 0 and the next point is the
             // invalid sentinel point. The last Add then stores that point.
             if (conectEnd.IsEqual(startInfo.StartPoint))
@@ -660,8 +655,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 else
                     arcAngle = 360 - startAngle + endAngle;
 
-                pl2EndPoint = startInfo.EndPoint;
-                currentArc = startInfo.EndConectInfo;
+                farEnd = startInfo.EndPoint;
+                nextInfo = startInfo.EndConectInfo;
             }
             else if (conectEnd.IsEqual(startInfo.EndPoint))
             {
@@ -670,17 +665,17 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 else
                     arcAngle = -(360 - startAngle + endAngle);
 
-                pl2EndPoint = startInfo.StartPoint;
-                currentArc = startInfo.StartConectInfo;
+                farEnd = startInfo.StartPoint;
+                nextInfo = startInfo.StartConectInfo;
             }
 
             // Dictionary.Add throws if a point repeats, for example when a chain of arcs loops
             // back on itself.
             arcEndByAngle.Add(conectEnd, arcAngle);
-            if (currentArc != null)
-                arcEndByAngle.GetArcPolyLineVertex(pl2EndPoint, currentArc);
+            if (nextInfo != null)
+                arcEndByAngle.GetArcPolyLineVertex(farEnd, nextInfo);
             else
-                arcEndByAngle.Add(pl2EndPoint, 0);
+                arcEndByAngle.Add(farEnd, 0);
         }
     }
 }
