@@ -16,8 +16,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             PromptSelectionOptions psOps = new PromptSelectionOptions();
             psOps.MessageForAdding = message;     
-            PromptSelectionResult psResult = ed.GetSelection(psOps);
-            return psResult;
+            return ed.GetSelection(psOps);
         }
 
 
@@ -27,8 +26,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static PromptResult GetString(this Editor ed, string message)
         {
             PromptStringOptions psOps = new PromptStringOptions(message);
-            PromptResult psResult = ed.GetString(psOps);
-            return psResult;
+            return ed.GetString(psOps);
         }
     }
 }
