@@ -23,11 +23,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
         public static double ShowTime()
         {
-            TimeSpan ts2 = sw.Elapsed;
+            TimeSpan elapsed = sw.Elapsed;
             // Milliseconds are divided by 1000 to give fractional seconds. For example, 1500 ms is
             // 1.5.
-            double time= ts2.TotalMilliseconds / 1000;
-            return time;
+            return elapsed.TotalMilliseconds / 1000;
         }
     }
 }
