@@ -16,15 +16,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <summary>
         /// 获取枚举的Description特性
         /// </summary>
-        /// <param name="descriptionAttribute"></param>
+        /// <param name="value"></param>
         /// <returns></returns>
-        public static string GetDescription(this System.Enum descriptionAttribute)
+        public static string GetDescription(this System.Enum value)
         {
             // Takes the first Description attribute on the enum member's field; a member without
             // one makes the indexer throw.
-            var Attribute = descriptionAttribute.GetType().GetField(descriptionAttribute.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), true)[0] as DescriptionAttribute;
+            var attribute = value.GetType().GetField(value.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), true)[0] as DescriptionAttribute;
             // Returns the attribute text exactly as written on the member.
-            return Attribute.Description;
+            return attribute.Description;
 
         }
 
