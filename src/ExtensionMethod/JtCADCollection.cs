@@ -83,12 +83,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static List<T> MergeCollection<T>(this List<List<T>> idss)
         {
             // Inner lists are appended in order. A null outer or inner list throws.
-            var an = new List<T>();
-            foreach (List<T> id in idss)
+            var merged = new List<T>();
+            foreach (List<T> list in idss)
             {
-                an.AddRange(id);
+                merged.AddRange(list);
             }
-            return an;
+            return merged;
         }
         /// <summary>Performs the specified action on each element of the <see cref="T:System.Collections.Generic.IEnumerable`1" />.</summary>
         /// <param name="source">An <see cref="T:System.Collections.Generic.IEnumerable`1" /> instance.</param>
