@@ -101,9 +101,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // invoked.
             foreach (T arg in source)
             {
-                Action<T> action1 = action;
-                if (action1 != null)
-                    action1.Invoke(arg);
+                if (action != null)
+                    action.Invoke(arg);
             }
         }
 
@@ -118,9 +117,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             int index = 0;
             foreach (T arg1 in source)
             {
-                Action<int, T> action1 = action;
-                if (action1 != null)
-                    action1(index, arg1);
+                if (action != null)
+                    action(index, arg1);
 
                 // The index advances for every element, even when the action is null.
                 ++index;
