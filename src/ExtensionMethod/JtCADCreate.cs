@@ -22,11 +22,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns>返回点要素</returns>
         public static Line CreatePoint(Point3d point, Vector3d vector, short colrIndex)
         {
-            Point3d ptStar = point;
             // The end lies one vector length away from the point, so a zero vector gives a
             // zero-length line at the point.
             Point3d ptEnd = point + 1.0 * vector;
-            return new Line(ptStar, ptEnd) { ColorIndex = colrIndex };
+            return new Line(point, ptEnd) { ColorIndex = colrIndex };
         }
 
         /// <summary>
@@ -208,7 +207,6 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // points still pass.
             if (v1.GetAngleTo(v2) == 0 | v1.GetAngleTo(v2) == System.Math.PI) return null;
             CircularArc3d cir3d = new CircularArc3d(pt1, pt2, pt3);
-            JtCADCircularArc.ToCircle(cir3d);
             return JtCADCircularArc.ToCircle(cir3d);
         }
 
