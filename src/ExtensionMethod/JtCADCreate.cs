@@ -226,7 +226,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // This runs inside the current top transaction from RsDBTrans and never commits it.
             // The caller owns the commit.
             var dbTrans = RsDBTrans.Top;
-            var entWarpList = new List<Entity>();
+            var entCloneList = new List<Entity>();
 
             foreach (var ent in entitys)
             {
@@ -238,10 +238,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     entClone.LayerId = layerId;
                 entClone.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, colorIndex);
 
-                entWarpList.Add(entClone);
+                entCloneList.Add(entClone);
             }
 
-            var blockId = dbTrans.Database.AddBlockTableRecord(blockName, entWarpList);
+            var blockId = dbTrans.Database.AddBlockTableRecord(blockName, entCloneList);
             var blockTableRecord = blockId.GetObject(OpenMode.ForWrite) as BlockTableRecord;
             // The extents come from the original shapes, not the clones, so they use the shapes'
             // world positions.
@@ -287,7 +287,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static ObjectId CreateBlockByEntitys<T>(this List<T> entitys, string blockName, short colorIndex, ObjectId layerId, bool isRepairBlockEntColor, Point3d origin) where T : Entity
         {
             var dbTrans = RsDBTrans.Top;
-            var entWarpList = new List<Entity>();
+            var entCloneList = new List<Entity>();
 
             foreach (var ent in entitys)
             {
@@ -301,10 +301,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     entClone.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, colorIndex);
                 }
 
-                entWarpList.Add(entClone);
+                entCloneList.Add(entClone);
             }
 
-            var blockId = dbTrans.Database.AddBlockTableRecord(blockName, entWarpList);
+            var blockId = dbTrans.Database.AddBlockTableRecord(blockName, entCloneList);
             var blockTableRecord = blockId.GetObject(OpenMode.ForWrite) as BlockTableRecord;
             var extCenter = entitys.GetExtents().GetCenterPoint();
             // An origin within 1.0 of JtCADPoint.VaildPoint3d counts as not given, and the centre
