@@ -21,13 +21,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static ObjectId AddTextStyle(string name, string smallfont, string bigfont, double height, double xscale,
             Database dbH)
         {
-            var docH = ReconStruct.RsDBTrans.Top;
-            TextStyleTable tha = docH.GetObject<TextStyleTable>(dbH.TextStyleTableId, OpenMode.ForRead);
+            var trans = ReconStruct.RsDBTrans.Top;
+            TextStyleTable styleTable = trans.GetObject<TextStyleTable>(dbH.TextStyleTableId, OpenMode.ForRead);
 
-            ObjectId idtha = GetIdFromSymbolTable(tha, name);
+            ObjectId styleId = GetIdFromSymbolTable(styleTable, name);
             // An existing live style is returned unchanged, and the font, height and scale
             // arguments are then ignored.
-            if (!idtha.IsOk())
+            if (!styleId.IsOk())
             {
                 TextStyleTableRecord thtrNew = new TextStyleTableRecord();
                 thtrNew.Name = name;
@@ -36,11 +36,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 thtrNew.TextSize = height;
                 thtrNew.XScale = xscale;
                 // The table is opened for read and upgraded only to add the new style.
-                tha.UpgradeOpen();
-                idtha = tha.Add(thtrNew);
-                docH.Transaction.AddNewlyCreatedDBObject(thtrNew, true);
+                styleTable.UpgradeOpen();
+                styleId = styleTable.Add(thtrNew);
+                trans.Transaction.AddNewlyCreatedDBObject(thtrNew, true);
             }
-            return idtha;
+            return styleId;
         }
 
 
@@ -58,8 +58,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     if (!iter.IsErased)
                     {
-                        var str = trans.GetObject<SymbolTableRecord>(iter, OpenMode.ForRead);
-                        if (str.Name == key) return iter;
+                        var record = trans.GetObject<SymbolTableRecord>(iter, OpenMode.ForRead);
+                        if (record.Name == key) return iter;
                     }
                 }
             }
@@ -97,16 +97,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static List<string> GetTextStyleName(Database db)
         {
             ReconStruct.RsDBTrans trans = ReconStruct.RsDBTrans.Top;
-            List<string> str = new List<string>();
+            List<string> names = new List<string>();
             using (TextStyleTable style = trans.GetObject<TextStyleTable>(db.TextStyleTableId,OpenMode.ForRead))
             {
                 foreach (ObjectId id in style)
                 {
                     TextStyleTableRecord record = trans.GetObject<TextStyleTableRecord>(id,OpenMode.ForRead);
-                    str.Add(record.Name);
+                    names.Add(record.Name);
                 }
             }
-            return str;
+            return names;
         }
 
         /// <summary>
