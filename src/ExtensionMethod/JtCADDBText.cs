@@ -75,8 +75,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
             // The indexer throws when styleName is not present, so check with Has first if the
             // name may be missing.
-            var id = table[styleName];
-            return id;
+            return table[styleName];
         }
 
         /// <summary>
@@ -88,8 +87,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             // The face vector is +Y rotated by the text rotation, so it is perpendicular to the
             // reading direction. Example: a rotation of π/2 gives -X.
-            var vec = Vector3d.YAxis.RotateBy(text.Rotation, Vector3d.ZAxis);
-            return (vec);
+            return Vector3d.YAxis.RotateBy(text.Rotation, Vector3d.ZAxis);
         }
         /// <summary>
         /// 获取样式名
