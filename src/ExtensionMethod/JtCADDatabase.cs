@@ -141,7 +141,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 //重新获得块最新的位置
                 lastCenterPos = blockRef.GetGeometricExtentsCenterPoint();
                 //通过点移动，让块的中心对齐到点上
-                (blockRef).Move(lastCenterPos, point);
+                blockRef.Move(lastCenterPos, point);
             }
             return blockRefID;
         }
@@ -184,7 +184,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             var blockRef = trans.GetObject<BlockReference>(blockRefId, OpenMode.ForWrite);
 
             JtCADEntity.Move(blockRef, fromPoint, toPoint);
-            List<Entity> bex = new List<Entity>();
+            List<Entity> entities = new List<Entity>();
             if (isExplodeToOwnerSpace)
             {
                 var ids = JtCADBlockReference.ExplodeToOwnerSpace(blockRef, ref trans);
@@ -197,13 +197,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     // BlockBegin and BlockEnd markers can come back among the exploded ids and are
                     // not drawing content, so they are left out.
                     if (ent != null && !(ent is BlockBegin) && !(ent is BlockEnd))
-                        bex.Add(ent);
+                        entities.Add(ent);
                 }
             }
             else
-                bex = JtCADBlockReference.ExplodeBlockReference(blockRef,false);
+                entities = JtCADBlockReference.ExplodeBlockReference(blockRef,false);
 
-            return bex;
+            return entities;
         }
 
 
