@@ -108,14 +108,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             filePath = "";
             //创建文件对话框  
-            SaveFileDialog importWordFile = new SaveFileDialog();
-            importWordFile.Filter = "(*.dwg)|*.dwg";
-            importWordFile.DefaultExt = "dwg";
-            importWordFile.AddExtension = true;
+            SaveFileDialog saveDwgFile = new SaveFileDialog();
+            saveDwgFile.Filter = "(*.dwg)|*.dwg";
+            saveDwgFile.DefaultExt = "dwg";
+            saveDwgFile.AddExtension = true;
             // 路径
-            if (importWordFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (saveDwgFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                filePath = importWordFile.FileName.ToString();
+                filePath = saveDwgFile.FileName.ToString();
             }
             return true;
         }
@@ -130,8 +130,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static void CopyDrawingFile(string fileName, string newFileName = "", bool isCover = true)
         {
             FileInfo file = new FileInfo(fileName);
-            string newfileName = Path.GetFileNameWithoutExtension(fileName) + " - 副本" + Path.GetExtension(fileName);
-            string destFileName = Path.GetDirectoryName(fileName) + "\\" + newfileName;
+            string copyName = Path.GetFileNameWithoutExtension(fileName) + " - 副本" + Path.GetExtension(fileName);
+            string destFileName = Path.GetDirectoryName(fileName) + "\\" + copyName;
             if (newFileName != "")
                 destFileName = newFileName;
             // isCover true overwrites an existing target; false throws if it exists.
