@@ -97,7 +97,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // 路径
             if (importWordFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                filePath = importWordFile.FileName.ToString();
+                filePath = importWordFile.FileName;
             }
             return true;
         }
@@ -115,7 +115,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // 路径
             if (saveDwgFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                filePath = saveDwgFile.FileName.ToString();
+                filePath = saveDwgFile.FileName;
             }
             return true;
         }
