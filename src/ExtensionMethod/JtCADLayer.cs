@@ -138,7 +138,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns></returns>
         public static bool LayerShowAndClose(this Database database, List<string> layers, bool isOff)
         {
-            bool flag = true;
+            bool allFound = true;
             var ts = RsDBTrans.Top;
             var layerTable = ts.GetObject<LayerTable>(database.LayerTableId, OpenMode.ForWrite);
             foreach (var layer in layers)
@@ -155,10 +155,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 }
                 catch (System.Exception)
                 {
-                    flag = false;
+                    allFound = false;
                 }
             }
-            return flag;
+            return allFound;
         }
         /// <summary> 
         /// 根据图层名称获取实体
@@ -204,8 +204,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 // A missing layer name throws here and stops the loop, leaving earlier layers
                 // already turned off.
-                var layertable = ts.GetObject<LayerTableRecord>(layerTable[layer], OpenMode.ForWrite);
-                layertable.IsOff = true;  //隐藏图层
+                var ltr = ts.GetObject<LayerTableRecord>(layerTable[layer], OpenMode.ForWrite);
+                ltr.IsOff = true;  //隐藏图层
             }
         }
 
@@ -222,8 +222,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 // As in HideLayer, a missing name throws and leaves earlier layers already
                 // switched on.
-                var layertable = ts.GetObject<LayerTableRecord>(layerTable[layer], OpenMode.ForWrite);
-                layertable.IsOff = false;  //显示图层
+                var ltr = ts.GetObject<LayerTableRecord>(layerTable[layer], OpenMode.ForWrite);
+                ltr.IsOff = false;  //显示图层
             }
         }
         /// <summary>
@@ -237,13 +237,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // empty list turns all layers off. Names are compared without case, as the drawing does.
             foreach (var objectId in layerTable)
             {
-                var layerli = ts.GetObject<LayerTableRecord>(objectId, OpenMode.ForWrite);
-                if (layerli != null)
+                var ltr = ts.GetObject<LayerTableRecord>(objectId, OpenMode.ForWrite);
+                if (ltr != null)
                 {
                     bool isLayer = false;
                     foreach (var layer in layers)
                     {
-                        if (layer.Equals(layerli.Name, StringComparison.OrdinalIgnoreCase))
+                        if (layer.Equals(ltr.Name, StringComparison.OrdinalIgnoreCase))
                         {
                             isLayer = true;
                             break;
@@ -251,11 +251,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     }
                     if (!isLayer)
                     {
-                        layerli.IsOff = true;
+                        ltr.IsOff = true;
                     }
                     else
                     {
-                        layerli.IsOff = false;
+                        ltr.IsOff = false;
                     }
                 }
             }
@@ -274,10 +274,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             foreach (var objectId in layerTable)
             {
                 //所有图层开启
-                var layerli = ts.GetObject<LayerTableRecord>(objectId, OpenMode.ForWrite);
-                if (layerli != null)
+                var ltr = ts.GetObject<LayerTableRecord>(objectId, OpenMode.ForWrite);
+                if (ltr != null)
                 {
-                    layerli.IsOff = false;
+                    ltr.IsOff = false;
                 }
             }
         }
