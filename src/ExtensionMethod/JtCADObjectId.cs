@@ -37,16 +37,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // gives true.
             foreach (ObjectId item in ids1)
             {
-                bool floor = false;
-                foreach (ObjectId items in ids2)
+                bool found = false;
+                foreach (ObjectId other in ids2)
                 {
-                    if (item.Equals(items))
+                    if (item.Equals(other))
                     {
-                        floor = true;
+                        found = true;
                         break;
                     }
                 }
-                if (floor == false)
+                if (found == false)
                 {
                     return false;//有一个集合存在不一致的情况则为不一致
                 }
@@ -155,11 +155,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             // All non-digits are removed and the remaining digits are read as the old native
             // pointer. This only makes sense for ids from the current session's text form.
-            string floor = Regex.Replace(idValue, "[^0-9]+", "");
-            long floorLog = Convert.ToInt64(floor);
-            IntPtr floorPtr = new IntPtr(floorLog);
-            ObjectId idMpoup = new ObjectId(floorPtr);
-            return idMpoup;
+            string digits = Regex.Replace(idValue, "[^0-9]+", "");
+            long pointerValue = Convert.ToInt64(digits);
+            IntPtr pointer = new IntPtr(pointerValue);
+            return new ObjectId(pointer);
         }
         /// <summary>
         /// 生成一个id
