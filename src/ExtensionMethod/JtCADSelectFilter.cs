@@ -75,9 +75,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     // Entities are opened for write. Nulls are left out, and any status other than
                     // OK gives an empty collection.
-                    var temp = rs.GetObject<Entity>(item, OpenMode.ForWrite, true, false);
-                    if (temp != null)
-                        objset.Add(temp);
+                    var entity = rs.GetObject<Entity>(item, OpenMode.ForWrite, true, false);
+                    if (entity != null)
+                        objset.Add(entity);
                 }
             }
             return objset;
