@@ -365,7 +365,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 ResultBuffer resultBuffer = new ResultBuffer();
                 // The registered name goes first, ahead of the caller's values, because extended
                 // data is grouped under a 1001 name entry.
-                resultBuffer.Add(new TypedValue(1001, regAppTableRec.Name));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, regAppTableRec.Name));
 
                 xDataInfos.ForEach(x => resultBuffer.Add(x));
 
@@ -402,7 +402,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 // Group code 1001 starts each application's block in the extended data. The flag
                 // stays on until the next 1001 entry, so every value after a matching name is
                 // collected, name included.
-                if (typedValue.TypeCode == 1001)
+                if (typedValue.TypeCode == (int)DxfCode.ExtendedDataRegAppName)
                 {
                     // With an empty regName every 1001 entry turns collection on, so the whole
                     // extended data is returned.

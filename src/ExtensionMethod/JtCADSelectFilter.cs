@@ -48,7 +48,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             var ed = RsEnv.Document.Editor;
             // Group code 0 filters by entity type across the whole drawing.
-            TypedValue[] tv = new TypedValue[1] { new TypedValue(0, type.GetDXFStartName()) };
+            TypedValue[] tv = new TypedValue[1] { new TypedValue((int)DxfCode.Start, type.GetDXFStartName()) };
             SelectionFilter sf = new SelectionFilter(tv);
             var selectall = ed.SelectAll(sf);
             var sSet = selectall.Value;
