@@ -326,8 +326,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             if (colorIndex > 255)
             {
                 RsDBTrans dbtrans = RsDBTrans.Top;
-                var layerInLayRef = dbtrans.GetObject<LayerTableRecord>(entity.LayerId, OpenMode.ForRead, false, false);
-                return layerInLayRef.Color.ColorIndex;
+                var layer = dbtrans.GetObject<LayerTableRecord>(entity.LayerId, OpenMode.ForRead, false, false);
+                return layer.Color.ColorIndex;
             }
             else
             {
@@ -352,12 +352,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             try
             {
                 Database currDb = HostApplicationServices.WorkingDatabase;
-                var regAppTblId = dbtrans.GetObject<SymbolTable>(currDb.RegAppTableId, OpenMode.ForWrite, false, false);
+                var regAppTable = dbtrans.GetObject<SymbolTable>(currDb.RegAppTableId, OpenMode.ForWrite, false, false);
                 // The application name has to be in the RegApp table before it can head extended
                 // data; it is added only once.
-                if (!regAppTblId.Has(regAppTableRec.Name))
+                if (!regAppTable.Has(regAppTableRec.Name))
                 {
-                    regAppTblId.Add(regAppTableRec);
+                    regAppTable.Add(regAppTableRec);
                     dbtrans.Transaction.AddNewlyCreatedDBObject(regAppTableRec, true);
                 }
                 if (!entity.IsWriteEnabled) entity.UpgradeOpen();
@@ -394,7 +394,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             ResultBuffer resultBuffer = entity.XData;
             // An entity with no extended data gives an empty list, never null.
             if (resultBuffer == null) return new List<TypedValue>();
-            bool readXHD = false;
+            bool isCollecting = false;
             var rtbEnumerator = resultBuffer.GetEnumerator();
             while (rtbEnumerator.MoveNext())
             {
@@ -406,15 +406,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     // With an empty regName every 1001 entry turns collection on, so the whole
                     // extended data is returned.
-                    if (regName == "") readXHD = true;
+                    if (regName == "") isCollecting = true;
                     else
                     {
-                        if (typedValue.Value.ToString() == regName) readXHD = true;
-                        else readXHD = false;
+                        if (typedValue.Value.ToString() == regName) isCollecting = true;
+                        else isCollecting = false;
 
                     }
                 }
-                if (readXHD)
+                if (isCollecting)
                 {
                     typedValues.Add(typedValue);
                 }
@@ -432,10 +432,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     // Assigning a buffer that holds only the application name clears that
                     // application's extended data from the entity.
-                    var ed32 = new TypedValue((int)DxfCode.ExtendedDataRegAppName, regName);
-                    var rb32 = new ResultBuffer(ed32);
+                    var regAppValue = new TypedValue((int)DxfCode.ExtendedDataRegAppName, regName);
+                    var resultBuffer = new ResultBuffer(regAppValue);
                     Entity entity = ent;
-                    entity.XData = rb32;
+                    entity.XData = resultBuffer;
                     result = true;
                 }
             }
@@ -461,20 +461,20 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static bool IsContains<T>(this List<T> elems, T elem) where T : Entity
         {
             var id = elem.Id;
-            bool isLine = false;
-            Curve line1 = null;
+            bool isCurve = false;
+            Curve curve = null;
             if (elem is Curve)
             {
-                line1 = elem as Curve;
-                isLine = true;
+                curve = elem as Curve;
+                isCurve = true;
             }
             foreach (var ent in elems)
             {
                 // Curves are matched by geometry with a tolerance of 1, so a curve that is not in
                 // the database can still match; other entities are matched by Id only.
-                if (isLine && ent is Curve line)
+                if (isCurve && ent is Curve other)
                 {
-                    if (line1.IsEqual(line, 1d))
+                    if (curve.IsEqual(other, 1d))
                         return true;
                 }
                 else
@@ -589,8 +589,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static void ExplodeEntitys(this Document Doc, List<String> filterLayerss, Point3dCollection point3DCollection = null)
         {
             RsDBTrans dbtrans = new RsDBTrans(Doc, true, false);
-            List<Entity> ents2 = new List<Entity>();
-            List<String> TypeName = new List<string>() { "BlockReference", "Polyline" };
+            List<Entity> parts = new List<Entity>();
+            List<String> explodeTypeNames = new List<string>() { "BlockReference", "Polyline" };
             // 分解自定义实体
             foreach (ObjectId obj in dbtrans.CurrentSpace)
             {
@@ -603,8 +603,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     if (filterLayerss.Contains(blockReference.Name) || filterLayerss.Contains(blockReference.Layer))continue;
                     // Nested block references and polylines are broken down in turn, so the
                     // results hold no block references or polylines.
-                    List<Entity> ents1 = ent.Explode(true, TypeName);
-                    ents2.AddRange(ents1);
+                    List<Entity> ents1 = ent.Explode(true, explodeTypeNames);
+                    parts.AddRange(ents1);
                     // The source entity is erased after its parts are collected, because the parts
                     // are separate objects that are added back later.
                     using (RsReadWrite.ForWrite(ent))
@@ -619,7 +619,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     {
                         if (filterLayerss.Contains(polyLine.Layer)) continue;
                         List<Entity> ents1 = polyLine.Explode(false, "Polyline");
-                        ents2.AddRange(ents1);
+                        parts.AddRange(ents1);
                         using (RsReadWrite.ForWrite(polyLine))
                         {
                             polyLine.Erase();
@@ -633,9 +633,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
 
             // 重建分解实体
-            var ents3 = ents2.Clone().Where(x => x != null).ToList();
-            dbtrans.CurrentSpace.AddEntity(ents3);
-            ents3.Flushs();
+            var clones = parts.Clone().Where(x => x != null).ToList();
+            dbtrans.CurrentSpace.AddEntity(clones);
+            clones.Flushs();
 
             //删除多余实体
             if (point3DCollection != null)
@@ -738,12 +738,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     // The dimensions are erased only after the block holding them exists, then the
                     // block is moved and exploded.
-                    ObjectId bobjId = dimensions.CreateBlockByEntitys(JtCADObjectId.GetRandomId(), 3);
+                    ObjectId blockId = dimensions.CreateBlockByEntitys(JtCADObjectId.GetRandomId(), 3);
                     dimensions.Erase();
-                    BlockReference blo = dbtrans.GetObject<BlockReference>(bobjId, OpenMode.ForWrite, false, false);
-                    blo.Move(fromPoint, toPoint);
-                    blo.Flush();
-                    blo.ExplodeBlockReference(false);
+                    BlockReference blockRef = dbtrans.GetObject<BlockReference>(blockId, OpenMode.ForWrite, false, false);
+                    blockRef.Move(fromPoint, toPoint);
+                    blockRef.Flush();
+                    blockRef.ExplodeBlockReference(false);
                 }
             }
         }
