@@ -221,8 +221,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 if (isWhile) //递归分解
                 {
-                    var listtemp = Explode(dBObject as Entity, isWhile);
-                    subents.AddRange(listtemp);
+                    subents.AddRange(Explode(dBObject as Entity, isWhile));
                 }
                 else
                 {
@@ -267,8 +266,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             var extent = entity.GetGeometricExtents();
             var min = extent.MinPoint;
             var max = extent.MaxPoint;
-            Point3d point = new Point3d((min.X + max.X) / 2, (min.Y + max.Y) / 2, (min.Z + max.Z) / 2);
-            return point;
+            return new Point3d((min.X + max.X) / 2, (min.Y + max.Y) / 2, (min.Z + max.Z) / 2);
         }
 
         /// <summary>
@@ -434,8 +432,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     // application's extended data from the entity.
                     var regAppValue = new TypedValue((int)DxfCode.ExtendedDataRegAppName, regName);
                     var resultBuffer = new ResultBuffer(regAppValue);
-                    Entity entity = ent;
-                    entity.XData = resultBuffer;
+                    ent.XData = resultBuffer;
                     result = true;
                 }
             }
