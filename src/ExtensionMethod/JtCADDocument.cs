@@ -65,8 +65,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
             String softwareName = Global.GetSoftwareName();
             String softwarePath = Global.GetSoftwarePath(softwareName);
-            string paht1 = softwarePath + "Fonts\\TSSDCHN.SHX";
-            string paht2 = softwarePath + "Fonts\\Tssdeng2.SHX";
+            string chnFontPath = softwarePath + "Fonts\\TSSDCHN.SHX";
+            string engFontPath = softwarePath + "Fonts\\Tssdeng2.SHX";
             string tesPath1 = string.Format("{0}\\Fonts\\{1}.SHX", Global.ProgramPath, "TSSDCHN");
             string tesPath2 = string.Format("{0}\\Fonts\\{1}.SHX", Global.ProgramPath, "Tssdeng2");
             FileInfo file1 = new FileInfo(tesPath1);
@@ -75,13 +75,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 // Font files already in the host program's Fonts folder are never overwritten.
                 // They are copied from this program's own Fonts folder only when they are missing.
-                if (!File.Exists(paht1))
+                if (!File.Exists(chnFontPath))
                 {
-                    file1.CopyTo(paht1, true);
+                    file1.CopyTo(chnFontPath, true);
                 }
-                if (!File.Exists(paht2))
+                if (!File.Exists(engFontPath))
                 {
-                    file2.CopyTo(paht2, true);
+                    file2.CopyTo(engFontPath, true);
                 }
             }
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
@@ -237,7 +237,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                     // below.
                                     continue;
                                 }
-                                ObjectId imgTextStyleTableRecordId;
+                                ObjectId styleId;
                                 TextStyleTableRecord textStyleTableRecord = ts.GetObject<TextStyleTableRecord>(dBText.TextStyleId, OpenMode.ForRead, false, false);
                                 Double x1 = textStyleTableRecord.TextSize;
                                 Double x2 = textStyleTableRecord.XScale;
@@ -251,15 +251,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 stringBuilder.Append(x2);
                                 if (dic.ContainsKey(stringBuilder.ToString() ?? ""))
                                 {
-                                    imgTextStyleTableRecordId = dic[stringBuilder.ToString() ?? ""];
+                                    styleId = dic[stringBuilder.ToString() ?? ""];
                                 }
                                 else
                                 {
                                     // A zero X scale is replaced by 1 only for the new style. The
                                     // key has already been built with the 0.
                                     if (x2 == 0) x2 = 1;
-                                    imgTextStyleTableRecordId = JtCADDBText.AddTextStyle("DFCADTextStyle-" + stringBuilder.ToString(), "Tssdeng2", "TSSDCHN", x1, x2, ts.Database);
-                                    dic.Add(stringBuilder.ToString() ?? "", imgTextStyleTableRecordId); //理论上不会为key为空
+                                    styleId = JtCADDBText.AddTextStyle("DFCADTextStyle-" + stringBuilder.ToString(), "Tssdeng2", "TSSDCHN", x1, x2, ts.Database);
+                                    dic.Add(stringBuilder.ToString() ?? "", styleId); //理论上不会为key为空
                                 }
                                 Double f1 = dBText.WidthFactor;
                                 // A zero width factor or a zero height would make the style
@@ -272,7 +272,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 // The height and width factor are read before the style swap and
                                 // written back after it, so each text keeps its own size whatever
                                 // the new style defines.
-                                dBText.TextStyleId = imgTextStyleTableRecordId;
+                                dBText.TextStyleId = styleId;
                                 dBText.Height = x3;
                                 dBText.WidthFactor = f1;
                             }
@@ -294,7 +294,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 {
                                     continue;
                                 }
-                                ObjectId imgTextStyleTableRecordId;
+                                ObjectId styleId;
                                 TextStyleTableRecord textStyleTableRecord = ts.GetObject<TextStyleTableRecord>(MText.TextStyleId, OpenMode.ForRead, false, false);
                                 Double x1 = textStyleTableRecord.TextSize;
                                 Double x2 = textStyleTableRecord.XScale;
@@ -306,13 +306,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 stringBuilder.Append(x2);
                                 if (dic.ContainsKey(stringBuilder.ToString() ?? ""))
                                 {
-                                    imgTextStyleTableRecordId = dic[stringBuilder.ToString() ?? ""];
+                                    styleId = dic[stringBuilder.ToString() ?? ""];
                                 }
                                 else
                                 {
                                     if (x2 == 0) x2 = 1;
-                                    imgTextStyleTableRecordId = JtCADDBText.AddTextStyle("DFCADTextStyle-" + stringBuilder.ToString(), "Tssdeng2", "TSSDCHN", x1, x2, ts.Database);
-                                    dic.Add(stringBuilder.ToString() ?? "", imgTextStyleTableRecordId);
+                                    styleId = JtCADDBText.AddTextStyle("DFCADTextStyle-" + stringBuilder.ToString(), "Tssdeng2", "TSSDCHN", x1, x2, ts.Database);
+                                    dic.Add(stringBuilder.ToString() ?? "", styleId);
                                 }
                                 // The actual height and width are taken before the swap and
                                 // written back after it, so the text box keeps its size. Multiline
@@ -324,7 +324,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                     MText.Erase();
                                     continue;
                                 }
-                                MText.TextStyleId = imgTextStyleTableRecordId;
+                                MText.TextStyleId = styleId;
                                 MText.Height = f1;
                                 MText.Width = f2;
                             }
@@ -354,10 +354,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             List<DBTextInfoData> listAllDbText = new List<DBTextInfoData>();
             List<DBTextInfoData> listNMAllDbText = new List<DBTextInfoData>();
 
-            Regex regex = new Regex(@"^[\u4e00-\u9fa5]{0,}$");
-            Regex regNumber3 = new Regex(@"^[A-Za-z]+$");
+            Regex regChinese = new Regex(@"^[\u4e00-\u9fa5]{0,}$");
+            Regex regLetters = new Regex(@"^[A-Za-z]+$");
 
-            bool flag = false;
+            bool hasChinese = false;
             using (ts.Document.LockDocument())
             {
                 foreach (ObjectId objectId in ts.CurrentSpace)
@@ -372,28 +372,28 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         {
                             object obj = text[i];
                             string caption = obj.ToString() ?? "";
-                            if (regex.IsMatch(caption))
+                            if (regChinese.IsMatch(caption))
                             {
-                                flag = true;
+                                hasChinese = true;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (hasChinese)
                         {
                             // The flag is shared across texts, so it must be reset before the next
                             // text is checked.
-                            flag = false;
+                            hasChinese = false;
                             continue;
                         }
                         if (!text.Equals("X") && !text.Equals("x") && !text.Equals("×") && !text.Equals("*"))
                         {
                             //全部为字母的文字，不修改
-                            int j = text.Where((x)=>
+                            int letterCount = text.Where((x)=>
                              {
-                                 bool r = regNumber3.IsMatch(x.ToString() ?? "");
+                                 bool r = regLetters.IsMatch(x.ToString() ?? "");
                                  return r;
                                  }).Count();
-                            if (j == text.Length)
+                            if (letterCount == text.Length)
                             {
                                 continue;
                             }
@@ -612,12 +612,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     continue;
                 }
-                var t = dBTextInfoDatas[i].IntersectingLines;
-                t = t.OrderBy((x) => JtCADPoint.GetProject(aseDbtext.CenterPoint, x, Vector3d.ZAxis).DistanceTo(aseDbtext.CenterPoint)).ToList();//按距离升序
+                var edges = dBTextInfoDatas[i].IntersectingLines;
+                edges = edges.OrderBy((x) => JtCADPoint.GetProject(aseDbtext.CenterPoint, x, Vector3d.ZAxis).DistanceTo(aseDbtext.CenterPoint)).ToList();//按距离升序
 
                 //提前使用距离筛选，剔除不符合条件的选项,降低运算数量
                
-                Double distance1 = JtCADPoint.GetProject(aseDbtext.CenterPoint, t[0], Vector3d.ZAxis).DistanceTo(aseDbtext.CenterPoint);
+                Double distance1 = JtCADPoint.GetProject(aseDbtext.CenterPoint, edges[0], Vector3d.ZAxis).DistanceTo(aseDbtext.CenterPoint);
                 // A candidate is rejected when its nearest box edge, projected from the sign's
                 // centre, is farther away than the candidate's own length.
                 if (distance1 > dBTextInfoDatas[i].Length)
@@ -642,7 +642,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 // The search line is lengthened by half the candidate's length before testing, so
                 // a text whose box begins just past the end of the line is still reached.
                 Line moveLine = line.Extend(dBTextInfoDatas[i].Length / 2, 1);
-                foreach (var item in t)
+                foreach (var item in edges)
                 {
                     Point3dCollection point3DCollection = item.GetInstersectWithPoints<Line>(moveLine);
 
@@ -735,8 +735,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
             String softwareName = Global.GetSoftwareName();
             String softwarePath = Global.GetSoftwarePath(softwareName);
-            string paht1 = softwarePath + "Fonts\\TSSDCHN.SHX";
-            string paht2 = softwarePath + "Fonts\\Tssdeng2.SHX";
+            string chnFontPath = softwarePath + "Fonts\\TSSDCHN.SHX";
+            string engFontPath = softwarePath + "Fonts\\Tssdeng2.SHX";
             string publicPath = softwarePath + "Fonts\\";
 
             TextStyleTable textStyles = (TextStyleTable)ts2.Database.TextStyleTableId.GetObject(OpenMode.ForRead);
@@ -751,20 +751,20 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         // Only the bare file name is compared. A path or extension stored in the
                         // style does not matter, but the letter case does.
                         name = Path.GetFileNameWithoutExtension(name);
-                        bool flag1 = DoesThisFileExist(publicPath, name);
-                        if (!flag1)
+                        bool fontExists = DoesThisFileExist(publicPath, name);
+                        if (!fontExists)
                         {
-                            textStyleTableRecord.BigFontFileName = paht1;
+                            textStyleTableRecord.BigFontFileName = chnFontPath;
                         }
                     }
                     if (!textStyleTableRecord.FileName.Equals(""))
                     {
                         string name = textStyleTableRecord.FileName;
                         name = Path.GetFileNameWithoutExtension(name);
-                        bool flag1 = DoesThisFileExist(publicPath, name);
-                        if (!flag1)
+                        bool fontExists = DoesThisFileExist(publicPath, name);
+                        if (!fontExists)
                         {
-                            textStyleTableRecord.FileName = paht2;
+                            textStyleTableRecord.FileName = engFontPath;
                         }
                     }
                 }
