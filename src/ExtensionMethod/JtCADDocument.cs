@@ -390,8 +390,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                             //全部为字母的文字，不修改
                             int letterCount = text.Where((x)=>
                              {
-                                 bool r = regLetters.IsMatch(x.ToString() ?? "");
-                                 return r;
+                                 return regLetters.IsMatch(x.ToString() ?? "");
                                  }).Count();
                             if (letterCount == text.Length)
                             {
@@ -717,8 +716,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 }
                 ++nCount;
             }
-            bool bTemp = ((nCount % 2) == 1);
-            return bTemp;
+            return ((nCount % 2) == 1);
         }
 
         /// <summary>
