@@ -239,16 +239,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 }
                                 ObjectId styleId;
                                 TextStyleTableRecord textStyleTableRecord = ts.GetObject<TextStyleTableRecord>(dBText.TextStyleId, OpenMode.ForRead, false, false);
-                                Double x1 = textStyleTableRecord.TextSize;
-                                Double x2 = textStyleTableRecord.XScale;
-                                Double x3 = dBText.Height;
+                                Double textSize = textStyleTableRecord.TextSize;
+                                Double xScale = textStyleTableRecord.XScale;
+                                Double height = dBText.Height;
                                 StringBuilder stringBuilder = new StringBuilder();
                                 // The key joins size and scale with "x". For example, size 2.5 and
                                 // scale 0.8 give "2.5x0.8", and the style is then named
                                 // "DFCADTextStyle-2.5x0.8".
-                                stringBuilder.Append(x1);
+                                stringBuilder.Append(textSize);
                                 stringBuilder.Append("x");
-                                stringBuilder.Append(x2);
+                                stringBuilder.Append(xScale);
                                 if (dic.ContainsKey(stringBuilder.ToString() ?? ""))
                                 {
                                     styleId = dic[stringBuilder.ToString() ?? ""];
@@ -257,14 +257,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 {
                                     // A zero X scale is replaced by 1 only for the new style. The
                                     // key has already been built with the 0.
-                                    if (x2 == 0) x2 = 1;
-                                    styleId = JtCADDBText.AddTextStyle("DFCADTextStyle-" + stringBuilder.ToString(), "Tssdeng2", "TSSDCHN", x1, x2, ts.Database);
+                                    if (xScale == 0) xScale = 1;
+                                    styleId = JtCADDBText.AddTextStyle("DFCADTextStyle-" + stringBuilder.ToString(), "Tssdeng2", "TSSDCHN", textSize, xScale, ts.Database);
                                     dic.Add(stringBuilder.ToString() ?? "", styleId); //理论上不会为key为空
                                 }
-                                Double f1 = dBText.WidthFactor;
+                                Double widthFactor = dBText.WidthFactor;
                                 // A zero width factor or a zero height would make the style
                                 // assignment fail. Such texts are erased instead.
-                                if (f1 == 0 || x3 == 0)//为0强行字体会报错，需提前检查
+                                if (widthFactor == 0 || height == 0)//为0强行字体会报错，需提前检查
                                 {
                                     dBText.Erase();
                                     continue;
@@ -273,8 +273,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 // written back after it, so each text keeps its own size whatever
                                 // the new style defines.
                                 dBText.TextStyleId = styleId;
-                                dBText.Height = x3;
-                                dBText.WidthFactor = f1;
+                                dBText.Height = height;
+                                dBText.WidthFactor = widthFactor;
                             }
                             if (projectConfiguration.IsMoveTextPosition)
                             {
@@ -296,37 +296,37 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                                 }
                                 ObjectId styleId;
                                 TextStyleTableRecord textStyleTableRecord = ts.GetObject<TextStyleTableRecord>(MText.TextStyleId, OpenMode.ForRead, false, false);
-                                Double x1 = textStyleTableRecord.TextSize;
-                                Double x2 = textStyleTableRecord.XScale;
+                                Double textSize = textStyleTableRecord.TextSize;
+                                Double xScale = textStyleTableRecord.XScale;
                                 StringBuilder stringBuilder = new StringBuilder();
-                                stringBuilder.Append(x1);
+                                stringBuilder.Append(textSize);
                                 // The key and the style name are built as for single-line text, so
                                 // equal sizes share one style.
                                 stringBuilder.Append("x");
-                                stringBuilder.Append(x2);
+                                stringBuilder.Append(xScale);
                                 if (dic.ContainsKey(stringBuilder.ToString() ?? ""))
                                 {
                                     styleId = dic[stringBuilder.ToString() ?? ""];
                                 }
                                 else
                                 {
-                                    if (x2 == 0) x2 = 1;
-                                    styleId = JtCADDBText.AddTextStyle("DFCADTextStyle-" + stringBuilder.ToString(), "Tssdeng2", "TSSDCHN", x1, x2, ts.Database);
+                                    if (xScale == 0) xScale = 1;
+                                    styleId = JtCADDBText.AddTextStyle("DFCADTextStyle-" + stringBuilder.ToString(), "Tssdeng2", "TSSDCHN", textSize, xScale, ts.Database);
                                     dic.Add(stringBuilder.ToString() ?? "", styleId);
                                 }
                                 // The actual height and width are taken before the swap and
                                 // written back after it, so the text box keeps its size. Multiline
                                 // texts with an empty extent are erased.
-                                Double f1 = MText.ActualHeight;
-                                Double f2 = MText.ActualWidth;
-                                if (f2 == 0 || f1 == 0)
+                                Double height = MText.ActualHeight;
+                                Double width = MText.ActualWidth;
+                                if (width == 0 || height == 0)
                                 {
                                     MText.Erase();
                                     continue;
                                 }
                                 MText.TextStyleId = styleId;
-                                MText.Height = f1;
-                                MText.Width = f2;
+                                MText.Height = height;
+                                MText.Width = width;
                             }
                         }
                     }
