@@ -83,12 +83,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static List<T> MergeCollection<T>(this List<List<T>> idss)
         {
             // Inner lists are appended in order. A null outer or inner list throws.
-            var an = new List<T>();
-            foreach (List<T> id in idss)
+            var merged = new List<T>();
+            foreach (List<T> list in idss)
             {
-                an.AddRange(id);
+                merged.AddRange(list);
             }
-            return an;
+            return merged;
         }
         /// <summary>Performs the specified action on each element of the <see cref="T:System.Collections.Generic.IEnumerable`1" />.</summary>
         /// <param name="source">An <see cref="T:System.Collections.Generic.IEnumerable`1" /> instance.</param>
@@ -101,9 +101,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // invoked.
             foreach (T arg in source)
             {
-                Action<T> action1 = action;
-                if (action1 != null)
-                    action1.Invoke(arg);
+                if (action != null)
+                    action.Invoke(arg);
             }
         }
 
@@ -118,9 +117,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             int index = 0;
             foreach (T arg1 in source)
             {
-                Action<int, T> action1 = action;
-                if (action1 != null)
-                    action1(index, arg1);
+                if (action != null)
+                    action(index, arg1);
 
                 // The index advances for every element, even when the action is null.
                 ++index;

@@ -22,11 +22,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns>返回点要素</returns>
         public static Line CreatePoint(Point3d point, Vector3d vector, short colrIndex)
         {
-            Point3d ptStar = point;
             // The end lies one vector length away from the point, so a zero vector gives a
             // zero-length line at the point.
             Point3d ptEnd = point + 1.0 * vector;
-            return new Line(ptStar, ptEnd) { ColorIndex = colrIndex };
+            return new Line(point, ptEnd) { ColorIndex = colrIndex };
         }
 
         /// <summary>
@@ -208,7 +207,6 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // points still pass.
             if (v1.GetAngleTo(v2) == 0 | v1.GetAngleTo(v2) == System.Math.PI) return null;
             CircularArc3d cir3d = new CircularArc3d(pt1, pt2, pt3);
-            JtCADCircularArc.ToCircle(cir3d);
             return JtCADCircularArc.ToCircle(cir3d);
         }
 
@@ -228,7 +226,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // This runs inside the current top transaction from RsDBTrans and never commits it.
             // The caller owns the commit.
             var dbTrans = RsDBTrans.Top;
-            var entWarpList = new List<Entity>();
+            var entCloneList = new List<Entity>();
 
             foreach (var ent in entitys)
             {
@@ -240,10 +238,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     entClone.LayerId = layerId;
                 entClone.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, colorIndex);
 
-                entWarpList.Add(entClone);
+                entCloneList.Add(entClone);
             }
 
-            var blockId = dbTrans.Database.AddBlockTableRecord(blockName, entWarpList);
+            var blockId = dbTrans.Database.AddBlockTableRecord(blockName, entCloneList);
             var blockTableRecord = blockId.GetObject(OpenMode.ForWrite) as BlockTableRecord;
             // The extents come from the original shapes, not the clones, so they use the shapes'
             // world positions.
@@ -289,7 +287,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static ObjectId CreateBlockByEntitys<T>(this List<T> entitys, string blockName, short colorIndex, ObjectId layerId, bool isRepairBlockEntColor, Point3d origin) where T : Entity
         {
             var dbTrans = RsDBTrans.Top;
-            var entWarpList = new List<Entity>();
+            var entCloneList = new List<Entity>();
 
             foreach (var ent in entitys)
             {
@@ -303,10 +301,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     entClone.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, colorIndex);
                 }
 
-                entWarpList.Add(entClone);
+                entCloneList.Add(entClone);
             }
 
-            var blockId = dbTrans.Database.AddBlockTableRecord(blockName, entWarpList);
+            var blockId = dbTrans.Database.AddBlockTableRecord(blockName, entCloneList);
             var blockTableRecord = blockId.GetObject(OpenMode.ForWrite) as BlockTableRecord;
             var extCenter = entitys.GetExtents().GetCenterPoint();
             // An origin within 1.0 of JtCADPoint.VaildPoint3d counts as not given, and the centre

@@ -21,13 +21,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static ObjectId AddTextStyle(string name, string smallfont, string bigfont, double height, double xscale,
             Database dbH)
         {
-            var docH = ReconStruct.RsDBTrans.Top;
-            TextStyleTable tha = docH.GetObject<TextStyleTable>(dbH.TextStyleTableId, OpenMode.ForRead);
+            var trans = ReconStruct.RsDBTrans.Top;
+            TextStyleTable styleTable = trans.GetObject<TextStyleTable>(dbH.TextStyleTableId, OpenMode.ForRead);
 
-            ObjectId idtha = GetIdFromSymbolTable(tha, name);
+            ObjectId styleId = GetIdFromSymbolTable(styleTable, name);
             // An existing live style is returned unchanged, and the font, height and scale
             // arguments are then ignored.
-            if (!idtha.IsOk())
+            if (!styleId.IsOk())
             {
                 TextStyleTableRecord thtrNew = new TextStyleTableRecord();
                 thtrNew.Name = name;
@@ -36,11 +36,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 thtrNew.TextSize = height;
                 thtrNew.XScale = xscale;
                 // The table is opened for read and upgraded only to add the new style.
-                tha.UpgradeOpen();
-                idtha = tha.Add(thtrNew);
-                docH.Transaction.AddNewlyCreatedDBObject(thtrNew, true);
+                styleTable.UpgradeOpen();
+                styleId = styleTable.Add(thtrNew);
+                trans.Transaction.AddNewlyCreatedDBObject(thtrNew, true);
             }
-            return idtha;
+            return styleId;
         }
 
 
@@ -58,8 +58,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     if (!iter.IsErased)
                     {
-                        var str = trans.GetObject<SymbolTableRecord>(iter, OpenMode.ForRead);
-                        if (str.Name == key) return iter;
+                        var record = trans.GetObject<SymbolTableRecord>(iter, OpenMode.ForRead);
+                        if (record.Name == key) return iter;
                     }
                 }
             }
@@ -75,8 +75,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
             // The indexer throws when styleName is not present, so check with Has first if the
             // name may be missing.
-            var id = table[styleName];
-            return id;
+            return table[styleName];
         }
 
         /// <summary>
@@ -88,8 +87,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             // The face vector is +Y rotated by the text rotation, so it is perpendicular to the
             // reading direction. Example: a rotation of π/2 gives -X.
-            var vec = Vector3d.YAxis.RotateBy(text.Rotation, Vector3d.ZAxis);
-            return (vec);
+            return Vector3d.YAxis.RotateBy(text.Rotation, Vector3d.ZAxis);
         }
         /// <summary>
         /// 获取样式名
@@ -97,16 +95,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static List<string> GetTextStyleName(Database db)
         {
             ReconStruct.RsDBTrans trans = ReconStruct.RsDBTrans.Top;
-            List<string> str = new List<string>();
+            List<string> names = new List<string>();
             using (TextStyleTable style = trans.GetObject<TextStyleTable>(db.TextStyleTableId,OpenMode.ForRead))
             {
                 foreach (ObjectId id in style)
                 {
                     TextStyleTableRecord record = trans.GetObject<TextStyleTableRecord>(id,OpenMode.ForRead);
-                    str.Add(record.Name);
+                    names.Add(record.Name);
                 }
             }
-            return str;
+            return names;
         }
 
         /// <summary>
