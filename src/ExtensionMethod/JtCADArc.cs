@@ -191,11 +191,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             {
                 if (i.Equals(insters.Count - 1))
                 {
-                    var startAngle = insters[i];
-                    var endAngle = insters[0];
+                    var pieceStart = insters[i];
+                    var pieceEnd = insters[0];
                     //计算角度
-                    Vector3d xAxis = JtCADLine.Direction(new Line(arc.Center, startAngle));
-                    Vector3d yAxis = JtCADLine.Direction(new Line(arc.Center, endAngle));
+                    Vector3d xAxis = JtCADLine.Direction(new Line(arc.Center, pieceStart));
+                    Vector3d yAxis = JtCADLine.Direction(new Line(arc.Center, pieceEnd));
                     var startVal = Vector3d.XAxis.GetAngleTo(xAxis, Vector3d.ZAxis);
                     var endVal = Vector3d.XAxis.GetAngleTo(yAxis, Vector3d.ZAxis);
                     Arc tempArc = new Arc(arc.Center, arc.Normal, arc.Radius, startVal, endVal);
@@ -203,11 +203,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 }
                 else
                 {
-                    var startAngle = insters[i];
-                    var endAngle = insters[i + 1];
+                    var pieceStart = insters[i];
+                    var pieceEnd = insters[i + 1];
                     //计算角度
-                    Vector3d xAxis = JtCADLine.Direction(new Line(arc.Center, startAngle));
-                    Vector3d yAxis = JtCADLine.Direction(new Line(arc.Center, endAngle));
+                    Vector3d xAxis = JtCADLine.Direction(new Line(arc.Center, pieceStart));
+                    Vector3d yAxis = JtCADLine.Direction(new Line(arc.Center, pieceEnd));
                     var startVal = Vector3d.XAxis.GetAngleTo(xAxis, Vector3d.ZAxis);
                     var endVal = Vector3d.XAxis.GetAngleTo(yAxis, Vector3d.ZAxis);
                     Arc tempArc = new Arc(arc.Center, arc.Normal, arc.Radius, startVal, endVal);
@@ -260,11 +260,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 }
                 else
                 {
-                    var startAngle = insterList[i];
-                    var endAngle = insterList[i + 1];
+                    var pieceStart = insterList[i];
+                    var pieceEnd = insterList[i + 1];
                     //计算角度
-                    Vector3d xAxis = JtCADLine.Direction(new Line(arc.Center, startAngle));
-                    Vector3d yAxis = JtCADLine.Direction(new Line(arc.Center, endAngle));
+                    Vector3d xAxis = JtCADLine.Direction(new Line(arc.Center, pieceStart));
+                    Vector3d yAxis = JtCADLine.Direction(new Line(arc.Center, pieceEnd));
                     var startVal = Vector3d.XAxis.GetAngleTo(xAxis, Vector3d.ZAxis);
                     var endVal = Vector3d.XAxis.GetAngleTo(yAxis, Vector3d.ZAxis);
                     Arc tempArc = new Arc(arc.Center, arc.Radius, startVal, endVal);
@@ -436,10 +436,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 if (!lengthPoints.ContainsKey(arcCLength)) lengthPoints.Add(arcCLength, new List<Point3d>() { endPoint1, startPoint2 });
                 if (!lengthPoints.ContainsKey(arcDLength)) lengthPoints.Add(arcDLength, new List<Point3d>() { endPoint1, endPoint2 });
                 // The pairing with the shortest connecting arc is chosen.
-                var tmepPoints = lengthPoints.OrderBy(x => x.Key).First().Value;
-                var point1 = tmepPoints.First();
-                var point2 = tmepPoints.Last();
-                var poingsLength = point1.DistanceTo(point2);
+                var nearestPair = lengthPoints.OrderBy(x => x.Key).First().Value;
+                var point1 = nearestPair.First();
+                var point2 = nearestPair.Last();
+                var pairDistance = point1.DistanceTo(point2);
                 var pointList = new List<Point3d>();
                 // End points closer than 1 collapse to one point. Callers read a single point as
                 // "the arcs touch".
@@ -450,7 +450,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     pointList.Add(point1);
                     pointList.Add(point2);
                 }
-                pointAndLengths.Add(pointList, poingsLength);
+                pointAndLengths.Add(pointList, pairDistance);
             }
             // Results are sorted ascending by distance, so First is the nearest pairing and Last
             // is the farthest.
@@ -583,19 +583,19 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     Point3d tempEqualPoint = Point3d.Origin;
                     // A tessellated point matching exactly one other point, itself plus one, is
                     // taken as the point both arcs share. It fills whichever end is still unset.
-                    foreach(var jt1 in tempPoints)
+                    foreach(var candidate in tempPoints)
                     {
                         var tempCount = 0;
-                        foreach(var jt2 in tempPoints)
+                        foreach(var other in tempPoints)
                         {
-                            if(jt1.IsEqual(jt2,1))
+                            if(candidate.IsEqual(other,1))
                             {
                                 tempCount += 1;
                             }
                         }
                         if (tempCount==2)
                         {
-                            tempEqualPoint = jt1;
+                            tempEqualPoint = candidate;
                             break;
                         }
                     }

@@ -97,20 +97,20 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
             // Half circle from 0 to 180 degrees about the world Z axis, used only to tell which
             // side of the start the point lies on.
-            Arc ar = new Arc(arc.Center, Vector3d.ZAxis, arc.Radius, 0, (180d).AngleToRadian());
+            Arc halfCircle = new Arc(arc.Center, Vector3d.ZAxis, arc.Radius, 0, (180d).AngleToRadian());
             //计算相交弧长角度
-            var n = new Line(point, arc.StartPoint).Length;
+            var chord = new Line(point, arc.StartPoint).Length;
 
-            Line l2 = new Line(arc.Center, point);
+            Line ray = new Line(arc.Center, point);
 
             // Central angle from the chord, in degrees and never above 180. With radius 10 and
             // chord 10, asin(0.5) is 30, so a is 60 and the length is about 10.47.
-            double a = 2 * (Math.Asin(n / 2 / arc.Radius)).RadianToAngle();
+            double a = 2 * (Math.Asin(chord / 2 / arc.Radius)).RadianToAngle();
 
 
             // When the centre-to-point line does not meet the half circle, the point is taken to
             // be past 180 degrees, so the reflex angle is used.
-            if (l2.GetInstersectPoints<Curve>(ar, false, 99999, false, 0.0174532925199433).Count == 0)
+            if (ray.GetInstersectPoints<Curve>(halfCircle, false, 99999, false, 0.0174532925199433).Count == 0)
                 a = 360 - a;
 
             //计算劣弧度数

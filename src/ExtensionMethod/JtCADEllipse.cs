@@ -34,21 +34,21 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // can take MajorRadius as its radius.
             if (!ellipse.IsCompleteEllipse())
             {
-                double startParam = Vector3d.XAxis.GetAngleTo(JtCADVector3d.GetVector(ellipse.Center, ellipse.StartPoint), ellipse.Normal);
-                double endParam = Vector3d.XAxis.GetAngleTo(JtCADVector3d.GetVector(ellipse.Center, ellipse.EndPoint), ellipse.Normal);
-                if (startParam > Math.PI * 2) startParam -= Math.PI * 2;
-                if (endParam > Math.PI * 2) endParam -= Math.PI * 2;
+                double startAngle = Vector3d.XAxis.GetAngleTo(JtCADVector3d.GetVector(ellipse.Center, ellipse.StartPoint), ellipse.Normal);
+                double endAngle = Vector3d.XAxis.GetAngleTo(JtCADVector3d.GetVector(ellipse.Center, ellipse.EndPoint), ellipse.Normal);
+                if (startAngle > Math.PI * 2) startAngle -= Math.PI * 2;
+                if (endAngle > Math.PI * 2) endAngle -= Math.PI * 2;
                 // With the normal away from +Z, the arc still uses +Z, so angles are mirrored and
                 // swapped to keep counterclockwise order. Example: start π/2 and end π become π
                 // and 3π/2.
                 if (!JtCADVector3d.IsVectorsEqual(ellipse.Normal, Vector3d.ZAxis, true, 0.01))
                 {
-                    double tempStartAngle = Math.PI * 2 - endParam;
-                    double tempEndAngle = Math.PI * 2 - startParam;
-                    startParam = tempStartAngle;
-                    endParam = tempEndAngle;
+                    double tempStartAngle = Math.PI * 2 - endAngle;
+                    double tempEndAngle = Math.PI * 2 - startAngle;
+                    startAngle = tempStartAngle;
+                    endAngle = tempEndAngle;
                 }
-                Arc arc = new Arc(ellipse.Center, Vector3d.ZAxis, ellipse.MajorRadius, startParam, endParam);
+                Arc arc = new Arc(ellipse.Center, Vector3d.ZAxis, ellipse.MajorRadius, startAngle, endAngle);
                 return arc;
             }
             // Returns null for full or non-circular ellipses, so callers must check.

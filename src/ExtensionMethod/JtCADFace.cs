@@ -17,7 +17,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// </summary>
         public static List<Line> GetBounds(this Face face)
         {
-            List<Line> polyLines = new List<Line>();
+            List<Line> edges = new List<Line>();
             // A Face always exposes four vertex slots; a triangular face repeats a vertex and
             // yields a zero-length edge.
             int length = 4;
@@ -38,10 +38,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
                 Point3d startPoint = face.GetVertexAt((short)startIndex);
                 Point3d endPoint = face.GetVertexAt((short)endIndex);
-                Line ac3d = new Line(startPoint, endPoint);
-                polyLines.Add(ac3d);
+                Line edge = new Line(startPoint, endPoint);
+                edges.Add(edge);
             }
-            return polyLines;
+            return edges;
         }
     }
 }

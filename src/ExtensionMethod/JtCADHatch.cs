@@ -102,19 +102,19 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         }
                         else if (curve is EllipticalArc2d)
                         {
-                            EllipticalArc2d state = curve as EllipticalArc2d;
+                            EllipticalArc2d ellipticalArc = curve as EllipticalArc2d;
 
                             // The major-axis vector is scaled to its radius because the Ellipse
                             // constructor expects the full semi-axis vector.
-                            Vector2d temmajorv = state.MajorAxis * state.MajorRadius;
+                            Vector2d majorAxis = ellipticalArc.MajorAxis * ellipticalArc.MajorRadius;
                             Vector3d normal = Vector3d.ZAxis;
                             // A clockwise elliptical arc is built with a flipped normal so the
                             // start-to-end sweep keeps its direction.
-                            if (state.IsClockWise == true)
+                            if (ellipticalArc.IsClockWise == true)
                                 normal = Vector3d.ZAxis.Negate();
                             Ellipse ellipse = new Ellipse(
-                            JtCADPoint.ToPoint3d(state.Center, 0), normal, new Vector3d(temmajorv.X
-                            , temmajorv.Y, 0), state.MinorRadius / state.MajorRadius, state.StartAngle, state.EndAngle);
+                            JtCADPoint.ToPoint3d(ellipticalArc.Center, 0), normal, new Vector3d(majorAxis.X
+                            , majorAxis.Y, 0), ellipticalArc.MinorRadius / ellipticalArc.MajorRadius, ellipticalArc.StartAngle, ellipticalArc.EndAngle);
                             curves.Add(ellipse);
                         }
                     }

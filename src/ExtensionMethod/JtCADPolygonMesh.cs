@@ -21,7 +21,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             // Explodes the mesh and returns the four edges of every resulting Face, one list per
             // face.
-            List<List<Line>> ac3dPolyLines = new List<List<Line>>();
+            List<List<Line>> faceEdges = new List<List<Line>>();
             // 将PolygonMesh转换为Face对象
             // 遍历PolygonMesh对象
             DBObjectCollection objsFace = new DBObjectCollection();
@@ -35,11 +35,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     Face entFace = item as Face;
                     List<Line> lines = entFace.GetBounds();
-                    ac3dPolyLines.Add(lines);
+                    faceEdges.Add(lines);
                 }
                 ((DBObject)item).Dispose();
             }
-            return ac3dPolyLines;
+            return faceEdges;
         }
     }
 }
