@@ -29,8 +29,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             if (dA < 0) dA = (2 * Math.PI) + dA;
             // The sweep is always brought to between 0 and 2π, so the bulge returned is never
             // negative for a normal arc.
-            double bulge = Math.Tan(dA / 4);
-            return bulge;
+            return Math.Tan(dA / 4);
         }
 
         /// <summary>
@@ -167,9 +166,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static Arc CreateRound(Point3d basePoint, double radius)
         {
             double startAngle = 0, endAngle = 360;
-            Arc circle = new Arc(basePoint, Vector3d.ZAxis, radius, JtCADUnitConversion.AngleToRadian(startAngle),
+            return new Arc(basePoint, Vector3d.ZAxis, radius, JtCADUnitConversion.AngleToRadian(startAngle),
                 JtCADUnitConversion.AngleToRadian(endAngle));
-            return circle;
         }
 
     /// <summary>
@@ -355,8 +353,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             foreach (var item in tempDic)
             {
                 //根据外形创建新的曲线
-                var curve1 = (item.Key as Arc).Clone() as Arc;
-                var curve2 = (item.Value as Arc).Clone() as Arc;
+                var curve1 = item.Key.Clone() as Arc;
+                var curve2 = item.Value.Clone() as Arc;
                 // The other arc is rescaled to this arc's radius so that all four end points lie
                 // on one circle.
                 curve2.Radius = curve1.Radius;
@@ -730,7 +728,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             double y3 = endPoint.Y;
             //通过X前后计算是否逆时针
             double val = (x2 - x1) * (y3 - y2) - (y2 - y1) * (x3 - x2);
-            return val > 0 ? true : false;
+            return val > 0;
         }
 
         /// <summary>
@@ -767,8 +765,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             if (line.GetInstersectPoints<Curve>(tempArc).Count == 0)
                 degreeTemp = 360 - degreeTemp;
             // This converts degrees to length. For example, 60° at r = 10 gives about 10.47.
-            double returnValue = (degreeTemp * Math.PI * arc.Radius) / 180;
-            return returnValue;
+            return (degreeTemp * Math.PI * arc.Radius) / 180;
         }
 
         /// <summary>

@@ -78,8 +78,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // Sorting by key gives the points in travel order from the start point; an empty input
             // gives an empty list.
             dic = dic.OrderBy(x => x.Key).ToDictionary(y => y.Key, y => y.Value);
-            insters = dic.Values.ToList();
-            return insters;
+            return dic.Values.ToList();
         }
         /// <summary>
         /// Returns the distance along the circle from its start point to the point, using a
@@ -114,8 +113,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 a = 360 - a;
 
             //计算劣弧度数
-            double length = a * Math.PI * arc.Radius / 180;
-            return length;
+            return a * Math.PI * arc.Radius / 180;
         }
 
         /// <summary>
@@ -180,11 +178,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // circle, giving two halves.
             Point3d p1 = circle.Center.GetExtendPoint(Vector3d.XAxis, circle.Radius);
             Point3d p2 = circle.Center.GetExtendPoint(Vector3d.XAxis.Negate(), circle.Radius);
-            Circle c = circle;
             Point3dCollection collection = new Point3dCollection();
             collection.Add(p1);
             collection.Add(p2);
-            var nc = c.GetSplitCurves(collection);
+            var nc = circle.GetSplitCurves(collection);
             foreach (object cc in nc)
             {
                 // Any piece that is not an Arc is added as null.

@@ -48,8 +48,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     startAngle = tempStartAngle;
                     endAngle = tempEndAngle;
                 }
-                Arc arc = new Arc(ellipse.Center, Vector3d.ZAxis, ellipse.MajorRadius, startAngle, endAngle);
-                return arc;
+                return new Arc(ellipse.Center, Vector3d.ZAxis, ellipse.MajorRadius, startAngle, endAngle);
             }
             // Returns null for full or non-circular ellipses, so callers must check.
             return null;

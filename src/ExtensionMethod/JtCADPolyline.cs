@@ -185,8 +185,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             foreach (Curve3d item in curveSegs)
             {
                 // The Curve objects are built from geometry, not opened from the drawing.
-                Curve temp = item.ToCurve();
-                polylineCurves.Add(temp);
+                polylineCurves.Add(item.ToCurve());
             }
             return polylineCurves;
         }
@@ -271,11 +270,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 else
                     vertex = (Vertex2d)tenum.Current;
                 var vt = plineEnt.VertexPosition(vertex);
-                double bulge = 0.0;
-                Point3d source;
-                source = vt;
-                bulge = vertex.Bulge;
-                pline.AddVertexAt(index, source.ToPoint2d(), bulge, vertex.StartWidth, vertex.EndWidth);
+                double bulge = vertex.Bulge;
+                pline.AddVertexAt(index, vt.ToPoint2d(), bulge, vertex.StartWidth, vertex.EndWidth);
                 index++;
                 bulgeBuffer = bulge;
                 startWidthBuffer = vertex.StartWidth; endWidthBuffer = vertex.EndWidth;
