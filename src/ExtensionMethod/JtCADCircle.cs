@@ -109,7 +109,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
             // When the centre-to-point line does not meet the half circle, the point is taken to
             // be past 180 degrees, so the reflex angle is used.
-            if (ray.GetInstersectPoints<Curve>(halfCircle, false, 99999, false, 0.0174532925199433).Count == 0)
+            if (ray.GetInstersectPoints<Curve>(halfCircle, false, 99999, false, JtCADVector3d.BaseSpend).Count == 0)
                 a = 360 - a;
 
             //计算劣弧度数

@@ -952,7 +952,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             double p1y = vector.Y, p1x = vector.X, p2y = intersect.Y,
                p2x = intersect.X, angle;
 
-            angle = Math.Atan2(p2y - p1y, p2x - p1x) * 180 / 3.141592653589793;
+            angle = Math.Atan2(p2y - p1y, p2x - p1x) * 180 / Math.PI;
 
             if (angle < 0)
             {
