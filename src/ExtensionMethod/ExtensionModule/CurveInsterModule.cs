@@ -167,18 +167,18 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
         {
             intersection1 = NoPoint;
             intersection2 = NoPoint;
-            Point2d mpcenter;
-            double mpradius;
+            Point2d center;
+            double radius;
             double t;
             if (curve is Arc arc)
             {
-                mpcenter = arc.Center.ToPoint2d();
-                mpradius = arc.Radius;
+                center = arc.Center.ToPoint2d();
+                radius = arc.Radius;
             }
             else if (curve is Circle circle)
             {
-                mpcenter = circle.Center.ToPoint2d();
-                mpradius = circle.Radius;
+                center = circle.Center.ToPoint2d();
+                radius = circle.Radius;
             }
             else
             {
@@ -194,8 +194,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             double dx = lineEndPoint.X - lineStartPoint.X;
             double dy = lineEndPoint.Y - lineStartPoint.Y;
             double a = dx * dx + dy * dy;
-            double b = 2.0f * (dx * (lineStartPoint.X - mpcenter.X) + dy * (lineStartPoint.Y - mpcenter.Y));
-            double c = (lineStartPoint.X - mpcenter.X) * (lineStartPoint.X - mpcenter.X) + (lineStartPoint.Y - mpcenter.Y) * (lineStartPoint.Y - mpcenter.Y) - mpradius * mpradius;
+            double b = 2.0f * (dx * (lineStartPoint.X - center.X) + dy * (lineStartPoint.Y - center.Y));
+            double c = (lineStartPoint.X - center.X) * (lineStartPoint.X - center.X) + (lineStartPoint.Y - center.Y) * (lineStartPoint.Y - center.Y) - radius * radius;
             double delta = b * b - (4 * a * c);
             // If a is within t of zero, the two line ends coincide and there is no direction to
             // solve along. A negative delta means the line's supporting ray misses the circle.
@@ -221,7 +221,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             }
             else
             {
-                int num = 0;
+                int count = 0;
                 double t_a = (-b + System.Math.Sqrt(delta)) / (2 * a);
                 intersection1 = new Point2d(lineStartPoint.X + t_a * dx, lineStartPoint.Y + t_a * dy);
                 if (!intersection1.IsInCurve(line, 0) || !intersection1.IsInCurve(curve, 0))
@@ -230,7 +230,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                 }
                 else
                 {
-                    num++;
+                    count++;
                 }
                 t_a = (-b - System.Math.Sqrt(delta)) / (2 * a);
                 intersection2 = new Point2d(lineStartPoint.X + t_a * dx, lineStartPoint.Y + t_a * dy);
@@ -240,9 +240,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                 }
                 else
                 {
-                    num++;
+                    count++;
                 }
-                return num;
+                return count;
             }
         }
 
@@ -268,21 +268,21 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             // Each bit records that a line is not vertical. Bit 1 is line1 and bit 2 is line2, so
             // 3 means both have a slope. A line counts as vertical when its ends differ in X by
             // less than ZERO.
-            int flag = 0;//0表示无交点，1表示线1不垂直，2表示线2不垂直；，3表示两条线都不垂直
+            int slopeFlags = 0;//0表示无交点，1表示线1不垂直，2表示线2不垂直；，3表示两条线都不垂直
 
             if (!IsDoubleEquals(point1.X, point2.X))
             {
                 slope1 = (point2.Y - point1.Y) / (point2.X - point1.X);
-                flag |= 1;
+                slopeFlags |= 1;
             }
             // 计算线段 2 的斜率
             if (!IsDoubleEquals(point3.X, point4.X))
             {
                 slope2 = (point4.Y - point3.Y) / (point4.X - point3.X);
-                flag |= 2;
+                slopeFlags |= 2;
             }
 
-            switch (flag)
+            switch (slopeFlags)
             {
                 // When both lines are vertical there is never a single point, whether they are
                 // collinear or only parallel.
@@ -376,7 +376,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
 
             List<Point> ch = new List<Point>();
             //计算角度判断使用的向量
-            if (Zero(res))
+            if (IsNotZero(res))
             {
                 if (ptCenter1.Y == ptCenter2.Y)
                 {
@@ -427,7 +427,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
 
             }
 
-            if (Zero(res2))
+            if (IsNotZero(res2))
             {
 
                 if (ptCenter1.Y == ptCenter2.Y)
@@ -570,7 +570,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             //A与B圆弧方程演变为关于sinX与cosX的二元方程后的系数
             b = 2 * A.Radius * (A.Center.X - B.Center.X);
             e = 2 * A.Radius * (A.Center.Y - B.Center.Y);
-            o = B.Radius * B.Radius - A.Radius * A.Radius - IsDistanceSqr(A.Center.ToPoint2d().ToPoint(), B.Center.ToPoint2d().ToPoint());
+            o = B.Radius * B.Radius - A.Radius * A.Radius - GetDistanceSqr(A.Center.ToPoint2d().ToPoint(), B.Center.ToPoint2d().ToPoint());
             p = b * b + e * e;
             s = -2 * b * o;
             //情况二
@@ -586,8 +586,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                 points[0].X = A.Radius * x[0] + A.Center.X;
                 points[0].Y = A.Radius * y[0] + A.Center.Y;
                 //检验圆心判别出来的切点是否在B上
-                if (Math.Abs(IsDistanceSqr(points[0], B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius) >
-                    Math.Abs(IsDistanceSqr(new Point(points[0].X, A.Center.Y - A.Radius * y[0]), B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius))
+                if (Math.Abs(GetDistanceSqr(points[0], B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius) >
+                    Math.Abs(GetDistanceSqr(new Point(points[0].X, A.Center.Y - A.Radius * y[0]), B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius))
                 {
 
                     points[0].Y = A.Center.Y - A.Radius * y[0];
@@ -611,14 +611,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
 
             // Each point is tested against B: if the mirror point below A's centre lies nearer
             // B's circle, the mirror is used instead.
-            if (Math.Abs(IsDistanceSqr(points[0], B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius) >
-                Math.Abs(IsDistanceSqr(new Point(points[0].X, A.Center.Y - A.Radius * y[0]), B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius))
+            if (Math.Abs(GetDistanceSqr(points[0], B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius) >
+                Math.Abs(GetDistanceSqr(new Point(points[0].X, A.Center.Y - A.Radius * y[0]), B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius))
             {
 
                 points[0].Y = A.Center.Y - A.Radius * y[0];
             }
-            if (Math.Abs(IsDistanceSqr(points[1], B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius) >
-                Math.Abs(IsDistanceSqr(new Point(points[1].X, A.Center.Y - A.Radius * y[1]), B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius))
+            if (Math.Abs(GetDistanceSqr(points[1], B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius) >
+                Math.Abs(GetDistanceSqr(new Point(points[1].X, A.Center.Y - A.Radius * y[1]), B.Center.ToPoint2d().ToPoint()) - B.Radius * B.Radius))
             {
 
                 points[1].Y = A.Center.Y - A.Radius * y[1];
@@ -830,19 +830,19 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
         {
             return Math.Abs(a - b) < ZERO;
         }
-        private static double IsDistanceSqr(Point a, Point b)
+        private static double GetDistanceSqr(Point a, Point b)
         {
             return (a.X - b.X) * (a.X - b.X) + (a.Y - b.Y) * (a.Y - b.Y);
         }
         private static double GetCenterDistance(Point a, Point b)
         {
-            return Math.Sqrt(IsDistanceSqr(a, b));
+            return Math.Sqrt(GetDistanceSqr(a, b));
         }
 
         /// <summary>
         /// This returns true when the point is NOT (0,0). Callers use it as an "is set" test.
         /// </summary>
-        private static bool Zero(Point dot)
+        private static bool IsNotZero(Point dot)
         {
             if (dot.X == 0)
             {
@@ -861,7 +861,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             }
         }
 
-        private static bool Zero(Point2d dot)
+        private static bool IsNotZero(Point2d dot)
         {
             if (dot.X == 0)
             {
@@ -886,7 +886,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
         /// _direction reverses which side of the span counts.
         /// </summary>
         private static void JudgeDotQualified(
-  Point vector,
+  Point center,
   Point ptInter1,
   double startAngle,
   double endAngle,
@@ -895,7 +895,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
         {
             if (!_direction)
             {
-                double j = Tangent(vector, ptInter1);
+                double j = GetPolarAngle(center, ptInter1);
 
                 if (startAngle > endAngle)
                 {
@@ -918,7 +918,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             }
             else
             {
-                double j = Tangent(vector, ptInter1);
+                double j = GetPolarAngle(center, ptInter1);
                 if (startAngle < endAngle)
                 {
                     if (j <= startAngle ||
@@ -947,9 +947,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
         /// degrees and then converted to radians so it can be compared with Arc.StartAngle and
         /// EndAngle.
         /// </summary>
-        private static double Tangent(Point vector, Point intersect)
+        private static double GetPolarAngle(Point center, Point intersect)
         {
-            double p1y = vector.Y, p1x = vector.X, p2y = intersect.Y,
+            double p1y = center.Y, p1x = center.X, p2y = intersect.Y,
                p2x = intersect.X, angle;
 
             angle = Math.Atan2(p2y - p1y, p2x - p1x) * 180 / Math.PI;
