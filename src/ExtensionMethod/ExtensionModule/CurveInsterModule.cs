@@ -130,7 +130,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             {
                 // Arc-arc and circle-circle results come back straight away. Their points have
                 // already been filtered against both curves.
-                return ArcIntersectArc(arcA1, arcA2, range); ;
+                return ArcIntersectArc(arcA1, arcA2, range);
             }
             else if (newC1 is Circle circleC1 && newC2 is Circle circleC2)
             {
@@ -194,7 +194,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             double dx = lineEndPoint.X - lineStartPoint.X;
             double dy = lineEndPoint.Y - lineStartPoint.Y;
             double a = dx * dx + dy * dy;
-            double b = 2.0f * (dx * (lineStartPoint.X - center.X) + dy * (lineStartPoint.Y - center.Y));
+            double b = 2.0 * (dx * (lineStartPoint.X - center.X) + dy * (lineStartPoint.Y - center.Y));
             double c = (lineStartPoint.X - center.X) * (lineStartPoint.X - center.X) + (lineStartPoint.Y - center.Y) * (lineStartPoint.Y - center.Y) - radius * radius;
             double delta = b * b - (4 * a * c);
             // If a is within t of zero, the two line ends coincide and there is no direction to
@@ -574,8 +574,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             p = b * b + e * e;
             s = -2 * b * o;
             //情况二
-            if ((IsDoubleEquals(a, A.Radius + B.Radius) == true) ||
-             (IsDoubleEquals(a, Math.Abs(A.Radius - B.Radius)) == true)
+            if (IsDoubleEquals(a, A.Radius + B.Radius) ||
+             IsDoubleEquals(a, Math.Abs(A.Radius - B.Radius))
              )
             {
                 //两圆弧外切或内切的情况
@@ -624,8 +624,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                 points[1].Y = A.Center.Y - A.Radius * y[1];
             }
             //在y=0切线处的特殊情况
-            if ((IsDoubleEquals(points[0].Y, points[1].Y) == true) &&
-                (IsDoubleEquals(points[0].X, points[1].X) == true))
+            if (IsDoubleEquals(points[0].Y, points[1].Y) &&
+                IsDoubleEquals(points[0].X, points[1].X))
             {
                 // The second point is mirrored about A's centre line y = A.Center.Y.
                 if (points[0].Y > 0)
