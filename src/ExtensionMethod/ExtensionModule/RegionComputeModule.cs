@@ -55,7 +55,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                     var index = i;
                     // index is captured instead of i so each task reads its own flag, not the
                     // final value of the loop counter.
-                    tasks[index] = Task.Factory.StartNew(() => DoSomeworkResultRegions(baseNowCurve, basePoint, copyDatas, delCurves, searchs[index]));
+                    tasks[index] = Task.Factory.StartNew(() => SearchRegion(baseNowCurve, basePoint, copyDatas, delCurves, searchs[index]));
 
                 }
                 // Both tasks must finish before ResultRegions is read; they share delCurves and
@@ -65,17 +65,17 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                 // already bounds two faces.
                 for (int i = 0; i < ResultRegions.Count; i++) 
                 {
-                    List<Curve> regionInfos = ResultRegions[i];
+                    List<Curve> region = ResultRegions[i];
                     for (int j = ResultRegions.Count - 1; j > i; j--) 
                     {
-                        List<Curve> ns_regionInfos = ResultRegions[j];
-                        foreach (Curve baseInfo in regionInfos)
+                        List<Curve> otherRegion = ResultRegions[j];
+                        foreach (Curve curve in region)
                         {
-                            foreach (Curve ns_baseInfo in ns_regionInfos)
+                            foreach (Curve otherCurve in otherRegion)
                             {
-                                if (JtCADCurve.IsEqual(baseInfo, ns_baseInfo))
+                                if (JtCADCurve.IsEqual(curve, otherCurve))
                                 {
-                                    if (!JtCADCurve.IsContains(delCurves, baseInfo)) delCurves.Add(baseInfo);
+                                    if (!JtCADCurve.IsContains(delCurves, curve)) delCurves.Add(curve);
                                     break;
                                 }
                             }
@@ -342,7 +342,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
             return null;
         }
 
-        private static bool DoSomeworkResultRegions(Curve baseNowCurve, Point3d basePoint, List<Curve> copyDatas, List<Curve> delCurves, bool isSearch)
+        private static bool SearchRegion(Curve baseNowCurve, Point3d basePoint, List<Curve> copyDatas, List<Curve> delCurves, bool reverse)
         {
             lock (Lock_ResultRegions)
             {
@@ -351,7 +351,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod.ExtensionModule
                 // a consumed or shared curve.
                 minRegionsBoundInfos = minRegionsBoundInfos.Where(x => !JtCADCurve.IsContains(delCurves, x.Item1)).ToList();
                 List<Curve> curves = new List<Curve>() { baseNowCurve };
-                GetRegion(baseNowCurve, basePoint, ref minRegionsBoundInfos, ref curves, isSearch);
+                GetRegion(baseNowCurve, basePoint, ref minRegionsBoundInfos, ref curves, reverse);
                 // An empty list means the walk failed, and it is not recorded.
                 if (curves.Count != 0)
                     UpdataMinRegion(curves, ref ResultRegions);
