@@ -78,8 +78,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // Sorting by key gives the points in travel order from the start point; an empty input
             // gives an empty list.
             dic = dic.OrderBy(x => x.Key).ToDictionary(y => y.Key, y => y.Value);
-            insters = dic.Values.ToList();
-            return insters;
+            return dic.Values.ToList();
         }
         /// <summary>
         /// Returns the distance along the circle from its start point to the point, using a
@@ -97,25 +96,24 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
             // Half circle from 0 to 180 degrees about the world Z axis, used only to tell which
             // side of the start the point lies on.
-            Arc ar = new Arc(arc.Center, Vector3d.ZAxis, arc.Radius, 0, (180d).AngleToRadian());
+            Arc halfCircle = new Arc(arc.Center, Vector3d.ZAxis, arc.Radius, 0, (180d).AngleToRadian());
             //计算相交弧长角度
-            var n = new Line(point, arc.StartPoint).Length;
+            var chord = new Line(point, arc.StartPoint).Length;
 
-            Line l2 = new Line(arc.Center, point);
+            Line ray = new Line(arc.Center, point);
 
             // Central angle from the chord, in degrees and never above 180. With radius 10 and
             // chord 10, asin(0.5) is 30, so a is 60 and the length is about 10.47.
-            double a = 2 * (Math.Asin(n / 2 / arc.Radius)).RadianToAngle();
+            double a = 2 * (Math.Asin(chord / 2 / arc.Radius)).RadianToAngle();
 
 
             // When the centre-to-point line does not meet the half circle, the point is taken to
             // be past 180 degrees, so the reflex angle is used.
-            if (l2.GetInstersectPoints<Curve>(ar, false, 99999, false, 0.0174532925199433).Count == 0)
+            if (ray.GetInstersectPoints<Curve>(halfCircle, false, 99999, false, JtCADVector3d.BaseSpend).Count == 0)
                 a = 360 - a;
 
             //计算劣弧度数
-            double length = a * Math.PI * arc.Radius / 180;
-            return length;
+            return a * Math.PI * arc.Radius / 180;
         }
 
         /// <summary>
@@ -180,11 +178,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // circle, giving two halves.
             Point3d p1 = circle.Center.GetExtendPoint(Vector3d.XAxis, circle.Radius);
             Point3d p2 = circle.Center.GetExtendPoint(Vector3d.XAxis.Negate(), circle.Radius);
-            Circle c = circle;
             Point3dCollection collection = new Point3dCollection();
             collection.Add(p1);
             collection.Add(p2);
-            var nc = c.GetSplitCurves(collection);
+            var nc = circle.GetSplitCurves(collection);
             foreach (object cc in nc)
             {
                 // Any piece that is not an Arc is added as null.
