@@ -82,8 +82,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             Point3d maxP = pt3d2.GetExtendPoint(JtCADVector3d.BaseFirst45Vector, length);
             // Extents3d is rebuilt from the moved corners; a negative length shrinks the box
             // instead.
-            Extents3d extend = new Extents3d(minP, maxP);
-            return extend;
+            return new Extents3d(minP, maxP);
         }
     }
 }

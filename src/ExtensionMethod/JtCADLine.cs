@@ -17,9 +17,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns></returns>
         public static Vector3d Direction(this Line line)
         {
-            var direction = (line.EndPoint - line.StartPoint).GetNormal();
-
-            return direction;
+            return (line.EndPoint - line.StartPoint).GetNormal();
         }
 
         /// <summary>
@@ -42,7 +40,6 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns></returns>
         public static double GetDistance(this Line line1, Line line2)
         {
-            var distance = double.NaN;
             var line1MidPoint = GetMidPoint3d(line1);
 
             // The midpoint of line1 is projected in 2D onto line2 and given line1's Z, so the
@@ -50,8 +47,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // nearest points.
             var p = JtCADPoint.ToPoint3d(
                 JtCADPoint.GetProject(JtCADPoint.ToPoint2d(line1MidPoint), line2), line1MidPoint.Z);
-            distance = line1MidPoint.DistanceTo(p);
-            return distance;
+            return line1MidPoint.DistanceTo(p);
         }
 
         /// <summary>
@@ -403,8 +399,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // parallel but apart.
             var tearLine = line2.MoveCurve<Line>(vector, distance);
 
-            var overLine = tearLine.GetOverlappingCurve(line1);
-            return overLine;
+            return tearLine.GetOverlappingCurve(line1);
         }
 
         #region 共线的线段的最近的两个点和最远的两个点
@@ -809,9 +804,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // only when the lines are collinear.
             points = points.OrderBy(x => x.X.SubDouble(3)).ThenBy(y => y.Y.SubDouble(3)).ToList();
 
-            var resultLine = new Line(points.First(), points.Last());
-
-            return resultLine;
+            return new Line(points.First(), points.Last());
         }
 
         public static Point3d UniteInsterLine(Line l1, Line l2, out Line outL1, out Line outL2)
@@ -888,8 +881,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 return l1;
             }
 
-            Line result = new Line(newP1, newP2);
-            return result;
+            return new Line(newP1, newP2);
         }
 
         /// <summary>

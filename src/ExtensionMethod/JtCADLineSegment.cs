@@ -17,8 +17,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// </summary>
         public static Line ToCurve(this LineSegment3d lineSeg3d)
         {
-            Line line3d = new Line(lineSeg3d.StartPoint, lineSeg3d.EndPoint);
-            return line3d;
+            return new Line(lineSeg3d.StartPoint, lineSeg3d.EndPoint);
         }
     }
 }

@@ -25,11 +25,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 return nowValue;
             else
             {
-                var f = text;
                 // This truncates rather than rounds. For example, 3.14159 with indexf 2 keeps
                 // "3.14" and returns 3.14.
-                double resultValue = double.Parse(f.Substring(0, f.IndexOf('.') + indexf + 1));
-                return resultValue;
+                return double.Parse(text.Substring(0, text.IndexOf('.') + indexf + 1));
             }
             #endregion
         }

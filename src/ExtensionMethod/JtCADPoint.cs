@@ -84,8 +84,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // u=-30/100=-0.3, and the foot is (0+3, 0) = (3,0).
             double u = (pt.X - F.X) * (F.X - T.X) + (pt.Y - F.Y) * (F.Y - T.Y);
             u = u / (x * x + y * y);
-            Point2d drawPoint3D = new Point2d(F.X + u * x,  F.Y + u * y);
-            return drawPoint3D;
+            return new Point2d(F.X + u * x,  F.Y + u * y);
         }
 
         /// <summary>
@@ -184,8 +183,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         public static Point3d GetExtendPoint(this Point3d point, Vector3d dir, double distance)
         {
 
-            Point3d movePoint = point + dir * distance;
-            return movePoint;
+            return point + dir * distance;
         }
         /// <summary>
         /// 获取该点到线的距离
@@ -298,8 +296,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
            double dou1 =Math.Pow(pt2.X - pt1.X, 2);
             double dou2 = Math.Pow(pt2.Y - pt1.Y,2);
-            double dou = Math.Sqrt (dou1 + dou2);
-            return dou;
+            return Math.Sqrt (dou1 + dou2);
         }
         /// <summary>
         /// 相等
@@ -407,8 +404,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <param name="point"></param>
         public static Point3d UniteX(this Point3d point,double value)
         {
-            Point3d point3D = new Point3d(value, point.Y, point.Z);
-            return point3D;
+            return new Point3d(value, point.Y, point.Z);
         }
         /// <summary>
         /// Y点数值
@@ -416,8 +412,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <param name="point"></param>
         public static Point3d UniteY(this Point3d point, double value)
         {
-            Point3d point3D = new Point3d(point.X, value, point.Z);
-            return point3D;
+            return new Point3d(point.X, value, point.Z);
         }
         /// <summary>
         /// Z点数值
@@ -425,8 +420,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <param name="point"></param>
         public static Point3d UniteZ(this Point3d point, double value)
         {
-            Point3d point3D = new Point3d(point.X, point.Y, value);
-            return point3D;
+            return new Point3d(point.X, point.Y, value);
         }
 
         /// <summary>
@@ -528,8 +522,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 dicts.Add(p, angle);
             }
             dicts = dicts.OrderBy(enity => {return enity.Value;  }).ToDictionary(pair => pair.Key, pair => pair.Value);
-            List<Point3d> sortPoints = dicts.Select(x => x.Key).ToList();
-            return sortPoints;
+            return dicts.Select(x => x.Key).ToList();
         }
         /// <summary>
         /// 根据指定的XY精度进行排序
@@ -864,9 +857,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     graphicsPath.AddPolygon(pt222s);
                     region.MakeEmpty();
                     region.Union(graphicsPath);
-                    bool bb = region.IsVisible((float)p.X, (float)p.Y);
-
-                    ji = bb;
+                    ji = region.IsVisible((float)p.X, (float)p.Y);
                 }
             }
             return ji;
