@@ -41,7 +41,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             string str = value.ToString();
             // Only values whose text has a negative exponent, tiny values such as 1E-10, are forced
             // to 0.
-            if (value.ToString().Contains("E")&&str.Contains("E-"))
+            if (str.Contains("E")&&str.Contains("E-"))
                 return 0;
             else
                 return value;

@@ -982,7 +982,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     return false;
             }
             #endregion
-            double s = r / rl; ;
+            double s = r / rl;
             double px = stPoint.X + (edPoint.X - stPoint.X) * s;
             double py = stPoint.Y + (edPoint.Y - stPoint.Y) * s;
             // The distance is rounded to a whole number before it is compared. Example: with range
