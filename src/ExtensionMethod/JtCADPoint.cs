@@ -204,17 +204,17 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <param name="points2"></param>
         public static List<Point3d> GetIntersection(this List<Point3d> points1, List<Point3d> points2)
         {
-            List<Point3d> ptss = new List<Point3d>();
+            List<Point3d> commonPoints = new List<Point3d>();
             for (int i = 0; i < points1.Count; i++)
             {
                 // A point of points1 is kept when some point of points2 lies within 1 unit.
                 // Duplicates in points1 are all kept.
                 if (points2.IsContains(points1[i], 1))
                 {
-                    ptss.Add(points1[i]);
+                    commonPoints.Add(points1[i]);
                 }
             }
-            return ptss;
+            return commonPoints;
         }
         /// <summary>
         /// 输入点做弧的切线
@@ -232,7 +232,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             else
             {
                 //假定XY平面  获取切线
-                double energeDis = arc.Radius * 2;
+                double diameter = arc.Radius * 2;
                 Point3d center = arc.Center;
 
                 Vector3d dirVector = JtCADVector3d.GetVector(center, circlePoint);
@@ -240,15 +240,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 Line line = new Line(center, JtCADCurve.GetEvaluate(arc));
                 Vector3d v1 = line.Direction();
 
-                Point3d arcE = JtCADCurve.GetEvaluate(arc);
-                Point3d pointArc = arcE.GetExtendPoint(v1, energeDis);
-                Line arc1 = new Line(center, pointArc);
+                Point3d arcMidPoint = JtCADCurve.GetEvaluate(arc);
+                Point3d pointArc = arcMidPoint.GetExtendPoint(v1, diameter);
+                Line midRay = new Line(center, pointArc);
                 foreach (var item in vertical)
                 {
                     // The candidate line runs from circlePoint perpendicular to the centre
-                    // direction, with length 2 × radius. The first that does not cross arc1 is returned.
-                    Line line1 = new Line(circlePoint,circlePoint.GetExtendPoint(item,energeDis));
-                    if (line1.GetInstersectPoints(arc1).Count == 0)
+                    // direction, with length 2 × radius. The first that does not cross midRay is returned.
+                    Line line1 = new Line(circlePoint,circlePoint.GetExtendPoint(item,diameter));
+                    if (line1.GetInstersectPoints(midRay).Count == 0)
                         return line1;
                 }
                 return null;
@@ -277,8 +277,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             newLines.Add(lineMinXLine);
 
             JtCADCurve.SplitCurves(ref newLines, 0, true, 1);
-            List<Line> crossLine = JtCADCurve.GetTypeCurves(newLines, CADConnectType.Unilateral, 1).Select(x => x.Key).ToList();
-            foreach (var item in crossLine)
+            List<Line> danglingLines = JtCADCurve.GetTypeCurves(newLines, CADConnectType.Unilateral, 1).Select(x => x.Key).ToList();
+            foreach (var item in danglingLines)
             {
                 for (int i = 0; i < newLines.Count; i++)
                 {
@@ -294,9 +294,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
         static double DistanceTo(this Point2d pt1,Point2d pt2)
         {
-           double dou1 =Math.Pow(pt2.X - pt1.X, 2);
-            double dou2 = Math.Pow(pt2.Y - pt1.Y,2);
-            return Math.Sqrt (dou1 + dou2);
+           double dxSquared =Math.Pow(pt2.X - pt1.X, 2);
+            double dySquared = Math.Pow(pt2.Y - pt1.Y,2);
+            return Math.Sqrt (dxSquared + dySquared);
         }
         /// <summary>
         /// 相等
@@ -439,7 +439,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // Distance from its start therefore increases steadily along normalVector.
             Line norLine = new Line(points[0].GetExtendPoint(normalVector.Negate(), 99999999),
                                     points[0].GetExtendPoint(normalVector, 99999999));
-            Point3d norLineStrat = norLine.StartPoint;
+            Point3d norLineStart = norLine.StartPoint;
             List<Point3d> norRects = new List<Point3d>();
             Dictionary<string, string> dicts = new Dictionary<string, string>();
             foreach (var p in points)
@@ -452,7 +452,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
 
 
-            norRects = norRects.OrderBy(x => x.DistanceTo(norLineStrat)).ToList();
+            norRects = norRects.OrderBy(x => x.DistanceTo(norLineStart)).ToList();
             List<Point3d> points3Ds = new List<Point3d>();
 
             foreach (var item in norRects)
@@ -461,8 +461,8 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 string checkString = dicts.Where(x => x.Value.Equals(checkPointString)).FirstOrDefault().Key;
                 // A point taken back is removed, so the next equal projection finds its own point.
                 dicts.Remove(checkString);
-                Point3d chec1 = JtCADMath.CovertXYZ(checkString);
-                points3Ds.Add(chec1);
+                Point3d originalPoint = JtCADMath.CovertXYZ(checkString);
+                points3Ds.Add(originalPoint);
             }
             norRects.Clear();
             norRects = null;
@@ -649,17 +649,17 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             }
                 // Only arc endpoints are collected here. A ray crossing at one of them is treated
                 // as ambiguous, and the test is redone with the opposite ray.
-                var ployPoints=new List<Point3d>();
+                var arcEnds=new List<Point3d>();
             foreach (T l in ployins)
             {
                 if (l is Arc arc)
                 {
-                    Point3d ploy1 = l.StartPoint;
-                    Point3d ploy2 = l.EndPoint;
-                    if (!ployPoints.IsContains(ploy1, presion))
-                        ployPoints.Add(ploy1);
-                    if (!ployPoints.IsContains(ploy2, presion))
-                        ployPoints.Add(ploy2);
+                    Point3d startPoint = l.StartPoint;
+                    Point3d endPoint = l.EndPoint;
+                    if (!arcEnds.IsContains(startPoint, presion))
+                        arcEnds.Add(startPoint);
+                    if (!arcEnds.IsContains(endPoint, presion))
+                        arcEnds.Add(endPoint);
                 }
                 else
                 {
@@ -667,7 +667,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 }
             }
             // A point on an arc endpoint is reported as outside, whatever isInLine says.
-            if (ployPoints.IsContains(ckPoint, presion))
+            if (arcEnds.IsContains(ckPoint, presion))
                 return false;
             if (ployins.Count == 1 && ployins.First() is Circle circle)
             {
@@ -686,16 +686,16 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     , range);
             Line cLine = new Line(ckPoint, point3D);
             List<Point3d> project = new List<Point3d>();
-            bool isPloy = false;
+            bool hitsArcEnd = false;
             foreach (T drawEntity in ployins)
             {
                 List<Point3d> points =
                     ((Curve)drawEntity).GetInstersectPoints(cLine).ToList();
                 foreach (Point3d icrossPt in points)
                 {
-                    if (ployPoints.IsContains(icrossPt,presion))
+                    if (arcEnds.IsContains(icrossPt,presion))
                     {
-                        isPloy = true;
+                        hitsArcEnd = true;
                         break;
                     }
 
@@ -713,12 +713,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     project.Add(icrossPt);
                 }
 
-                if (isPloy)
+                if (hitsArcEnd)
                 {
                     break;
                 }
             }
-            if (isPloy)
+            if (hitsArcEnd)
             {
                 project = new List<Point3d>();
                 point3D = ckPoint.GetExtendPoint(dirVector.Negate()
@@ -730,7 +730,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                             GetInstersectPoints(cLine).ToList();
                     foreach (var icrossPt in points)
                     {
-                        if (!ployPoints.IsContains(icrossPt,presion))
+                        if (!arcEnds.IsContains(icrossPt,presion))
                         {
                             if (drawEntity is Circle circle1)
                             {
@@ -768,7 +768,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             if (boundary == null)
                 boundary = JtCADCurve.GetPoints(colseCurves);
             int nowC = colseCurves.Where(x => x is Circle).Count();
-            bool ji = false;
+            bool isInside = false;
             if (nowC > 0)
             {
                 if (colseCurves.Count == 1)
@@ -780,22 +780,22 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     {
                         if (distance <= circle.Radius)
                         {
-                            ji = true;
+                            isInside = true;
                         }
                         else
                         {
-                            ji = false;
+                            isInside = false;
                         }
                     }
                     else
                     {
                         if (distance < circle.Radius)
                         {
-                            ji = true;
+                            isInside = true;
                         }
                         else
                         {
-                            ji = false;
+                            isInside = false;
                         }
                     }
                 }
@@ -828,15 +828,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 {
                     if (colseCurves.Count == 1)
                     {
-                        Ellipse circle = colseCurves.FirstOrDefault() as Ellipse;
-                        var center = circle.Center;
+                        Ellipse ellipse = colseCurves.FirstOrDefault() as Ellipse;
+                        var center = ellipse.Center;
                         // This is the ellipse equation with the axes taken as X and Y and the
                         // radii cast to float. Values under 1 count as inside, and the boundary is
                         // excluded.
-                        double distance = (Math.Pow((center.X - p.X), 2) / (Math.Pow((float)circle.MajorRadius, 2)))
-                            + Math.Pow((center.Y - p.Y), 2) / (Math.Pow((float)circle.MinorRadius, 2));
+                        double distance = (Math.Pow((center.X - p.X), 2) / (Math.Pow((float)ellipse.MajorRadius, 2)))
+                            + Math.Pow((center.Y - p.Y), 2) / (Math.Pow((float)ellipse.MinorRadius, 2));
 
-                        ji = distance < 1;
+                        isInside = distance < 1;
                     }
                 }
                 else
@@ -857,10 +857,10 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     graphicsPath.AddPolygon(pt222s);
                     region.MakeEmpty();
                     region.Union(graphicsPath);
-                    ji = region.IsVisible((float)p.X, (float)p.Y);
+                    isInside = region.IsVisible((float)p.X, (float)p.Y);
                 }
             }
-            return ji;
+            return isInside;
         }
 
 
@@ -1020,7 +1020,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 Line l2 = new Line(p1, p3);
                 // GetAngle gives the centre angle from start to end, measured one way round.
                 double angle1 = JtCADLine.GetAngle(l1, l2);//大角度
-                Point3d zPoint = JtCADCurve.GetEvaluate(arc);
+                Point3d arcMidPoint = JtCADCurve.GetEvaluate(arc);
                 Line l3 = JtCADLine.Copy(l1);
                 JtCADEntity.Rotation(l3, p1, angle1 / 2);
                 Line l4 = new Line(p1, ToPoint3d(ckPoint, p1.Z));
@@ -1029,21 +1029,21 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 // If rotating the start ray by half that angle does not land on the arc midpoint,
                 // the arc runs the other way round. Both angles are then replaced by their
                 // complements to 360 degrees.
-                if (!IsEqual(l3.EndPoint, zPoint))
+                if (!IsEqual(l3.EndPoint, arcMidPoint))
                 {
                     angle1 = JtCADUnitConversion.AngleToRadian(360) - JtCADLine.GetAngle(l1, l2);
                     angle2 = JtCADUnitConversion.AngleToRadian(360) - JtCADLine.GetAngle(l1, l4);
                 }
-                double cz = Math.Abs(angle2 - angle1);
+                double angleGap = Math.Abs(angle2 - angle1);
                 if (angle2 < angle1)
                 {
                     return true;
                 }
-                else if (cz < JtCADUnitConversion.AngleToRadian(1) || Math.Abs(cz - JtCADUnitConversion.AngleToRadian(360)) < JtCADUnitConversion.AngleToRadian(1))//恒等即相等
+                else if (angleGap < JtCADUnitConversion.AngleToRadian(1) || Math.Abs(angleGap - JtCADUnitConversion.AngleToRadian(360)) < JtCADUnitConversion.AngleToRadian(1))//恒等即相等
                 {
-                    double ch = cz * r;
+                    double gapLength = angleGap * r;
 
-                    if (ch < 1)//误差值判定
+                    if (gapLength < 1)//误差值判定
                         return true;
                     else return false;
                 }
