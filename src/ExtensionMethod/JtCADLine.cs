@@ -101,11 +101,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             // Both lines are moved halfway toward each other, so they meet on the centre line
             // between them.
-            Vector3d toLine1Vector = GetToLineVector(line1, line2);
+            Vector3d toLine2Vector = GetToLineVector(line1, line2);
             double distance = GetDistance(line1, line2) / 2.0;
 
-            Line newLineOne = line1.MoveCurve<Line>(toLine1Vector, distance);
-            Line newLineTwo = line2.MoveCurve<Line>(toLine1Vector.Negate(), distance);
+            Line newLineOne = line1.MoveCurve<Line>(toLine2Vector, distance);
+            Line newLineTwo = line2.MoveCurve<Line>(toLine2Vector.Negate(), distance);
 
             List<Point3d> lstPoints = new List<Point3d>();
             lstPoints.AddRange(newLineOne.Tessellate());
@@ -114,12 +114,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // union, e.g. shifted spans 0–6 and 4–10 give 0–10.
             lstPoints = lstPoints.SortByOrderByLine(line1.Direction(), presion);
 
-            var tmp = new Line(lstPoints.First(), lstPoints.Last());
+            var union = new Line(lstPoints.First(), lstPoints.Last());
             // The union is moved back by the same half distance to each side, so outL1 and outL2
             // lie where the inputs lay.
-            outL1 = tmp.MoveCurve<Line>(toLine1Vector.Negate(), distance);
-            outL2 = tmp.MoveCurve<Line>(toLine1Vector, distance);
-            return tmp;
+            outL1 = union.MoveCurve<Line>(toLine2Vector.Negate(), distance);
+            outL2 = union.MoveCurve<Line>(toLine2Vector, distance);
+            return union;
         }
 
         /// <summary>
@@ -135,18 +135,18 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             outL1 = null;
             outL2 = null;
-            Vector3d toLine1Vector = GetToLineVector(line1, line2);
+            Vector3d toLine2Vector = GetToLineVector(line1, line2);
             double distance = GetDistance(line1, line2) / 2.0;
 
-            Line newLineOne = line1.MoveCurve<Line>(toLine1Vector, distance);
-            Line newLineTwo = line2.MoveCurve<Line>(toLine1Vector.Negate(), distance);
+            Line newLineOne = line1.MoveCurve<Line>(toLine2Vector, distance);
+            Line newLineTwo = line2.MoveCurve<Line>(toLine2Vector.Negate(), distance);
 
             // Null means the shifted lines do not overlap; then outL1 and outL2 stay null.
             var result = newLineOne.GetOverlappingCurve(newLineTwo, presion);
             if (result != null)
             {
-                outL1 = result.MoveCurve<Line>(toLine1Vector.Negate(), distance);
-                outL2 = result.MoveCurve<Line>(toLine1Vector, distance);
+                outL1 = result.MoveCurve<Line>(toLine2Vector.Negate(), distance);
+                outL2 = result.MoveCurve<Line>(toLine2Vector, distance);
             }
 
             return result;
@@ -215,9 +215,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             Dictionary<Line, List<Point3d>> typeLines = new Dictionary<Line, List<Point3d>>();
             foreach (var item in lines)
             {
-                Point3d lt, rt, line1;
-                line1 = item.StartPoint;
-                var line2 = item.EndPoint;
+                Point3d otherStart, otherEnd, itemStart;
+                itemStart = item.StartPoint;
+                var itemEnd = item.EndPoint;
                 var leftIsContains = false;
                 var rightIsContains = false;
 
@@ -229,17 +229,17 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                         continue;
                     }
 
-                    lt = other.StartPoint;
-                    rt = other.EndPoint;
+                    otherStart = other.StartPoint;
+                    otherEnd = other.EndPoint;
 
                     #region 判断是否包含是否两侧是否连接
 
-                    if (line1.IsEqual(lt, precision) || line1.IsEqual(rt, precision))
+                    if (itemStart.IsEqual(otherStart, precision) || itemStart.IsEqual(otherEnd, precision))
                     {
                         leftIsContains = true;
                     }
 
-                    if (line2.IsEqual(lt, precision) || line2.IsEqual(rt, precision))
+                    if (itemEnd.IsEqual(otherStart, precision) || itemEnd.IsEqual(otherEnd, precision))
                     {
                         rightIsContains = true;
                     }
@@ -581,12 +581,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns></returns>
         public static bool IsParallel(this Line line1, Line line2, double precisionValue = 0.1)
         {
-            var production1 = line1.Direction();
-            var production2 = line2.Direction();
+            var direction1 = line1.Direction();
+            var direction2 = line2.Direction();
 
             // Direction comes from GetNormal of the end-minus-start vector, so a zero-length line
             // has no direction.
-            return production1.IsVectorsEqual(production2, false, precisionValue);
+            return direction1.IsVectorsEqual(direction2, false, precisionValue);
         }
 
         /// <summary>
@@ -597,11 +597,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         /// <returns></returns>
         public static bool IsVertical(this Line line1, Line line2)
         {
-            var production1 = line1.Direction();
-            var ckProduction = production1.GetVertical();
-            var production2 = line2.Direction();
+            var direction1 = line1.Direction();
+            var perpendiculars = direction1.GetVertical();
+            var direction2 = line2.Direction();
             //有方向时用IsEqualTo. 没有方向使用IsPerpendicularTo
-            if (production2.IsVectorsEqual(ckProduction.First(), false))
+            if (direction2.IsVectorsEqual(perpendiculars.First(), false))
             {
                 return true;
             }
@@ -820,11 +820,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
             // The lines are treated as unbounded; with no crossing, the method returns Origin and
             // both outs stay null.
-            var instersetPoints = l1.GetInstersectPoints(l2, true);
+            var intersectPoints = l1.GetInstersectPoints(l2, true);
 
-            if (instersetPoints.Count == 0) return Point3d.Origin;
+            if (intersectPoints.Count == 0) return Point3d.Origin;
 
-            var tPoint = instersetPoints[0];
+            var tPoint = intersectPoints[0];
 
             // Each out line is oriented to start at the crossing point, reversing the line when
             // its start point is not there.
@@ -963,15 +963,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     Point3dCollection points = extendLine1.GetInstersectWithPoints(extendLine2, isMakeUnBound: false);
                     if (points.Count > 0)
                     {
-                        Point3d instersetPoint = points[0];
+                        Point3d intersectPoint = points[0];
                         // A crossing on an end of splitLine would only produce a zero-length
                         // piece, so it is dropped.
-                        if (instersetPoint.IsEqual(splitLine.StartPoint) ||
-                            instersetPoint.IsEqual(splitLine.EndPoint)) continue;
+                        if (intersectPoint.IsEqual(splitLine.StartPoint) ||
+                            intersectPoint.IsEqual(splitLine.EndPoint)) continue;
                         // Cut points take the common elevation passed in, so points from lines at
                         // different Z compare with the same height.
-                        instersetPoint = instersetPoint.UniteZ(baseElevation);
-                        resultPoints.Add(instersetPoint);
+                        intersectPoint = intersectPoint.UniteZ(baseElevation);
+                        resultPoints.Add(intersectPoint);
                     }
                 }
 
@@ -1117,17 +1117,17 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
         {
             if (line1.IsParallel(line2))
             {
-                var p1 = line1.Copy();
-                var p2 = line2.Copy();
+                var copy1 = line1.Copy();
+                var copy2 = line2.Copy();
 
                 // line2 is moved onto line1's line before the ends are compared.
-                var toLine1 = p2.GetToLineVector(p1).GetNormal();
+                var toLine1 = copy2.GetToLineVector(copy1).GetNormal();
 
                 var distance = line1.GetDistance(line2);
 
-                p2 = p2.MoveCurve<Line>(toLine1, distance);
+                copy2 = copy2.MoveCurve<Line>(toLine1, distance);
 
-                var diffPoints = p1.GetDiffPoints(p2, precision);
+                var diffPoints = copy1.GetDiffPoints(copy2, precision);
 
                 if (diffPoints.Count > 0)
                 {
@@ -1270,11 +1270,11 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                     // meets at the origin is confirmed by GetDiffPoints, as in GetInstersectPoints.
                     if (insterPoint != Point3d.Origin || line1.GetDiffPoints(line2, 1).Count > 0)
                     {
-                        var addPoints = new List<Line>() { line1, line2 };
+                        var pair = new List<Line>() { line1, line2 };
                         bool isContinue = false;
                         // Each pair is met twice, as (a,b) and (b,a); this check keeps it from
                         // being recorded twice.
-                        if (matchsConnectLines.IsContains(addPoints))
+                        if (matchsConnectLines.IsContains(pair))
                         {
                             isContinue = true;
                         }
@@ -1311,12 +1311,12 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                             }
                             else
                             {
-                                matchsConnectLines.Add(addPoints);
+                                matchsConnectLines.Add(pair);
                             }
                         }
                         else
                         {
-                            matchsConnectLines.Add(addPoints);
+                            matchsConnectLines.Add(pair);
                         }
                     }
                 }
