@@ -20,15 +20,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // polyline itself is left open.
             Point3d maxPoint = ext.MaxPoint;
             Point3d miniPoint = ext.MinPoint;
-            Point3d miniPoint2 = new Point3d(miniPoint.X, maxPoint.Y, miniPoint.Z);
-            Point3d maxPoint2 = new Point3d(maxPoint.X, miniPoint.Y, maxPoint.Z);
+            Point3d upperLeft = new Point3d(miniPoint.X, maxPoint.Y, miniPoint.Z);
+            Point3d lowerRight = new Point3d(maxPoint.X, miniPoint.Y, maxPoint.Z);
             Polyline polyLine = new Polyline();
             // Vertex order is min, (minX,maxY), max, (maxX,minY), so the outline runs clockwise
             // seen from +Z.
             polyLine.AddVertexAt(0, new Point2d(miniPoint.X, miniPoint.Y), 0, 0, 0);
-            polyLine.AddVertexAt(1, new Point2d(miniPoint2.X, miniPoint2.Y), 0, 0, 0);
+            polyLine.AddVertexAt(1, new Point2d(upperLeft.X, upperLeft.Y), 0, 0, 0);
             polyLine.AddVertexAt(2, new Point2d(maxPoint.X, maxPoint.Y), 0, 0, 0);
-            polyLine.AddVertexAt(3, new Point2d(maxPoint2.X, maxPoint2.Y), 0, 0, 0);
+            polyLine.AddVertexAt(3, new Point2d(lowerRight.X, lowerRight.Y), 0, 0, 0);
             return polyLine;
         }
         /// <summary>
@@ -44,13 +44,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             Point3d miniPoint = ext.MinPoint;
             // The two derived corners take Z from min and max respectively, so for a box with
             // depth they are not coplanar.
-            Point3d point1 = new Point3d(miniPoint.X, maxPoint.Y, miniPoint.Z);
-            Point3d point2 = new Point3d(maxPoint.X, miniPoint.Y, maxPoint.Z);
+            Point3d upperLeft = new Point3d(miniPoint.X, maxPoint.Y, miniPoint.Z);
+            Point3d lowerRight = new Point3d(maxPoint.X, miniPoint.Y, maxPoint.Z);
             Point3dCollection pts = new Point3dCollection();
             pts.Add(miniPoint);
-            pts.Add(point1);
+            pts.Add(upperLeft);
             pts.Add(maxPoint);
-            pts.Add(point2);
+            pts.Add(lowerRight);
             return pts;
 
         }

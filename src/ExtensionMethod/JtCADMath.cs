@@ -87,17 +87,17 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             for (int i = 0; i < name1.Length; i++)
             {
                 name1Vessel.Add(i, name1[i]);
-                bool boo = false;
+                bool matched = false;
                 for (int b = 0; b < name2.Length; b++)
                 {
                     // The inner loop only matches when b equals i, so this is a same-position
                     // comparison. Characters past the end of name2 never match.
                     if (name1[i].Equals(name2[b]) && i == b)
                     {
-                        boo = true;
+                        matched = true;
                     }
                 }
-                if (boo == false)
+                if (matched == false)
                     errorLocation.Add(i);
             }
             string resultStr = "";
@@ -160,15 +160,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
             for (int i = 0; i < name1.Length; i++)
             {
-                bool boom = false;
+                bool matched = false;
                 for (int b = 0; b < name2.Length; b++)
                 {
                     if (name1[i].Equals(name2[b]) && i == b)
                     {
-                        boom = true;
+                        matched = true;
                     }
                 }
-                if (boom == false)
+                if (matched == false)
                 {
                     firstError = i;
                     break;
@@ -276,7 +276,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             a = Math.Round(a, precision);
             b = Math.Round(b, precision);
 
-            bool flag;
+            bool isEqual;
 
             //计算 a 与 b 之间的差值
             double exactaAbs = Math.Abs(a - b);
@@ -285,13 +285,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // given number of places.
             if (exactaAbs <= exactness)
             {
-                flag = true;
+                isEqual = true;
             }
             else
             {
-                flag = false;
+                isEqual = false;
             }
-            return flag;
+            return isEqual;
         }
 
     }

@@ -149,14 +149,14 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             Line linebx = new Line(p1, p2);
             Point3d interPoint = linebx.GetEvaluate();
             Vector3d firstbxVector = new Line(Point3d.Origin, interPoint).Direction();
-            Line yixian1 = new Line(Point3d.Origin, p1);
-            Line yixian2 = new Line(Point3d.Origin, p2);
-            double angle = yixian1.GetAngle(yixian2);
-            Line yixian3 = yixian1.Copy();
+            Line p1Line = new Line(Point3d.Origin, p1);
+            Line p2Line = new Line(Point3d.Origin, p2);
+            double angle = p1Line.GetAngle(p2Line);
+            Line rotatedLine = p1Line.Copy();
             // A second candidate comes from rotating the first line by half the angle between
             // them, about the Z axis.
-            yixian3.Rotation(Point3d.Origin, angle / 2, Vector3d.ZAxis);
-            Vector3d twobxVector = yixian3.Direction();
+            rotatedLine.Rotation(Point3d.Origin, angle / 2, Vector3d.ZAxis);
+            Vector3d twobxVector = rotatedLine.Direction();
             //与firstbxVector与twobxVector比较
 
             if (firstbxVector.IsVectorsEqual(twobxVector, false, 0.01))
