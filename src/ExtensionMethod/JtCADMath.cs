@@ -25,11 +25,9 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
                 return nowValue;
             else
             {
-                var f = text;
                 // This truncates rather than rounds. For example, 3.14159 with indexf 2 keeps
                 // "3.14" and returns 3.14.
-                double resultValue = double.Parse(f.Substring(0, f.IndexOf('.') + indexf + 1));
-                return resultValue;
+                return double.Parse(text.Substring(0, text.IndexOf('.') + indexf + 1));
             }
             #endregion
         }
@@ -43,7 +41,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             string str = value.ToString();
             // Only values whose text has a negative exponent, tiny values such as 1E-10, are forced
             // to 0.
-            if (value.ToString().Contains("E")&&str.Contains("E-"))
+            if (str.Contains("E")&&str.Contains("E-"))
                 return 0;
             else
                 return value;
@@ -89,17 +87,17 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             for (int i = 0; i < name1.Length; i++)
             {
                 name1Vessel.Add(i, name1[i]);
-                bool boo = false;
+                bool matched = false;
                 for (int b = 0; b < name2.Length; b++)
                 {
                     // The inner loop only matches when b equals i, so this is a same-position
                     // comparison. Characters past the end of name2 never match.
                     if (name1[i].Equals(name2[b]) && i == b)
                     {
-                        boo = true;
+                        matched = true;
                     }
                 }
-                if (boo == false)
+                if (matched == false)
                     errorLocation.Add(i);
             }
             string resultStr = "";
@@ -162,15 +160,15 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
 
             for (int i = 0; i < name1.Length; i++)
             {
-                bool boom = false;
+                bool matched = false;
                 for (int b = 0; b < name2.Length; b++)
                 {
                     if (name1[i].Equals(name2[b]) && i == b)
                     {
-                        boom = true;
+                        matched = true;
                     }
                 }
-                if (boom == false)
+                if (matched == false)
                 {
                     firstError = i;
                     break;
@@ -278,7 +276,7 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             a = Math.Round(a, precision);
             b = Math.Round(b, precision);
 
-            bool flag;
+            bool isEqual;
 
             //计算 a 与 b 之间的差值
             double exactaAbs = Math.Abs(a - b);
@@ -287,13 +285,13 @@ namespace OBNOREX.CADNETCommon.ExtensionMethod
             // given number of places.
             if (exactaAbs <= exactness)
             {
-                flag = true;
+                isEqual = true;
             }
             else
             {
-                flag = false;
+                isEqual = false;
             }
-            return flag;
+            return isEqual;
         }
 
     }
